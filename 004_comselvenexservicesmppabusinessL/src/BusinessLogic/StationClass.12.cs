@@ -1,0 +1,7 @@
+namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
+{
+
+    public partial class StationClass
+    {
+    }
+}

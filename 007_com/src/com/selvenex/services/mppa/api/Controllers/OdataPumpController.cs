@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using System.Web.Http;
+using System.Net.Http;
+using System.Web.OData;
+using System.Web.OData.Query;
+using System.Web.OData.Routing;
+using System.Linq;
+using System.Net;
+using com.selvenex.services.mppa.api.App_Start;
+using com.selvenex.services.mppa.businessLayer.Models;
+using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
+using com.selvenex.services.mppa.datamodel;
+using com.selvenex.services.mppa.logger;
+
+namespace com.selvenex.services.mppa.api.Controllers
+{
+    /// <summary>
+    /// Serves the Pump entity set. It needs a valid session and Stations/View, the same permission
+    /// as VeltatroPump.
+    /// </summary>
+    [ODataRoutePrefix("Pumps")]
+    public class OdataPumpController : ODataController
+    {
+        private UserClass _users;
+        private PumpClass _pumps;
+
+
+        [CookieAuthorize]
+        [ODataRoute]
+        public IHttpActionResult GetPumps(ODataQueryOptions<Pump> options)
+        {
+            // One context serves both the user lookup and the pump query.
+            var entities = new MPPAEntities();
+
+            _pumps = new PumpClass(entities);
+            _users = new UserClass(entities);
+            UserModel userLogged = _users.GetUserLoggedIn();
+
+            Assets.Utils.CheckSessionValidity(_users, userLogged);
+
+            List<string> perms = _users.GetUserPermissions(userLogged.Id);
+            if (!perms.Contains("Stations/View"))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("Station/GetTerminal");
+                Log.WebAPI.Error("Invalid permissions for user: " + userLogged.UserName + " - " + userLogged.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
+            // Client options are added onto the set here. The cast below gives null if they
+            // reshape rows, such as with $select.
+            var queryResults = options.ApplyTo(entities.Pumps.AsQueryable());
+
+            var queryResultAsync = queryResults as IQueryable<Pump>;
+
+            var pumpModel = _pumps.MapToPumpModel(queryResultAsync);
+
+            return Ok(pumpModel);
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using com.selvenex.services.mppa.api.App_Start;
+using com.selvenex.services.mppa.businessLayer.Models;
+using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
+using com.selvenex.services.mppa.datamodel;
+using com.selvenex.services.mppa.datamodel.UnitOfWork;
+using com.selvenex.services.mppa.logger;
+using System.Linq;
+using System.Net;
+using System.Web.Http;
+using System.Web.OData;
+using System.Web.OData.Query;
+using System.Web.OData.Routing;
+using com.selvenex.services.mppa.api.Assets;
+
+namespace com.selvenex.services.mppa.api.Controllers
+{
+    /// <summary>
+    /// Serves the VeltatroPump entity set. Reads need a valid session and the Stations/View permission.
+    /// </summary>
+    [ODataRoutePrefix("VeltatroPump")]
+    public class OdataVeltatroPumpController : ODataController
+    {
+        private VeltatroPumpClass _veltatroPump;
+        private UnitOfWork _unitOfWork;
+
+
+        [CookieAuthorize]
+        [ODataRoute]
+        public IHttpActionResult GetVeltatroPumps(ODataQueryOptions<VeltatroPump> options)
+        {
+            var entities = new MPPAEntities();
+            UserClass userClass = new UserClass(new MPPAEntities());
+            UserModel userLogged = userClass.GetUserLoggedIn();
+
+            // Runs before the permission lookup below, which reads userLogged.Id.
+            Utils.CheckSessionValidity(userClass, userLogged);
+
+            List<string> perms = userClass.GetUserPermissions(userLogged.Id);
+            if (!perms.Contains("Stations/View"))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("Station/GetAllVeltatroPumps");
+                Log.WebAPI.Error("Invalid permissions for user: " + userLogged.UserName + "- " + userLogged.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
+            _veltatroPump = new VeltatroPumpClass(entities);
+            _unitOfWork = new UnitOfWork(entities);
+
+            // Adds the client's $filter, $orderby, $top and $skip onto the set. Nothing is queried
+            // yet.
+            var queryResults = options.ApplyTo(entities.VeltatroPumps.AsQueryable());
+
+            // If the options reshape rows, such as with $select, the result is not
+            // IQueryable<VeltatroPump> and this cast gives null.
+            var queryResultAsync = queryResults as IQueryable<VeltatroPump>;
+
+            var veltatroPumps = _veltatroPump.GetVeltatroPumps(queryResultAsync);
+            return Ok(veltatroPumps);
+        }
+    }
+}

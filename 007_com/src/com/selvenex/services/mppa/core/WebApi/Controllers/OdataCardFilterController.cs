@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using System.Web.Http;
+using System.Web.OData;
+using System.Web.OData.Query;
+using System.Web.OData.Routing;
+using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
+using com.selvenex.services.mppa.businessLayer.Models;
+using datamodel = com.selvenex.services.mppa.datamodel;
+using System.Collections.Generic;
+using com.selvenex.services.mppa.api.App_Start;
+using com.selvenex.services.mppa.api.Assets;
+using com.selvenex.services.mppa.logger;
+using System.Net;
+
+namespace com.selvenex.services.mppa.core.WebApi.Controllers
+{
+    [ODataRoutePrefix("CardsFilter")]
+    public class OdataCardFilterController : ODataController
+    {
+        private CardClass _cards;
+
+        [CookieAuthorize]
+        [ODataRoute]
+        public IHttpActionResult GetCards(ODataQueryOptions<datamodel.Card> options)
+        {
+            datamodel.MPPAEntities _entities = new datamodel.MPPAEntities();
+            UserClass _users = new UserClass(new datamodel.MPPAEntities());
+            UserModel _user = _users.GetUserLoggedIn();
+            Utils.CheckSessionValidity(_users, _user);
+            System.Collections.Generic.List<string> _userPermission = _users.GetUserPermissions(_user.Id);
+            if (!_userPermission.Contains("Cards/View"))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("OdataCardFilter/GetCards");
+                Log.WebAPI.Error("Invalid permissions for user: " + _user.UserName + " - " + _user.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+            _cards = new CardClass(_entities);
+
+            IQueryable results = options.ApplyTo(_entities.Cards.AsQueryable());
+            IQueryable<datamodel.Card> query = results as IQueryable<datamodel.Card>;
+
+            List<CardModel> _cardList = _cards.MapToCardModel(query);
+            return Ok(_cardList);
+        }
+    }
+}
