@@ -40,5 +40,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.ArticleStationMappings;
         }
+
+        public ArticleStationMapping Find(Guid id)
+        {
+            return _db.ArticleStationMappings.Find(id);
+        }
     }
 }

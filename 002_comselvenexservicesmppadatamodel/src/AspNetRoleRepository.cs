@@ -40,5 +40,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.AspNetRoles;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -37,5 +37,11 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.AspNetUsers_Cards;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            string userId = UserId.ToString();
+            _db.AspNetUsers_Cards.RemoveRange(_db.AspNetUsers_Cards.Where(x => x.UserId == userId));
+        }
     }
 }

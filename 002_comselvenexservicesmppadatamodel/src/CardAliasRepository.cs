@@ -36,5 +36,11 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.CardAlias;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            string userId = UserId.ToString();
+            _db.CardAlias.RemoveRange(_db.CardAlias.Where(x => x.UserId == userId));
+        }
     }
 }

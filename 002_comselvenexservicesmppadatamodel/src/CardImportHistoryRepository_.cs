@@ -39,5 +39,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.CardImportHistories;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

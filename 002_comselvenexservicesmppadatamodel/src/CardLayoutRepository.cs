@@ -37,5 +37,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.CardLayouts;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

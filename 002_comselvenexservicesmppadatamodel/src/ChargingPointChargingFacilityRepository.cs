@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 
@@ -18,6 +19,26 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         public IQueryable<ChargingPointChargingFacility> GetAll()
         {
             return _db.ChargingPointChargingFacilities;
+        }
+
+        public ChargingPointChargingFacility Add(ChargingPointChargingFacility entity)
+        {
+            return _db.ChargingPointChargingFacilities.Add(entity);
+        }
+
+        public ChargingPointChargingFacility Delete(ChargingPointChargingFacility entity)
+        {
+            return _db.ChargingPointChargingFacilities.Remove(entity);
+        }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public ChargingPointChargingFacility Find(Guid id)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 namespace com.selvenex.services.mppa.datamodel.Repositories
@@ -16,6 +17,26 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         public IQueryable<ChargePointConnector> GetAll()
         {
             return _db.ChargePointConnectors;
+        }
+
+        public ChargePointConnector Add(ChargePointConnector entity)
+        {
+            return _db.ChargePointConnectors.Add(entity);
+        }
+
+        public ChargePointConnector Delete(ChargePointConnector entity)
+        {
+            return _db.ChargePointConnectors.Remove(entity);
+        }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public ChargePointConnector Find(Guid id)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -35,5 +35,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.ClientSecrets;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -36,5 +36,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.Connectors;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

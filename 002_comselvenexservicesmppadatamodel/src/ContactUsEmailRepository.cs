@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.selvenex.services.mppa.datamodel.Interfaces;
@@ -29,6 +30,16 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         public IQueryable<ContactUsEmail> GetAll()
         {
             return _db.ContactUsEmails;
+        }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public ContactUsEmail Find(Guid id)
+        {
+            return _db.ContactUsEmails.Find(id);
         }
     }
 }

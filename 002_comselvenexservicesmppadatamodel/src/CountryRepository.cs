@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 
@@ -17,6 +18,26 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         public IQueryable<Country> GetAll()
         {
             return _db.Countries;
+        }
+
+        public Country Add(Country entity)
+        {
+            return _db.Countries.Add(entity);
+        }
+
+        public Country Delete(Country entity)
+        {
+            return _db.Countries.Remove(entity);
+        }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Country Find(Guid id)
+        {
+            return _db.Countries.Find(id);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 
@@ -17,6 +18,26 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         public IQueryable<Currency> GetAll()
         {
             return _db.Currencies;
+        }
+
+        public Currency Add(Currency entity)
+        {
+            return _db.Currencies.Add(entity);
+        }
+
+        public Currency Delete(Currency entity)
+        {
+            return _db.Currencies.Remove(entity);
+        }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Currency Find(Guid id)
+        {
+            throw new NotSupportedException();
         }
     }
 }

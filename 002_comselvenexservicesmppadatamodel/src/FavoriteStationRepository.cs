@@ -39,5 +39,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.FavoriteStations;
         }
+
+        public FavoriteStation Find(Guid id)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

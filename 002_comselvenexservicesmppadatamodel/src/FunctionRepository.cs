@@ -1,3 +1,4 @@
+using System;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,6 +30,16 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.Functions;
 
+        }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Function Find(Guid id)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -38,5 +38,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.GroupCodeMappings;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -35,5 +35,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             return _db.Hosts;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

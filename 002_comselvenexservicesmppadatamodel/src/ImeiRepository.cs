@@ -41,5 +41,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             var ret = _db.IMEIs;
             return ret;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 using System.Linq;
 
@@ -36,6 +37,16 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             var data = _db.MandatorFunctions;
             return data;
+        }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public MandatorFunction Find(Guid id)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 using System.Linq;
 
@@ -18,6 +19,26 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
         {
             var ret = _db.MixedTransactionsViews;
             return ret;
+        }
+
+        public MixedTransactionsView Add(MixedTransactionsView entity)
+        {
+            return _db.MixedTransactionsViews.Add(entity);
+        }
+
+        public MixedTransactionsView Delete(MixedTransactionsView entity)
+        {
+            return _db.MixedTransactionsViews.Remove(entity);
+        }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public MixedTransactionsView Find(Guid id)
+        {
+            return _db.MixedTransactionsViews.Find(id);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using com.selvenex.services.mppa.datamodel.Helpers;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 
 namespace com.selvenex.services.mppa.datamodel.Repositories
@@ -45,5 +44,11 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             return ret;
         }
 
+
+        public void DeleteAll(Guid UserId)
+        {
+            string userId = UserId.ToString();
+            _db.Notifications.RemoveRange(_db.Notifications.Where(x => x.UserGuid == userId));
+        }
     }
 }

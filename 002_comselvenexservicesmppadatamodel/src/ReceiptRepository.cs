@@ -48,5 +48,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             var ret = _db.Receipts;
             return ret;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

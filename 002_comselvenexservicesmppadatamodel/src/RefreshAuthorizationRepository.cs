@@ -49,5 +49,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             var ret = _db.RefreshAuthorizations;
             return ret;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -45,5 +45,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             return ret;
         }
 
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -42,5 +42,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             var ret = _db.ServiceStationMappings;
             return ret;
         }
+
+        public ServiceStationMapping Find(Guid id)
+        {
+            return _db.ServiceStationMappings.Find(id);
+        }
     }
 }

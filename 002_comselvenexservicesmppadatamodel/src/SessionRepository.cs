@@ -39,5 +39,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             var data = _db.Sessions;
             return data;
         }
+
+        public Session Find(Guid id)
+        {
+            return _db.Sessions.Find(id);
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using com.selvenex.services.mppa.datamodel.Helpers;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 
 namespace com.selvenex.services.mppa.datamodel.Repositories
@@ -42,5 +41,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             return ret;
         }
 
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

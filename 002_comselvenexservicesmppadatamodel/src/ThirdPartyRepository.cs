@@ -41,5 +41,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             // Deferred query over all third parties.
             return _db.ThirdParties;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

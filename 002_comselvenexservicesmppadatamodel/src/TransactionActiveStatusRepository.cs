@@ -41,5 +41,11 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             var ret = _db.TransactionActiveStatus;
             return ret;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            string userId = UserId.ToString();
+            _db.TransactionActiveStatus.RemoveRange(_db.TransactionActiveStatus.Where(x => x.UserId == userId));
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using com.selvenex.services.mppa.datamodel.Helpers;
 using com.selvenex.services.mppa.datamodel.Interfaces;
 
 namespace com.selvenex.services.mppa.datamodel.Repositories

@@ -46,5 +46,11 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             return ret;
         }
 
+
+        public void DeleteAll(Guid UserId)
+        {
+            string userId = UserId.ToString();
+            _db.TransactionViews.RemoveRange(_db.TransactionViews.Where(x => x.UserId == userId));
+        }
     }
 }

@@ -40,5 +40,10 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
             var ret = _db.AspNetUsers;
             return ret;
         }
+
+        public void DeleteAll(Guid UserId)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -6,6 +6,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models
     public enum NotificationEnum
     {
         PushNotification,
-        News
+        News,
+        Operations
     }
 }

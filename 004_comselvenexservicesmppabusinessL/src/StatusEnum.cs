@@ -5,6 +5,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models
     /// </summary>
     public enum StatusEnum
     {
-        Success, Failure
+        Success, Failure, Inactive, success, failure
     }
 }

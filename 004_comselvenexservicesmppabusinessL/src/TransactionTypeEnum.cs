@@ -6,6 +6,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models
     public enum TransactionTypeEnum
     {
         Outdoor,
-        Indoor
+        Indoor,
+        Real,
+        Test
     }
 }

@@ -110,6 +110,33 @@ namespace com.selvenex.services.mppa.businessLayer.Models.MPPAServer {
         
         [System.Runtime.Serialization.EnumMemberAttribute()]
         SessionIDError = 4,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        success = 5,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        failure = 6,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Failed = 7,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        SUCCESS = 8,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        ERROR = 9,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        DUPLICATE = 10,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        OK = 11,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        KO = 12,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Ok = 13,
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]

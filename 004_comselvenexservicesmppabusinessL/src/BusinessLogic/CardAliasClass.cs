@@ -34,7 +34,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 // AggregateException instead of returning false.
                 var xx = client.AliasDeleteAsync(new Guid(Usuario.Id), CardAlias);
 
-                if (xx.Result.Status == Models.MPPAServer.ResponseStatusEnum.success)
+                if (xx.Result.Status == MPPAServer.ResponseStatusEnum.success)
                 {
                     #region En caso de que el alias sea el principal
 

@@ -4,7 +4,6 @@ using com.selvenex.services.mppa.datamodel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.selvenex.services.mppa.dataModel;
 
 namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 {

@@ -314,7 +314,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 document.Open();
 
                 //Fonts used in the document
-                iTextSharp.text.Font Columnfont = FontFactory.GetFont(FontFactory.HELVETICA, 6, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+                iTextSharp.text.Font Columnfont = FontFactory.GetFont(FontFactory.HELVETICA, 6, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
                 iTextSharp.text.Font RowFont = FontFactory.GetFont(FontFactory.HELVETICA, 5);
 
                 //Create number of columns
@@ -338,7 +338,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 foreach (DataColumn c in dt.Columns)
                 {
                     PdfPCell cell1 = new PdfPCell(new Phrase(c.ColumnName, Columnfont));
-                    cell1.BackgroundColor = iTextSharp.text.BaseColor.LIGHT_GRAY;
+                    cell1.BackgroundColor = iTextSharp.text.BaseColor.LightGray;
                     table.AddCell(cell1);
                 }
 
@@ -398,7 +398,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 document.Open();
 
                 //Fonts used in the document
-                iTextSharp.text.Font Columnfont = FontFactory.GetFont(FontFactory.HELVETICA, 5, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.BLACK);
+                iTextSharp.text.Font Columnfont = FontFactory.GetFont(FontFactory.HELVETICA, 5, iTextSharp.text.Font.BOLD, iTextSharp.text.BaseColor.Black);
                 // These fonts are one point smaller than in ExportToPdf (5/4 instead of 6/5)
                 // because this table has 13 columns instead of 9.
                 iTextSharp.text.Font RowFont = FontFactory.GetFont(FontFactory.HELVETICA, 4);
@@ -422,7 +422,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 foreach (DataColumn c in dt.Columns)
                 {
                     PdfPCell cell1 = new PdfPCell(new Phrase(c.ColumnName, Columnfont));
-                    cell1.BackgroundColor = iTextSharp.text.BaseColor.LIGHT_GRAY;
+                    cell1.BackgroundColor = iTextSharp.text.BaseColor.LightGray;
                     table.AddCell(cell1);
                 }
 

@@ -98,7 +98,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         // the models built so far.
                         model.ReserveStationDistance = mandator.ReserveStationDistance == null ? (int?)null : mandator.ReserveStationDistance;
 
-                        model.AssignUsersTimer = (mandator.AssignUsersTimer == null ? (int?)null : mandator.AssignUsersTimer);
+                        model.AssignUsersTimer = (mandator.AssignUsersTimer == null ? (string)null : mandator.AssignUsersTimer);
                         listFunctions.Add(model);
                     }
                 }

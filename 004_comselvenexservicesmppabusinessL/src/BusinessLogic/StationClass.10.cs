@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using com.selvenex.services.mppa.datamodel;
-using com.selvenex.services.mppa.businessLayer.ApiControllers;
 using com.selvenex.services.mppa.datamodel.UnitOfWork;
 using com.selvenex.services.mppa.businessLayer.Models.Models;
-using com.selvenex.services.mppa.datamodel.Repository;
 using com.selvenex.services.mppa.logger;
 using System.Configuration;
 namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic

@@ -13,13 +13,9 @@ using System.IO;
 using LumenWorks.Framework.IO.Csv;
 using System.Data;
 using System.Globalization;
-using com.selvenex.services.mppa.datamodel.EF;
 using RestSharp;
-using com.selvenex.services.mppa.businessLayer.ConfigurationData;
-using com.selvenex.services.mppa.businessLayer.Models._0_530DecentralizedProtocol.DataModel;
 using System.CodeDom.Compiler;
 using System.Device.Location;
-using com.selvenex.services.mppa.businessLayer.Models._0_530Protocol.VeltatroProtocol;
 using System.Xml.Serialization;
 
 namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic

@@ -185,7 +185,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     _unitOfWork.Save();
                     if (station.Protocol.Equals("VELTATRO"))
                     {
-                        var responseStatus = new ResponseStatus();
+                        var responseStatus = new MPPAServer.ResponseStatus();
                         responseStatus = StartVeltatroSession(station.CardAcceptorID, station.AuthToken);
                         if (responseStatus.Status == ResponseStatusEnum.failure)
                         {

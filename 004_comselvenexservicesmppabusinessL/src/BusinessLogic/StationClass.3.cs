@@ -1,11 +1,10 @@
-using com.selvenex.services.nfc.businessLayer.Models.Database;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using com.selvenex.services.mppa.datamodel.UnitOfWork;
-using com.selvenex.services.mppa.datamodel; using System.Data.Entity; using com.selvenex.services.mppa.datamodel.Repository;
+using com.selvenex.services.mppa.datamodel; using System.Data.Entity;
 using System.Web.Configuration;
 using System.Device.Location;
 using com.selvenex.services.mppa.logger;

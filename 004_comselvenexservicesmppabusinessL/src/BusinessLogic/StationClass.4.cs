@@ -5,7 +5,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Web.Configuration;
 using System.Web.Script.Serialization;
-using com.selvenex.services.mppa.businessLayer.Models.Enumns;
 using com.selvenex.services.mppa.datamodel;
 using com.selvenex.services.mppa.datamodel.UnitOfWork;
 using com.selvenex.services.mppa.logger;

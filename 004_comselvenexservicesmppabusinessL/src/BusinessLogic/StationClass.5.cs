@@ -1,8 +1,5 @@
-using BusinessLayer.Models.Models;
 using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
-using com.selvenex.services.mppa.businessLayer.Models.Filtering;
 using com.selvenex.services.mppa.businessLayer.Models.Models;
-using com.selvenex.services.mppa.dataAccessLayer;
 using com.selvenex.services.mppa.datamodel;
 using com.selvenex.services.mppa.datamodel.UnitOfWork;
 using com.selvenex.services.mppa.logger;

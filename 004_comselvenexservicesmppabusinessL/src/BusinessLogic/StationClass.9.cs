@@ -1,8 +1,5 @@
 using com.selvenex.services.mppa.businessLayer.Models.Models;
-using com.selvenex.services.mppa.businessLayer.Models.Models.BackOffice;
 using com.selvenex.services.mppa.datamodel;
-using com.selvenex.services.mppa.datamodel.Enums;
-using com.selvenex.services.mppa.datamodel.Models.Models;
 using com.selvenex.services.mppa.datamodel.UnitOfWork;
 using com.selvenex.services.mppa.logger;
 using System;

@@ -15,7 +15,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
     /// listing builds the whole tree in memory and returns it already sorted, so callers get no
     /// further database work from it.
     /// </summary>
-    public class StationClass
+    public partial class StationClass
     {
         private UnitOfWork _unitOfWork;
         private CardClass _card;

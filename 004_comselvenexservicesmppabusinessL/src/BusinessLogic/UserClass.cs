@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 using com.selvenex.services.mppa.logger;
 using com.selvenex.services.mppa.datamodel.UnitOfWork;
 using com.selvenex.services.mppa.datamodel;
-using com.selvenex.services.mppa.businessLayer.Models.Others;
 using System.IO;
 using System.Web.Hosting;
 using System.Configuration;
@@ -16,7 +15,6 @@ using System.Net.Mail;
 using System.Net.Configuration;
 using System.Data.Entity;
 using System.Web.UI;
-using com.selvenex.services.mppa.businessLayer.Models.ResponseObjects;
 
 namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 {

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.Web;
 using System.Web.Configuration;
-using com.selvenex.services.mppa.businessLayer.Models.Util;
 using com.selvenex.services.mppa.datamodel;
 
 namespace com.selvenex.services.mppa.businessLayer.Models.Models

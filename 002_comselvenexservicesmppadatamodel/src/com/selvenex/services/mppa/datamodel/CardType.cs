@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace com.selvenex.services.mppa.datamodel
+{
+    public partial class CardType
+    {
+        public string Description { get; set; }
+        public Guid Guid { get; set; }
+    }
+}

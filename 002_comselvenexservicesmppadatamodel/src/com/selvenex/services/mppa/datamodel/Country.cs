@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace com.selvenex.services.mppa.datamodel
+{
+    public partial class Country
+    {
+        public Guid Guid { get; set; }
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+
+namespace com.selvenex.services.mppa.datamodel
+{
+    public partial class TransactionView
+    {
+        public string Customer { get; set; }
+        public string Environment { get; set; }
+        public string ExternalCustomer { get; set; }
+        public Guid Guid { get; set; }
+        public bool? IsPSP { get; set; }
+        public Guid? MandatorGuid { get; set; }
+        public string Name { get; set; }
+        public string ProductCode { get; set; }
+        public int? PumpNumber { get; set; }
+        public decimal? Quantity { get; set; }
+        public DateTime? StartDateTime { get; set; }
+        public Guid? StationGuid { get; set; }
+        public string Status { get; set; }
+        public Guid? TerminalGuid { get; set; }
+        public decimal? TotalAmount { get; set; }
+        public string UserId { get; set; }
+        public Guid? UserMandator { get; set; }
+        public string Currency { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace com.selvenex.services.mppa.businessLayer.Models.XMLModels
+{
+    [XmlRoot(ElementName = "Body", Namespace = "http://schemas.xmlsoap.org/soap/envelope/")]
+    public class BodyGetStatusXML
+    {
+        [XmlElement(ElementName = "GetEvseStatusResponse", Namespace = "http://ochp.eu/1.3")]
+        public GetEvseStatusResponseGetStatusXML GetEvseStatusResponse { get; set; }
+    }
+}
