@@ -16,6 +16,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.Models
         /// Kept as IQueryable, so the receipts are read only when enumerated, and that may query
         /// their source.
         /// </summary>
-        public IQueryable<ReceiptModel> receipts { get; set; }
+        public IQueryable<businessLayer.Models.ReceiptModel> receipts { get; set; }
     }
 }

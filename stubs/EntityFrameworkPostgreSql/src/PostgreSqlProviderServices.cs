@@ -31,7 +31,7 @@ namespace MPPA.Stubs.EntityFrameworkPostgreSql
             command.CommandText = generator.Generate(commandTree);
             foreach (var p in commandTree.Parameters)
                 command.Parameters.Add(CreateParameter(p.Key, p.Value, null));
-            return CreateCommandDefinition(command);
+            return CreateCommandDefinition(commandTree is DbQueryCommandTree ? new BufferedCommand(command) : (DbCommand)command);
         }
 
         protected override bool DbDatabaseExists(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)

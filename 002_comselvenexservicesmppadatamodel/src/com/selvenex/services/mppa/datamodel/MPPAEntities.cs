@@ -107,7 +107,7 @@ namespace com.selvenex.services.mppa.datamodel
             modelBuilder.Entity<Country>().ToTable("Countries").HasKey(x => x.Guid);
             modelBuilder.Entity<Currency>().ToTable("Currencies").HasKey(x => x.Code);
             modelBuilder.Entity<Device>().ToTable("Devices").HasKey(x => x.Guid);
-            modelBuilder.Entity<ElectricalTransactionsView>().ToTable("ElectricalTransactionsViews").HasKey(x => x.Guid);
+            modelBuilder.Entity<ElectricalTransactionsView>().ToTable("ElectricalTransactionsView").HasKey(x => x.Guid);
             modelBuilder.Entity<FavoriteStation>().ToTable("FavoriteStations").HasKey(x => new { x.UserId, x.StationGuid });
             modelBuilder.Entity<Function>().ToTable("Functions").HasKey(x => x.Id);
             modelBuilder.Entity<GroupCodeMapping>().ToTable("GroupCodeMappings").HasKey(x => x.Guid);
@@ -116,7 +116,7 @@ namespace com.selvenex.services.mppa.datamodel
             modelBuilder.Entity<Mandator>().ToTable("Mandators").HasKey(x => x.Guid);
             modelBuilder.Entity<MandatorFunction>().ToTable("MandatorFunctions").HasKey(x => new { x.MandatorGuid, x.FunctionId });
             modelBuilder.Entity<MandatorProductLink>().ToTable("MandatorProductLinks").HasKey(x => x.Guid);
-            modelBuilder.Entity<MixedTransactionsView>().ToTable("MixedTransactionsViews").HasKey(x => x.Guid);
+            modelBuilder.Entity<MixedTransactionsView>().ToTable("MixedTransactionsView").HasKey(x => x.Guid);
             modelBuilder.Entity<ModulePermission>().ToTable("ModulePermissions").HasKey(x => x.Guid);
             modelBuilder.Entity<Notification>().ToTable("Notifications").HasKey(x => x.Guid);
             modelBuilder.Entity<OCHPCdrInfo>().ToTable("OCHPCdrInfoes").HasKey(x => x.Guid);
@@ -142,7 +142,7 @@ namespace com.selvenex.services.mppa.datamodel
             modelBuilder.Entity<TransactionActiveStatu>().ToTable("TransactionActiveStatus").HasKey(x => x.Guid);
             modelBuilder.Entity<TransactionCompletedStatu>().ToTable("TransactionCompletedStatus").HasKey(x => x.Guid);
             modelBuilder.Entity<TransactionNotFinalizedStatu>().ToTable("TransactionNotFinalizedStatus").HasKey(x => x.Guid);
-            modelBuilder.Entity<TransactionView>().ToTable("TransactionViews").HasKey(x => x.Guid);
+            modelBuilder.Entity<TransactionView>().ToTable("TransactionView").HasKey(x => x.Guid);
             modelBuilder.Entity<UniquePrice>().ToTable("UniquePrices").HasKey(x => x.Guid);
             modelBuilder.Entity<VIN>().ToTable("VINs").HasKey(x => x.Guid);
             modelBuilder.Entity<ValidityDatePrice>().ToTable("ValidityDatePrices").HasKey(x => x.Guid);

@@ -13,6 +13,7 @@ using com.selvenex.services.mppa.businessLayer.Models.Models;
 using com.selvenex.services.mppa.datamodel;
 using com.selvenex.services.mppa.logger;
 using Newtonsoft.Json;
+using SessionModel = com.selvenex.services.mppa.businessLayer.Models.SessionModel;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {

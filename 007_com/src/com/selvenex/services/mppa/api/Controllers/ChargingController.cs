@@ -17,11 +17,10 @@ using System.Web.UI;
 using RestSharp;
 using Newtonsoft.Json;
 using System.Net;
-using com.selvenex.services.mppa.businessLayer.Models.Models.OCPI;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic.OCPI;
 using com.selvenex.services.mppa.core.WebApi.Controllers;
+using ReceiptModel = com.selvenex.services.mppa.businessLayer.Models.ReceiptModel;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {
@@ -34,7 +33,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         SessionClass _session = new SessionClass(new MPPAEntities());
         StationClass _station = new StationClass(new MPPAEntities());
         UnitOfWork _unitOfWork;
-        String newAid = AccountController.RandomHexString();
+        String newAid = AccountV2Controller.RandomHexString();
 
         #region MobileAPI
 

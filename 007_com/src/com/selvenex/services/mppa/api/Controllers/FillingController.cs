@@ -17,7 +17,8 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
-using System.Web.OData;
+using Microsoft.AspNet.OData;
+using MPPAServicesClient = com.selvenex.services.mppa.api.MPPAServer.MPPAServicesClient;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {
@@ -32,7 +33,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         private SessionClass _session = new SessionClass(new MPPAEntities());
         private TerminalClass _terminal = new TerminalClass(new MPPAEntities());
         private HostClass _host = new HostClass(new MPPAEntities());
-        private string newAid = AccountController.RandomHexString();
+        private string newAid = AccountV2Controller.RandomHexString();
         private PINConverter PINConverter = new PINConverter();
         private CarEWalletController carEWalletController = new CarEWalletController();
 

@@ -6,9 +6,9 @@ using com.selvenex.services.mppa.datamodel;
 using System.Collections.Generic;
 using System.Web;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
+using Microsoft.AspNet.OData.Routing;
 using log4net;
 
 namespace com.selvenex.services.mppa.api.Controllers
@@ -20,6 +20,7 @@ namespace com.selvenex.services.mppa.api.Controllers
 
         [CookieAuthorize]
         [ODataRoute]
+        [EnableQuery]
         public IHttpActionResult GetCountries()
         {
             _country = new CountryClass(new MPPAEntities());

@@ -3,8 +3,8 @@ using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
 using com.selvenex.services.mppa.datamodel;
 using com.selvenex.services.mppa.logger;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {

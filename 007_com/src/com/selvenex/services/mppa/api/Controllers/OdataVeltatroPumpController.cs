@@ -9,9 +9,9 @@ using com.selvenex.services.mppa.logger;
 using System.Linq;
 using System.Net;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
+using Microsoft.AspNet.OData.Routing;
 using com.selvenex.services.mppa.api.Assets;
 
 namespace com.selvenex.services.mppa.api.Controllers

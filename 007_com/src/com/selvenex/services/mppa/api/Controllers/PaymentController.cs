@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
 using com.selvenex.services.mppa.api.Assets;
-using com.selvenex.services.mppa.api.Assets.Models;
 using com.selvenex.services.mppa.api.MPPAServer;
 using com.selvenex.services.mppa.businessLayer.Models;
 using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
@@ -15,13 +14,11 @@ using com.selvenex.services.mppa.datamodel;
 using com.selvenex.services.mppa.logger;
 using log4net;
 using log4net.Core;
-using com.selvenex.services.mppa.api.MPPAServer.Responses;
-using com.selvenex.services.mppa.api.MPPAServer.Models;
 using Microsoft.AspNet.Identity;
 using com.selvenex.services.mppa.api.App_Start;
 using System.Net;
 using System.Net.Http;
-using com.selvenex.services.mppa.api.Models.MppaGateway.MppaGatewayRequest;
+using MPPAServicesClient = com.selvenex.services.mppa.api.MPPAServer.MPPAServicesClient;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {

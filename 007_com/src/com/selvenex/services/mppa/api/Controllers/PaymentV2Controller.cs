@@ -13,6 +13,7 @@ using System.Net.Http;
 using System.Web.Http;
 using System.Web;
 using System.Runtime.Serialization.Json;
+using MPPAServicesClient = com.selvenex.services.mppa.api.MPPAServer.MPPAServicesClient;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {

@@ -20,14 +20,12 @@ using static System.Net.Mime.MediaTypeNames;
 using Image = System.Drawing.Image;
 using PointOfPurchaseModel = com.selvenex.services.mppa.businessLayer.Models.PointOfPurchaseModel;
 using PumpModel = com.selvenex.services.mppa.businessLayer.Models.PumpModel;
-using com.selvenex.services.mppa.datamodel.Models;
-using com.selvenex.services.mppa.businessLayer.Models.CalibrationTK;
 using Newtonsoft.Json;
-using DataModel = com.selvenex.services.mppa.businessLayer.Models.DataModel;
 using Terminal = com.selvenex.services.mppa.datamodel.Terminal;
 using com.selvenex.services.mppa.logger;
 using System.Collections.Generic;
 using System.Linq;
+using MPPAServicesClient = com.selvenex.services.mppa.api.MPPAServer.MPPAServicesClient;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {

@@ -22,6 +22,7 @@ using com.selvenex.services.mppa.logger;
 using System.Data.Entity;
 using System.Diagnostics;
 using System.Net;
+using StatusAbortTransactionModel = com.selvenex.services.mppa.businessLayer.Models.StatusAbortTransactionModel;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {

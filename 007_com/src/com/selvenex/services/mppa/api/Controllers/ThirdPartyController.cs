@@ -13,6 +13,9 @@ using com.selvenex.services.mppa.logger;
 using System.Threading.Tasks;
 using com.selvenex.services.mppa.api.MPPAServer;
 using com.selvenex.services.mppa.api.Models;
+using StatusAbortTransactionModel = com.selvenex.services.mppa.businessLayer.Models.StatusAbortTransactionModel;
+using ReceiptModel = com.selvenex.services.mppa.businessLayer.Models.ReceiptModel;
+using StatusModel = com.selvenex.services.mppa.businessLayer.Models.StatusModel;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {

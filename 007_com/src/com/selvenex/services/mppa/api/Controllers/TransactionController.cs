@@ -10,6 +10,7 @@ using com.selvenex.services.mppa.logger;
 using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
 using com.selvenex.services.mppa.api.App_Start;
 using com.selvenex.services.mppa.businessLayer.Models.Models;
+using TransactionReportModel = com.selvenex.services.mppa.businessLayer.Models.TransactionReportModel;
 
 namespace com.selvenex.services.mppa.api.Controllers
 {

@@ -7,7 +7,6 @@ using log4net;
 using com.selvenex.services.mppa.api.App_Start;
 using System.Net;
 using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
-using com.selvenex.services.mppa.businessLayer.Models.Assets;
 using com.selvenex.services.mppa.api.Assets;
 using com.selvenex.services.mppa.api.CardImportService;
 

@@ -1,8 +1,8 @@
 using System;
 using System.Net;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 using com.selvenex.services.mppa.businessLayer.Models;
 using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
 using com.selvenex.services.mppa.logger;

@@ -1,8 +1,8 @@
 using System.Linq;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
+using Microsoft.AspNet.OData.Routing;
 using datamodel = com.selvenex.services.mppa.datamodel;
 using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
 using com.selvenex.services.mppa.businessLayer.Models;

@@ -3,9 +3,9 @@ using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
 using System;
 using System.Linq;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Query;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
+using Microsoft.AspNet.OData.Routing;
 using com.selvenex.services.mppa.api.App_Start;
 using com.selvenex.services.mppa.api.Assets;
 

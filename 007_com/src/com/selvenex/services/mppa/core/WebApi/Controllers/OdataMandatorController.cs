@@ -11,9 +11,9 @@ using System.Linq;
 using System.Net;
 using System.Web.Http;
 using System.Web.Http.ModelBinding;
-using System.Web.OData;
-using System.Web.OData.Query;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
+using Microsoft.AspNet.OData.Routing;
 
 namespace com.selvenex.services.mppa.core.WebApi.Controllers
 {

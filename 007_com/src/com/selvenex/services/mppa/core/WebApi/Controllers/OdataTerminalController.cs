@@ -1,5 +1,5 @@
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 
 namespace com.selvenex.services.mppa.core.WebApi.Controllers
 {

@@ -1,6 +1,5 @@
 using com.selvenex.services.mppa.api.App_Start;
 using com.selvenex.services.mppa.api.Assets;
-using com.selvenex.services.mppa.api.Schema;
 using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
 using com.selvenex.services.mppa.core;
 using com.selvenex.services.mppa.datamodel;
@@ -8,15 +7,15 @@ using com.selvenex.services.mppa.logger;
 using System;
 using System.Linq;
 using System.Web.Http;
-using System.Web.OData;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Routing;
 using System.Collections.Generic;
 using com.selvenex.services.mppa.businessLayer.Models;
 using System.IO;
 using System.Web;
 using com.selvenex.services.mppa.businessLayer.Models.Models;
 using System.Web.Routing;
-using System.Web.OData.Query;
+using Microsoft.AspNet.OData.Query;
 using System.Drawing.Drawing2D;
 using System.Threading.Tasks;
 

@@ -12,10 +12,9 @@ using com.selvenex.services.mppa.businessLayer.Models.BusinessLogic;
 using com.selvenex.services.mppa.api.Assets;
 using com.selvenex.services.mppa.logger;
 using log4net;
-using com.selvenex.services.mppa.datamodel.Models.ModelsNew;
-using System.Web.OData;
-using System.Web.OData.Query;
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Query;
+using Microsoft.AspNet.OData.Routing;
 
 
 namespace com.selvenex.services.mppa.core.WebApi.Controllers

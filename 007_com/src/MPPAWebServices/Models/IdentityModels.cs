@@ -1,0 +1,11 @@
+using Microsoft.AspNet.Identity.EntityFramework;
+
+namespace MPPAWebServices.Models
+{
+    /// <summary>
+    /// A user of the application (a row of AspNetUsers).
+    /// </summary>
+    public class ApplicationUser : IdentityUser
+    {
+    }
+}
