@@ -4,9 +4,8 @@
 # 127.0.0.1:$MPPA_HTTP_PORT in front of it, waits until the API answers and prints its URL.
 # Ports and timeout come from scripts/settings.env. Pids and logs go to the run folder
 # ($MPPA_RUN_DIR, default .run/); scripts/stop.sh ends what this started.
-# Stand-ins: every stubs/<Folder>/start.sh is run (with MPPA_RUN_DIR and the settings in its
-# environment); it starts its service in the background and writes its pid to
-# $MPPA_RUN_DIR/<Folder>.pid.
+# Stand-ins: each name in MPPA_STANDINS is started as mono stubs/<Name>/bin/<Name>.exe, with the
+# settings in its environment; its pid goes to $MPPA_RUN_DIR/<Name>.pid.
 set -euo pipefail
 ROOT="$(cd "$(dirname "$0")/.." && pwd)"
 cd "$ROOT"
@@ -37,10 +36,12 @@ for project in "$SITE"/*.csproj; do
   fi
 done
 
-# The stand-ins.
-for standin in stubs/*/start.sh; do
-  if [ -f "$standin" ]; then
-    bash "$standin"
+# The stand-ins (stubs/<Name>/bin/<Name>.exe), each keeping what it is told under the run folder.
+export MPPA_MAIL_DIR="$RUN/mail" MPPA_CARDIMPORT_DIR="$RUN/cardimport" MPPA_PUSH_DIR="$RUN/push"
+for name in $MPPA_STANDINS; do
+  if [ -f "stubs/$name/bin/$name.exe" ]; then
+    setsid mono "stubs/$name/bin/$name.exe" > "$RUN/$name.log" 2>&1 < /dev/null &
+    echo $! > "$RUN/$name.pid"
   fi
 done
 
