@@ -6,6 +6,8 @@
 // element (+ "Response", holding + "Result"), in that element's namespace. Mono reads a FooAsyncResult as the Task
 // object itself (a value in it fails to deserialize, an empty one gives a Task that never ends), so FooAsyncResponse
 // carries no Result: the handler still runs and Mono's FooAsync returns null at once.
+// With RawAnswers set (XmlSerializer message-contract services such as OCHP, whose reply wrapper is not named after
+// the request element), the handler's XElement is the whole answer element instead.
 // Requests are served one at a time, so handlers need no locks.
 using System;
 using System.Collections.Generic;
@@ -21,6 +23,7 @@ namespace SoapStandIn
         static readonly XNamespace Soap = "http://schemas.xmlsoap.org/soap/envelope/";
         readonly Dictionary<string, Func<XElement, object>> handlers = new Dictionary<string, Func<XElement, object>>();
         readonly HttpListener listener = new HttpListener();
+        public bool RawAnswers;
 
         public SoapHost(int port)
         {
@@ -50,7 +53,7 @@ namespace SoapStandIn
                     var request = XDocument.Load(context.Request.InputStream).Root.Element(Soap + "Body").Elements().First();
                     var result = handler(request);
                     var name = request.Name.Namespace + (request.Name.LocalName + "Response");
-                    answer = new XElement(name, result == null || request.Name.LocalName.EndsWith("Async") ? null : new XElement(request.Name.Namespace + (request.Name.LocalName + "Result"), result));
+                    answer = RawAnswers ? (XElement)result : new XElement(name, result == null || request.Name.LocalName.EndsWith("Async") ? null : new XElement(request.Name.Namespace + (request.Name.LocalName + "Result"), result));
                     context.Response.StatusCode = 200;
                 }
                 catch (Exception e)
