@@ -47,7 +47,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     // The match is on CardAcceptorID alone, not on the mandator. A row whose ID
                     // already belongs to another mandator's station updates that station, and the
                     // station keeps its MandatorGuid. New stations are saved only after the loop.
-                    var oldStation = _unitOfWork.StationRepository.GetAll().FirstOrDefault(s => s.CardAcceptorID == row.ItemArray[0].ToString());
+                    string cardAcceptorID = row.ItemArray[0].ToString();
+                    var oldStation = _unitOfWork.StationRepository.GetAll().FirstOrDefault(s => s.CardAcceptorID == cardAcceptorID);
                     if (oldStation == null)
                     {
                         Station stationEntity = new Station
