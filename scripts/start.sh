@@ -37,7 +37,7 @@ for project in "$SITE"/*.csproj; do
 done
 
 # The stand-ins (stubs/<Name>/bin/<Name>.exe), each keeping what it is told under the run folder.
-export MPPA_MAIL_DIR="$RUN/mail" MPPA_CARDIMPORT_DIR="$RUN/cardimport" MPPA_PUSH_DIR="$RUN/push"
+export MPPA_MAIL_DIR="$RUN/mail" MPPA_CARDIMPORT_DIR="$RUN/cardimport" MPPA_PUSH_DIR="$RUN/push" MPPA_EXPORTED_STATIONS_DIR="$SITE/Assets/ExportedStations"
 export MPPA_DB_CONNECTION="Host=$MPPA_DB_HOST;Port=$MPPA_DB_PORT;Database=$MPPA_DB_NAME;Username=$MPPA_DB_USER;Password=$MPPA_DB_PASSWORD"
 for name in $MPPA_STANDINS; do
   if [ -f "stubs/$name/bin/$name.exe" ]; then

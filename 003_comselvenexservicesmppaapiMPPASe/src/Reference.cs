@@ -267,6 +267,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    // The called FooAsync operations run their sync form: Mono's WCF client returns no value from a Task-based operation.
     public class MPPAServicesClient : System.ServiceModel.ClientBase<com.selvenex.services.mppa.api.MPPAServer.IMPPAServices>, com.selvenex.services.mppa.api.MPPAServer.IMPPAServices {
         public MPPAServicesClient() {
         }
@@ -292,7 +293,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> ReservePumpAsync(string userGuid, string cardAcceptorID, string workstationID, int pumpID, string preAuthAmount, string cewTransactionID, string cewVehicleID, string cewFuelType) {
-            return base.Channel.ReservePumpAsync(userGuid, cardAcceptorID, workstationID, pumpID, preAuthAmount, cewTransactionID, cewVehicleID, cewFuelType);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.ReservePump(userGuid, cardAcceptorID, workstationID, pumpID, preAuthAmount, cewTransactionID, cewVehicleID, cewFuelType));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus ReservePumpAcq(string cardAcceptorID, string workstationID, int pumpID, string Correlation_ID, string ThirdParty) {
@@ -300,7 +301,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> ReservePumpAcqAsync(string cardAcceptorID, string workstationID, int pumpID, string Correlation_ID, string ThirdParty) {
-            return base.Channel.ReservePumpAcqAsync(cardAcceptorID, workstationID, pumpID, Correlation_ID, ThirdParty);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.ReservePumpAcq(cardAcceptorID, workstationID, pumpID, Correlation_ID, ThirdParty));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizCard(string userGuid, string PIN, int mileage, string productGuid) {
@@ -308,7 +309,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizCardAsync(string userGuid, string PIN, int mileage, string productGuid) {
-            return base.Channel.AuthorizCardAsync(userGuid, PIN, mileage, productGuid);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizCard(userGuid, PIN, mileage, productGuid));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizCardAcq(string cardAcceptorID, string workstationID, int pumpID, string PIN, int mileage, string ThirdParty, string TransactionGuid, PaymentModel payment, AllowedProducts[] allowedProducts, string correlationId) {
@@ -316,7 +317,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizCardAcqAsync(string cardAcceptorID, string workstationID, int pumpID, string PIN, int mileage, string ThirdParty, string TransactionGuid, PaymentModel payment, AllowedProducts[] allowedProducts, string correlationId) {
-            return base.Channel.AuthorizCardAcqAsync(cardAcceptorID, workstationID, pumpID, PIN, mileage, ThirdParty, TransactionGuid, payment, allowedProducts, correlationId);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizCardAcq(cardAcceptorID, workstationID, pumpID, PIN, mileage, ThirdParty, TransactionGuid, payment, allowedProducts, correlationId));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizeMileageCard(string userID) {
@@ -324,7 +325,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizeMileageCardAsync(string userID) {
-            return base.Channel.AuthorizeMileageCardAsync(userID);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizeMileageCard(userID));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AbortTransaction(string userID, string cardAcceptorID, string workstationID, int pumpID) {
@@ -332,7 +333,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AbortTransactionAsync(string userID, string cardAcceptorID, string workstationID, int pumpID) {
-            return base.Channel.AbortTransactionAsync(userID, cardAcceptorID, workstationID, pumpID);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AbortTransaction(userID, cardAcceptorID, workstationID, pumpID));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AbortTransactionAcq(string cardAcceptorID, string workstationID, int pumpID, string TransactionGuid, string thirdParty) {
@@ -340,7 +341,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AbortTransactionAcqAsync(string cardAcceptorID, string workstationID, int pumpID, string TransactionGuid, string thirdParty) {
-            return base.Channel.AbortTransactionAcqAsync(cardAcceptorID, workstationID, pumpID, TransactionGuid, thirdParty);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AbortTransactionAcq(cardAcceptorID, workstationID, pumpID, TransactionGuid, thirdParty));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus RenewCertificate() {
@@ -364,7 +365,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.IndoorResponseStatus> ReserveIndoorAsync(string userID, string cardAcceptorID, string stationGuid, string thirdParty) {
-            return base.Channel.ReserveIndoorAsync(userID, cardAcceptorID, stationGuid, thirdParty);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.ReserveIndoor(userID, cardAcceptorID, stationGuid, thirdParty));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizeIndoor(string userID, string PIN, int mileage) {
@@ -372,7 +373,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizeIndoorAsync(string userID, string PIN, int mileage) {
-            return base.Channel.AuthorizeIndoorAsync(userID, PIN, mileage);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizeIndoor(userID, PIN, mileage));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizeIndoorThirdParty(string CardAcceptorId, string MobileApplicationId, string TransactionGuid) {
@@ -380,7 +381,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizeIndoorThirdPartyAsync(string CardAcceptorId, string MobileApplicationId, string TransactionGuid) {
-            return base.Channel.AuthorizeIndoorThirdPartyAsync(CardAcceptorId, MobileApplicationId, TransactionGuid);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizeIndoorThirdParty(CardAcceptorId, MobileApplicationId, TransactionGuid));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AcquirePump(string popID, int pumpID, string Correlation_ID) {
@@ -444,7 +445,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.AliasInsertResponseStatus> AliasInsertAsync(string UserId) {
-            return base.Channel.AliasInsertAsync(UserId);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AliasInsert(UserId));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AliasAssertInsert(string UserId, string Token, bool isDefault) {
@@ -452,7 +453,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AliasAssertInsertAsync(string UserId, string Token, bool isDefault) {
-            return base.Channel.AliasAssertInsertAsync(UserId, Token, isDefault);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AliasAssertInsert(UserId, Token, isDefault));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AliasUpdate(string UserId, string AliasId, int ExpMonth, int ExpYear) {
@@ -460,7 +461,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AliasUpdateAsync(string UserId, string AliasId, int ExpMonth, int ExpYear) {
-            return base.Channel.AliasUpdateAsync(UserId, AliasId, ExpMonth, ExpYear);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AliasUpdate(UserId, AliasId, ExpMonth, ExpYear));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AboveSiteAuth(string userID, string PIN, int mileage, string ProductGuid) {
@@ -476,7 +477,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AboveSiteAuthIndoorAsync(string userID, string PIN, int mileage) {
-            return base.Channel.AboveSiteAuthIndoorAsync(userID, PIN, mileage);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AboveSiteAuthIndoor(userID, PIN, mileage));
         }
         
         public com.selvenex.services.mppa.api.MPPAServer.ConnectionResponse ConnectToHost(System.Guid HostGuid, string track, string amount) {
@@ -492,7 +493,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> StartCarEWalletTransactionAsync(string provider_id, string ppoi_id, string vehicle_id, string pump_nr) {
-            return base.Channel.StartCarEWalletTransactionAsync(provider_id, ppoi_id, vehicle_id, pump_nr);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.StartCarEWalletTransaction(provider_id, ppoi_id, vehicle_id, pump_nr));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus CarEWalletAuthCard(string userId) {
@@ -516,7 +517,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> CeWAuthorizCardAsync(string userID) {
-            return base.Channel.CeWAuthorizCardAsync(userID);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.CeWAuthorizCard(userID));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus CeWWaitingToStartAuthorization(string userID) {
@@ -532,7 +533,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> CeWAbortTransactionMobileAsync(string userID) {
-            return base.Channel.CeWAbortTransactionMobileAsync(userID);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.CeWAbortTransactionMobile(userID));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus EnrollCashRegister(string MerchantId, string CashRegisterId) {

@@ -576,6 +576,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.MPPAServer {
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    // AliasDeleteAsync runs its sync form: Mono's WCF client returns no value from a Task-based operation.
     public class MPPAServicesClient : System.ServiceModel.ClientBase<IMPPAServices>, IMPPAServices {
         
         public MPPAServicesClient() {
@@ -738,7 +739,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.MPPAServer {
         }
         
         public System.Threading.Tasks.Task<ResponseStatus> AliasDeleteAsync(System.Guid UserId, string CardAlias) {
-            return base.Channel.AliasDeleteAsync(UserId, CardAlias);
+            return System.Threading.Tasks.Task.FromResult(base.Channel.AliasDelete(UserId, CardAlias));
         }
         
         public AliasInsertResponseStatus AliasInsert(string UserId) {
