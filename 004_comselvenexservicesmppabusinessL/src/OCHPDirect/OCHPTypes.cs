@@ -1,8 +1,8 @@
+// No [Serializable] on these types: Web API's JSON formatter would write a [Serializable] type's backing fields (<x>k__BackingField) instead of its properties.
 namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     using System.Xml.Serialization;
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class Result {
         
@@ -14,7 +14,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class ResultCodeType {
         
@@ -23,7 +22,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class DirectResult {
         
@@ -35,7 +33,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class DirectResultCodeType {
         
@@ -44,7 +41,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class DateTimeType {
         
@@ -53,7 +49,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class CdrStatusType {
         
@@ -62,7 +57,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class EmtId {
         
@@ -77,7 +71,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class CDRInfo {
         
@@ -113,7 +106,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class ConfirmCDRsRequestApproved {
         
@@ -125,7 +117,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class ConfirmCDRsRequestDeclined {
         
@@ -137,7 +128,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class RoamingAuthorisationInfo {
         
@@ -155,7 +145,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlIncludeAttribute(typeof(OperatorEndpoint))]
     [System.Xml.Serialization.XmlIncludeAttribute(typeof(ProviderEndpoint))]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
@@ -172,19 +161,16 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class ProviderEndpoint : DirectEndpoint {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class OperatorEndpoint : DirectEndpoint {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class DirectOperation {
         
@@ -193,7 +179,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class EvseStatusType {
         
@@ -211,37 +196,31 @@ namespace com.selvenex.services.mppa.businessLayer.Models.OCHPDirect {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class ChargePointInfo {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class TariffInfo {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class CdrPeriodType {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class MeterReading {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://ochp.eu/1.4")]
     public partial class DirectMessage {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("svcutil", "4.8.3928.0")]
-    [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://ochp.eu/1.4")]
     public enum ResultCodeTypeResultCode {
         

@@ -140,7 +140,8 @@ namespace com.selvenex.services.mppa.api.ChargingService {
         }
         
         public System.Threading.Tasks.Task<ResponseStatus> AuthorizeRemoteStartAsync(string userId, string stationGuid, string evseId, string evcoId) {
-            return base.Channel.AuthorizeRemoteStartAsync(userId, stationGuid, evseId, evcoId);
+            // Mono's WCF client returns no value from Task-based operations: run the sync one on the thread pool.
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AuthorizeRemoteStart(userId, stationGuid, evseId, evcoId));
         }
         
         public ResponseStatus AuthorizeRemoteStop(string userId, string stationGuid, string evseId, System.Nullable<System.Guid> transactionGuid) {
@@ -148,7 +149,7 @@ namespace com.selvenex.services.mppa.api.ChargingService {
         }
         
         public System.Threading.Tasks.Task<ResponseStatus> AuthorizeRemoteStopAsync(string userId, string stationGuid, string evseId, System.Nullable<System.Guid> transactionGuid) {
-            return base.Channel.AuthorizeRemoteStopAsync(userId, stationGuid, evseId, transactionGuid);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AuthorizeRemoteStop(userId, stationGuid, evseId, transactionGuid));
         }
         
         public ResponseStatus GetChargingDetails(System.Guid transactionGuid) {
@@ -156,7 +157,7 @@ namespace com.selvenex.services.mppa.api.ChargingService {
         }
         
         public System.Threading.Tasks.Task<ResponseStatus> GetChargingDetailsAsync(System.Guid transactionGuid) {
-            return base.Channel.GetChargingDetailsAsync(transactionGuid);
+            return System.Threading.Tasks.Task.Run(() => base.Channel.GetChargingDetails(transactionGuid));
         }
     }
 }
