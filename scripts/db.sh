@@ -25,5 +25,5 @@ print(base64.b64encode(b"\0" + salt + key).decode())')
 export PGPASSWORD="$MPPA_DB_PASSWORD"
 for f in schema seed; do
   psql -q -v ON_ERROR_STOP=1 -h "$MPPA_DB_HOST" -p "$MPPA_DB_PORT" -U "$MPPA_DB_USER" -d "$MPPA_DB_NAME" \
-    -v admin_user="$MPPA_ADMIN_USER" -v admin_password_hash="$hash" -f "$sql/$f.sql"
+    -v admin_user="$MPPA_ADMIN_USER" -v admin_password_hash="$hash" -v smtp_port="$MPPA_SMTP_PORT" -f "$sql/$f.sql"
 done

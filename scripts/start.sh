@@ -18,6 +18,8 @@ CHECK_PATH="${MPPA_CHECK_PATH:-/api/Currency/Get}"
 export MPPA_RUN_DIR="$RUN"
 mkdir -p "$RUN/nginx-tmp"
 chmod 777 "$RUN/nginx-tmp"
+# The site's folder for uploaded files (ImagesController reads multipart bodies into ~/Uploads).
+mkdir -p "$SITE/Uploads"
 
 if [ -f "$RUN/nginx.pid" ] && kill -0 "$(cat "$RUN/nginx.pid")" 2>/dev/null; then
   echo "already running: http://127.0.0.1:$MPPA_HTTP_PORT/"
@@ -67,6 +69,9 @@ http {
   uwsgi_temp_path $RUN/nginx-tmp/uwsgi;
   scgi_temp_path $RUN/nginx-tmp/scgi;
   fastcgi_read_timeout 300s;
+  # A request without a body reaches the site with Content-Length 0 (as under IIS), not none: Web API
+  # reads a [FromBody] parameter of a GET as its default instead of answering 415.
+  map \$content_length \$content_length_or_0 { "" 0; default \$content_length; }
   server {
     listen 127.0.0.1:$MPPA_HTTP_PORT;
     root $SITE;
@@ -74,6 +79,7 @@ http {
       fastcgi_pass 127.0.0.1:$MPPA_FCGI_PORT;
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";
+      fastcgi_param CONTENT_LENGTH \$content_length_or_0;
       fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
     }
   }

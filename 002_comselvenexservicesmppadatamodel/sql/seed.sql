@@ -43,8 +43,14 @@ select gen_random_uuid(), r."Id", mp."Guid" from "AspNetRoles" r, "ModulePermiss
 
 insert into "Countries" ("Guid", "Name") values (gen_random_uuid(), 'Switzerland');
 
-insert into "Mandators" ("Guid", "Name", "ShortName", "IsActive", "Amount", "SmtpPort", "CountryGuid", "IsPaymentPage")
-select gen_random_uuid(), 'Admin', 'Admin', true, 0, 25, c."Guid", false from "Countries" c;
+-- Its mails go to the mail server of the settings (MPPA_SMTP_PORT, passed as :smtp_port); its Guid is the
+-- Web.config appSetting MandatorGuid, the mandator of registrations without one (UserClass.RegisterCustomerNoMandator).
+insert into "Mandators" ("Guid", "Name", "ShortName", "IsActive", "Amount", "SmtpHost", "SmtpPort", "SmtpSender", "CountryGuid", "IsPaymentPage",
+    "ChangePasswordEmailSubject", "ChangePasswordEmailBody", "RegisterUserEmailSubject", "RegisterUserEmailBody",
+    "RegistrationInProcessEmailSubject", "RegistrationInProcessEmailBody")
+select '00000000-0000-0000-0000-000000000001', 'Admin', 'Admin', true, 0, '127.0.0.1', :smtp_port, 'mppa@127.0.0.1', c."Guid", false,
+    'Your password', '<p>%n% (%u%): %p%%l%%d%</p>', 'Welcome', '<p>%n% (%u%): %p%</p>',
+    'Registration in process', '<p>%n%: your registration is being processed.</p>' from "Countries" c;
 
 insert into "MandatorFunctions" ("MandatorGuid", "FunctionId")
 select m."Guid", f."Id" from "Mandators" m, "Functions" f where m."Name" = 'Admin';
@@ -58,3 +64,15 @@ from "Mandators" m where m."Name" = 'Admin';
 
 insert into "AspNetUserRoles" ("UserId", "RoleId")
 select u."Id", r."Id" from "AspNetUsers" u, "AspNetRoles" r where u."UserName" = :'admin_user' and r."Name" = 'Global Admin';
+
+-- Card system types the cards refer to (CardSystemTypeEnumType's values); no endpoint creates them.
+insert into "CardSystemTypes" ("Guid", "Description", "Number", "LastChangedByUser", "LastChangedDateTime")
+select gen_random_uuid(), t, n::text, 'seed', now() from unnest(array['VehicleCardA', 'DriverCardB', 'VehicleCardC',
+    'DriverCardC', 'ManagementCard', 'ManualInput', 'PetroPoint', 'TechnicianCard', 'LoyaltyCard', 'SingleWashCard']) with ordinality s(t, n);
+
+-- The single row of the integration settings (SettingsForAdmin); its RYD token is made on first read.
+insert into "SettingsForAdmins" ("Guid") values (gen_random_uuid());
+
+-- Currencies and further countries offered in the mandator forms; no endpoint creates them.
+insert into "Currencies" ("Code", "Value") values ('CHF', 'Swiss franc'), ('EUR', 'Euro');
+insert into "Countries" ("Guid", "Name") values (gen_random_uuid(), 'Austria'), (gen_random_uuid(), 'Germany');

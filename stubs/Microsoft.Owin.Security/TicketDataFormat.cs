@@ -1,6 +1,7 @@
 // Stands in for Microsoft.Owin.Security.DataHandler.TicketDataFormat (package Microsoft.Owin.Security),
-// which protects tickets through the host's data protector. Here a ticket (authentication type,
-// claims, issued and expiry dates) is written to bytes and signed with HMAC-SHA256 under the key
+// which protects tickets through the host's data protector. Here a ticket (a random salt, as that
+// protector makes each token of the same ticket differ; authentication type, claims, issued and
+// expiry dates) is written to bytes and signed with HMAC-SHA256 under the key
 // given; the token is that payload and its signature in URL-safe base64 without padding, so it holds
 // no '=', ',' or ';' and can travel in a cookie. Unprotect gives null for a token that is altered,
 // malformed or past its expiry.
@@ -28,7 +29,11 @@ namespace Microsoft.Owin.Security.DataHandler
             byte[] payload;
             using (var stream = new MemoryStream())
             using (var writer = new BinaryWriter(stream))
+            using (var random = RandomNumberGenerator.Create())
             {
+                var salt = new byte[16];
+                random.GetBytes(salt);
+                writer.Write(salt);
                 writer.Write(data.Identity.AuthenticationType ?? string.Empty);
                 writer.Write(data.Properties.IssuedUtc.HasValue ? data.Properties.IssuedUtc.Value.UtcTicks : -1L);
                 writer.Write(data.Properties.ExpiresUtc.HasValue ? data.Properties.ExpiresUtc.Value.UtcTicks : -1L);
@@ -59,6 +64,7 @@ namespace Microsoft.Owin.Security.DataHandler
 
                 using (var reader = new BinaryReader(new MemoryStream(payload)))
                 {
+                    reader.ReadBytes(16);
                     var identity = new ClaimsIdentity(reader.ReadString());
                     long issued = reader.ReadInt64();
                     long expires = reader.ReadInt64();
@@ -77,6 +83,10 @@ namespace Microsoft.Owin.Security.DataHandler
                 }
             }
             catch (FormatException)
+            {
+                return null;
+            }
+            catch (EndOfStreamException)
             {
                 return null;
             }

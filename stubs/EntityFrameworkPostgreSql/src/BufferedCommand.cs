@@ -35,8 +35,9 @@ namespace MPPA.Stubs.EntityFrameworkPostgreSql
             var table = new DataTable();
             using (var reader = _inner.ExecuteReader(behavior & ~CommandBehavior.SequentialAccess))
             {
+                // PostgreSQL has no one-byte integer: the model's byte columns are int2 and are read back as byte.
                 for (int i = 0; i < reader.FieldCount; i++)
-                    table.Columns.Add("c" + i, reader.GetFieldType(i));
+                    table.Columns.Add("c" + i, reader.GetFieldType(i) == typeof(short) ? typeof(byte) : reader.GetFieldType(i));
                 var values = new object[reader.FieldCount];
                 while (reader.Read())
                 {

@@ -2,6 +2,7 @@ using com.selvenex.services.mppa.businessLayer.Models;
 using com.selvenex.services.mppa.datamodel;
 using Microsoft.AspNet.OData.Builder;
 using Microsoft.AspNet.OData.Extensions;
+using Microsoft.AspNet.OData.Formatter;
 using Microsoft.OData.Edm;
 using System.Web.Http;
 
@@ -19,6 +20,9 @@ namespace MPPAWebServices
 
             config.Count().Filter().OrderBy().Expand().Select().MaxTop(null);
             config.MapODataServiceRoute("odata", "odata", GetEdmModel());
+            // OData formatters registered globally, so that OData controllers keep the JSON formatter
+            // for the models (StationModel, MixedStationModel ...) that are not in the EDM model.
+            config.Formatters.InsertRange(0, ODataMediaTypeFormatters.Create());
 
             config.Routes.MapHttpRoute(
                 name: "DefaultApi",
@@ -49,7 +53,7 @@ namespace MPPAWebServices
             builder.EntitySet<VeltatroPump>("VeltatroPump").EntityType.HasKey(x => x.Guid);
             builder.EntitySet<Notification>("Notifications").EntityType.HasKey(x => x.Guid);
             builder.EntitySet<Notification>("News");
-            builder.EntitySet<Station>("Stations").EntityType.HasKey(x => x.Guid);
+            builder.EntitySet<Station>("Stations").EntityType.HasKey(x => x.CardAcceptorID);
             builder.EntitySet<Station>("StationsConfiguration");
             builder.EntitySet<TransactionView>("TransactionView").EntityType.HasKey(x => x.Guid);
             builder.EntitySet<TransactionView>("TransactionViewForReports");

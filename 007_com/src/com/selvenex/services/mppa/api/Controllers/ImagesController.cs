@@ -196,7 +196,9 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             try
             {
+                HttpContext context = HttpContext.Current;
                 await RequestContent.ReadAsMultipartAsync(provider);
+                HttpContext.Current = context; // Mono: HttpContext.Current does not flow across an await
 
                 foreach (MultipartFileData file in provider.FileData)
                 {
@@ -311,7 +313,9 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             try
             {
+                HttpContext context = HttpContext.Current;
                 await RequestContent.ReadAsMultipartAsync(provider);
+                HttpContext.Current = context; // Mono: HttpContext.Current does not flow across an await
 
                 foreach (MultipartFileData file in provider.FileData)
                 {
@@ -430,7 +434,9 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             try
             {
+                HttpContext context = HttpContext.Current;
                 await RequestContent.ReadAsMultipartAsync(provider);
+                HttpContext.Current = context; // Mono: HttpContext.Current does not flow across an await
 
                 foreach (MultipartFileData file in provider.FileData)
                 {
@@ -539,7 +545,9 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             try
             {
+                HttpContext context = HttpContext.Current;
                 await RequestContent.ReadAsMultipartAsync(provider);
+                HttpContext.Current = context; // Mono: HttpContext.Current does not flow across an await
 
                 foreach (MultipartFileData file in provider.FileData)
                 {
@@ -632,7 +640,9 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             try
             {
+                HttpContext context = HttpContext.Current;
                 await RequestContent.ReadAsMultipartAsync(provider);
+                HttpContext.Current = context; // Mono: HttpContext.Current does not flow across an await
 
                 foreach (MultipartFileData file in provider.FileData)
                 {
@@ -759,7 +769,9 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             try
             {
+                HttpContext context = HttpContext.Current;
                 await RequestContent.ReadAsMultipartAsync(provider);
+                HttpContext.Current = context; // Mono: HttpContext.Current does not flow across an await
 
                 foreach (MultipartFileData file in provider.FileData)
                 {
@@ -865,7 +877,9 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             try
             {
+                HttpContext context = HttpContext.Current;
                 await RequestContent.ReadAsMultipartAsync(provider);
+                HttpContext.Current = context; // Mono: HttpContext.Current does not flow across an await
 
                 foreach (MultipartFileData file in provider.FileData)
                 {
@@ -961,7 +975,9 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             try
             {
+                HttpContext context = HttpContext.Current;
                 await RequestContent.ReadAsMultipartAsync(provider);
+                HttpContext.Current = context; // Mono: HttpContext.Current does not flow across an await
 
                 foreach (MultipartFileData file in provider.FileData)
                 {

@@ -33,7 +33,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         private TerminalClass _terminal = new TerminalClass(new MPPAEntities());
         private ActiveTransactionStatusClass _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
 
-        private static MPPAEntities db = new MPPAEntities();
+        private MPPAEntities db = new MPPAEntities();
 
         /// <summary>
         /// Save the session obtain in the JS into context
