@@ -10,3 +10,6 @@ if [ ${#need[@]} -gt 0 ]; then
   apt-get update
   DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
 fi
+# The Windows time-zone ids that ExportTransactionsClass asks for (Mono looks them up by name in /usr/share/zoneinfo).
+[ -e "/usr/share/zoneinfo/W. Europe Standard Time" ] || ln -s Europe/Berlin "/usr/share/zoneinfo/W. Europe Standard Time"
+[ -e "/usr/share/zoneinfo/E. Europe Standard Time" ] || ln -s Europe/Chisinau "/usr/share/zoneinfo/E. Europe Standard Time"

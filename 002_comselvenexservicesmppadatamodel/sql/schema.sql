@@ -753,7 +753,7 @@ alter table "Terminals" add foreign key ("StationGuid") references "Stations" ("
 alter table "Transactions" add foreign key ("TerminalGuid") references "Terminals" ("Guid");
 alter table "VeltatroPumps" add foreign key ("TerminalGuid") references "Terminals" ("Guid");
 alter table "Pumps" add foreign key ("TerminalGuid") references "Terminals" ("Guid");
-alter table "ProductPumpLinks" add foreign key ("PumpGuid") references "Pumps" ("Guid");
+alter table "ProductPumpLinks" add foreign key ("PumpGuid") references "Pumps" ("Guid") on delete cascade;
 
 -- Fuel and charging transactions with their station, terminal and customer.
 create view "TransactionView" as

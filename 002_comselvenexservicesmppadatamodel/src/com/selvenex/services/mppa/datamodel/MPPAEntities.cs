@@ -171,7 +171,7 @@ namespace com.selvenex.services.mppa.datamodel
             modelBuilder.Entity<ModulePermission>().HasRequired(x => x.Permission).WithMany().HasForeignKey(x => x.PermissionGuid);
             modelBuilder.Entity<Product>().HasMany(x => x.VehicleProductMappings).WithRequired().HasForeignKey(x => x.ProductGuid);
             modelBuilder.Entity<ProductPumpLink>().HasRequired(x => x.Product).WithMany().HasForeignKey(x => x.ProductGuid);
-            modelBuilder.Entity<ProductPumpLink>().HasRequired(x => x.Pump).WithMany(x => x.ProductPumpLinks).HasForeignKey(x => x.PumpGuid);
+            modelBuilder.Entity<ProductPumpLink>().HasRequired(x => x.Pump).WithMany(x => x.ProductPumpLinks).HasForeignKey(x => x.PumpGuid).WillCascadeOnDelete();
             modelBuilder.Entity<Pump>().HasOptional(x => x.Terminal).WithMany(x => x.Pumps).HasForeignKey(x => x.TerminalGuid);
             modelBuilder.Entity<RolePermission>().HasOptional(x => x.AspNetRole).WithMany(x => x.RolePermissions).HasForeignKey(x => x.RoleGuid);
             modelBuilder.Entity<RolePermission>().HasRequired(x => x.ModulePermission).WithMany().HasForeignKey(x => x.ModulePermissionGuid);

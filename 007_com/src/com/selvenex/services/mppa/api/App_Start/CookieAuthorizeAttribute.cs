@@ -54,7 +54,7 @@ namespace com.selvenex.services.mppa.api.App_Start
                 }
             }
 
-            AuthorizationHelper.SetUser(actionContext, new GenericPrincipal(new GenericIdentity(Roles, ticket.Identity.AuthenticationType), new[] { Roles }));
+            AuthorizationHelper.SetUser(actionContext, new GenericPrincipal(ticket.Identity, new[] { Roles }));
             return true;
         }
     }

@@ -1115,7 +1115,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     Task.Run(async () =>
                         {
 
-                            _station.UploadCsvStations(file.LocalFileName, mandatorGuid);
+                            new StationClass(new MPPAEntities()).UploadCsvStations(file.LocalFileName, mandatorGuid);
                             
                         }
                         );
