@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace MPPA.Tests.Web
+{
+    [Collection("Web")]
+    public class RegisterTests
+    {
+        private readonly HostFixture _host;
+        private readonly string _staff;
+        private readonly string _mandator;
+
+        public RegisterTests(HostFixture host) { _host = host; _staff = UserArea.Staff(host); _mandator = UserArea.MandatorGuid(host); }
+
+        static string Registered(JToken answer) => (string)answer["Message"];
+
+        JToken Pending(string name) =>
+            UserArea.Get(_staff, "odata/RegisterCustomers?$filter=PendingRegistration eq true and UserName eq '" + name + "'").SingleOrDefault();
+
+        [Fact]
+        public void SelfRegistrationFormsMailTheCustomerAndTheMandator()
+        {
+            var byEmail = UserArea.NewUserName("byemail");
+            Assert.Equal("REGISTRATION_SUCCESS", Registered(UserArea.Post(null, "api/User/RegisterCustomerByEmail", new JObject { ["Email"] = byEmail, ["MobileApplicationId"] = UserArea.AppId })));
+            Assert.True(UserArea.Mail(byEmail, "Subject: In process").Success);
+
+            var withPassword = UserArea.NewUserName("withpw");
+            var form = new JObject { ["Email"] = withPassword, ["FirstName"] = "W", ["LastName"] = "P", ["Password"] = "Reg-Pass1", ["ConfirmPassword"] = "Reg-Pass1", ["MobileApplicationId"] = UserArea.AppId };
+            Assert.Equal("REGISTRATION_SUCCESS", Registered(UserArea.Post(null, "api/User/RegisterCustomerWithPasswordByEmail", form)));
+            Assert.Equal("EMAIL_IN_USE", Registered(UserArea.Post(null, "api/User/RegisterCustomerByEmail", new JObject { ["Email"] = withPassword, ["MobileApplicationId"] = UserArea.AppId })));
+
+            var customer = UserArea.NewUserName("customer");
+            var register = new JObject { ["UserName"] = customer, ["Email"] = customer, ["Password"] = "Reg-Pass1", ["ConfirmPassword"] = "Reg-Pass1", ["MobileApplicationId"] = UserArea.AppId };
+            Assert.Equal("REGISTRATION_SUCCESS", Registered(UserArea.Post(null, "api/User/RegisterCustomer", register)));
+            Assert.True(UserArea.Mail(customer, "Subject: In process").Success);
+            Assert.True(UserArea.Mail(UserArea.Contact, "Subject: Registration in process").Success);
+            Assert.All(new[] { byEmail, withPassword, customer }, n => Assert.Equal(_mandator, (string)Pending(n)["MandatorGuid"]));
+        }
+
+        [Fact]
+        public void RegistrationWithoutMandatorIsActivatedFromTheMailedLink()
+        {
+            var name = UserArea.NewUserName("nomandator");
+            var form = new JObject { ["Email"] = name, ["FirstName"] = "N", ["LastName"] = "M", ["Password"] = "Reg-Pass1", ["ConfirmPassword"] = "Reg-Pass1" };
+            Assert.Equal("REGISTRATION_SUCCESS", Registered(UserArea.Post(null, "api/User/RegisterNoMandator", form)));
+            Assert.False((bool)UserArea.Get(_staff, "api/User/UserIsActive?username=" + name));
+
+            var id = UserArea.Mail(name, @"ActivateUserNoMandator\?userGuid=([0-9a-f-]{36})").Groups[1].Value;
+            Assert.Equal("SUCCESS", Registered(UserArea.Post(null, "api/User/ActivateUserNoMandator", new JObject { ["Id"] = id })));
+            Assert.True((bool)UserArea.Get(_staff, "api/User/UserIsActive?username=" + name));
+            Assert.Equal("EMAIL_IS_ACTIVE", Registered(UserArea.Post(null, "api/User/ActivateUserNoMandator", new JObject { ["Id"] = id })));
+        }
+
+        [Fact]
+        public void StaffReviewsODataRegistrations()
+        {
+            var accepted = UserArea.NewUserName("accepted");
+            var refused = UserArea.NewUserName("refused");
+            JObject Form(string n) => new JObject { ["UserName"] = n, ["Email"] = n, ["Password"] = "Reg-Pass1", ["ConfirmPassword"] = "Reg-Pass1", ["MobileApplicationId"] = UserArea.AppId };
+            Assert.Equal("REGISTRATION_SUCCESS", Registered(UserArea.Post(null, "odata/RegisterCustomers", Form(accepted))));
+            Assert.Equal("REGISTRATION_SUCCESS", Registered(UserArea.Post(null, "odata/RegisterCustomersWithPassword", Form(refused))));
+            Assert.True(UserArea.Mail(refused, "Subject: In process").Success);
+            Assert.Equal("Inactive", (string)JObject.Parse(_host.LogInResponse(refused, "Reg-Pass1").Content.ReadAsStringAsync().Result)["message"]);
+
+            var id = (string)Pending(accepted)["Id"];
+            Assert.Equal(accepted, (string)UserArea.Get(_staff, "odata/RegisterCustomers('" + id + "')")["UserName"]);
+            var accept = new JObject { ["Id"] = id, ["UserName"] = accepted, ["Email"] = accepted, ["LastName"] = "Accepted", ["MandatorGuid"] = _mandator,
+                ["RoleGuid"] = UserArea.RoleId(_staff, "M-Commerce"), ["IsActive"] = true };
+            Assert.Equal("true", (string)UserArea.Post(_staff, "api/User/EditRegisterCustomerDetails", accept)["success"]);
+            Assert.Null(Pending(accepted));
+            Assert.True((bool)UserArea.Get(_staff, "api/User/UserIsActive?username=" + accepted));
+
+            UserArea.Post(_staff, "api/User/DeleteUserR", (string)Pending(refused)["Id"]);
+            Assert.False((bool)UserArea.Get(_staff, "api/User/UserExists?username=" + refused));
+        }
+    }
+}
