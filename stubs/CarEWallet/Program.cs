@@ -1,6 +1,6 @@
 // Stands in for the Car eWallet REST API that the Web API calls with RestSharp at the CeW* appSettings
 // (CarEWalletController, StationClass / StationController GetToken and CarEWalletPPoI, FillingController's abort).
-// An HttpListener on http://127.0.0.1:<MPPA_CEW_PORT, default 8735>/ that keeps in memory what it is told:
+// An HttpListener on http://127.0.0.1:<MPPA_CEW_PORT, default 8737>/ that keeps in memory what it is told:
 // - POST /token (form client_id, client_secret, scope, grant_type=client_credentials): client id and secret must be
 //   MPPA_CEW_CLIENT_ID and MPPA_CEW_CLIENT_SECRET (none set: every request refused), else 401 invalid_client; answers
 //   {token_type, expires_in, ext_expires_in, access_token}, a token valid one hour. Every other call except /control/*
@@ -41,7 +41,7 @@ namespace CarEWallet
 
         public static void Main()
         {
-            var port = int.Parse(Environment.GetEnvironmentVariable("MPPA_CEW_PORT") ?? "8735");
+            var port = int.Parse(Environment.GetEnvironmentVariable("MPPA_CEW_PORT") ?? "8737");
             clientId = Environment.GetEnvironmentVariable("MPPA_CEW_CLIENT_ID");
             clientSecret = Environment.GetEnvironmentVariable("MPPA_CEW_CLIENT_SECRET");
             var listener = new HttpListener();

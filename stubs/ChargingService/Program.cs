@@ -1,6 +1,6 @@
 // Stands in for the charging WCF service (contract IMPPAChargingService, data contracts of MPPACharging.WCFService,
 // basicHttpBinding) that the Web API's MPPAChargingServiceClient calls. Listens on
-// http://127.0.0.1:<MPPA_CHARGING_PORT, default 8734>/ (any path) and, as the charging server does, writes the
+// http://127.0.0.1:<MPPA_CHARGING_PORT, default 8735>/ (any path) and, as the charging server does, writes the
 // MPPA database (MPPA_DB_CONNECTION) with parameterized SQL. It keeps the sessions it starts:
 // - AuthorizeRemoteStart(userId, stationGuid, evseId, evcoId): the EVSE must be a charging point of that station
 //   (else failure 1008), free and the user without a running session (else already_exists 1023). Starts the session,
@@ -43,8 +43,8 @@ namespace ChargingService
 
         public static void Main()
         {
-            var port = int.Parse(Environment.GetEnvironmentVariable("MPPA_CHARGING_PORT") ?? "8734");
-            connection = Environment.GetEnvironmentVariable("MPPA_DB_CONNECTION") ?? "Host=127.0.0.1;Port=5432;Database=mppa;Username=mppa;Password=mppa";
+            var port = int.Parse(Environment.GetEnvironmentVariable("MPPA_CHARGING_PORT") ?? "8735");
+            connection = Environment.GetEnvironmentVariable("MPPA_DB_CONNECTION") ?? "Host=127.0.0.1;Port=5432;Database=mppa;Username=mppa;Password=mppa-local";
             var host = new SoapHost(port);
             host.On(Contract + "AuthorizeRemoteStart", Start);
             host.On(Contract + "AuthorizeRemoteStop", Stop);

@@ -1,7 +1,7 @@
 // Stands in for the MPPA core server (folder 005), the server that commands the station terminals and pumps, as far
 // as the Web API sees it: its WCF service IMPPAServices (basicHttpBinding, http://tempuri.org/IMPPAServices/<op>) that
 // the Web API's two MPPAServicesClients call (003 Reference.cs/Reference.2.cs, 006 Reference.cs). Listens on
-// http://127.0.0.1:<MPPA_CORE_PORT, default 8731>/MPPAServices and writes to the PostgreSQL database of
+// http://127.0.0.1:<MPPA_CORE_PORT, default 8734>/MPPAServices and writes to the PostgreSQL database of
 // MPPA_DB_CONNECTION what the core server writes for the Web API to read back: the "Transactions" and
 // "TransactionActiveStatus" rows of each reservation and their status changes (TransactionStatusEnum names), the
 // receipt ("Transactions"."Receipt", a "Receipts" row), the "CardAlias" rows of stored cards. It keeps in memory what
@@ -61,8 +61,8 @@ namespace MPPACoreServer
 
         public static void Main()
         {
-            var port = int.Parse(Environment.GetEnvironmentVariable("MPPA_CORE_PORT") ?? "8731");
-            connection = Environment.GetEnvironmentVariable("MPPA_DB_CONNECTION") ?? "Host=127.0.0.1;Port=5432;Database=mppa;Username=mppa;Password=mppa";
+            var port = int.Parse(Environment.GetEnvironmentVariable("MPPA_CORE_PORT") ?? "8734");
+            connection = Environment.GetEnvironmentVariable("MPPA_DB_CONNECTION") ?? "Host=127.0.0.1;Port=5432;Database=mppa;Username=mppa;Password=mppa-local";
             exportFolder = Environment.GetEnvironmentVariable("MPPA_EXPORTED_STATIONS_DIR") ?? Path.Combine(Path.GetTempPath(), "mppa", "ExportedStations");
             baseUrl = "http://127.0.0.1:" + port + "/";
             var host = new SoapHost(port);

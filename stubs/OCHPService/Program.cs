@@ -3,7 +3,7 @@
 // its OCHP-direct endpoint registry (OCHP_14direct) and an operator's OCHP-direct interface (Operator_OCHPdirect_02;
 // SOAPAction http://ochp.eu/direct/0.2/<Op>). XmlSerializer message contracts in namespace http://ochp.eu/1.4: each
 // answer is the request wrapper's name with Request replaced by Response. Listens on
-// http://127.0.0.1:<MPPA_OCHP_PORT, default 8095>/ (any path: /ochp, /ochp-direct, /operator) and keeps in memory
+// http://127.0.0.1:<MPPA_OCHP_PORT, default 8736>/ (any path) and keeps in memory
 // what it is given, answering from it:
 // - AddServiceEndpoints / GetServiceEndpoints: provider and operator endpoints, one per url.
 // - SetRoamingAuthorisationList (replaces), UpdateRoamingAuthorisationList (per contractId) / GetRoamingAuthorisationList.
@@ -36,7 +36,7 @@ namespace OCHPService
 
         public static void Main()
         {
-            var port = int.Parse(Environment.GetEnvironmentVariable("MPPA_OCHP_PORT") ?? "8095");
+            var port = int.Parse(Environment.GetEnvironmentVariable("MPPA_OCHP_PORT") ?? "8736");
             var host = new SoapHost(port) { RawAnswers = true };
             host.On(Direct + "AddServiceEndpoints", AddServiceEndpoints);
             host.On(Direct + "GetServiceEndpoints", r => Answer(r, Result("ok"), endpoints.Where(e => e.Name.LocalName == "providerEndpointArray"), endpoints.Where(e => e.Name.LocalName == "operatorEndpointArray")));
