@@ -136,12 +136,14 @@ namespace MPPA.Tests.Web
         [Fact]
         public void ReservePumpKeepsThePumpForOneDriver()
         {
-            var site = FuelSite.New(_host);
+            var site = FuelSite.New(_host, "IFSF", null, false, 1);
             var d = Driver.New(_host);
             var reserved = d.Reserve(site, 1);
             Assert.Equal("Success", (string)reserved["Status"]);
             Assert.True((bool)reserved["IgnorePin"]);
             Assert.Equal("PUMP_RESERVED", FuelSite.Active(t => t.UserId == d.UserId).Status);
+            var login = FuelSite.Post(_host.Client(), "api/controllers/v2/account/LogIn", new { Username = d.UserName, Password = "Fill-Pass-123", ComesFromWebsite = false, IsPSP = true });
+            Assert.Equal("P1", (string)login["pump"]["PumpIdentifier"]);
             var other = Driver.New(_host).Reserve(site, 1);
             Assert.Equal("Failed", (string)other["Status"]);
             Assert.Equal("1003", (string)other["Code"]);

@@ -47,10 +47,10 @@ namespace MPPA.Tests.Web
             return client;
         }
 
-        public HttpResponseMessage LogInResponse(string user, string password, bool website = true)
+        public HttpResponseMessage LogInResponse(string user, string password, bool website = true, string cookie = null)
         {
             var body = new JObject { ["Username"] = user, ["Password"] = password, ["ComesFromWebsite"] = website };
-            return Client().PostAsync("api/controllers/v2/account/LogIn", new StringContent(body.ToString(), Encoding.UTF8, "application/json")).Result;
+            return Client(cookie).PostAsync("api/controllers/v2/account/LogIn", new StringContent(body.ToString(), Encoding.UTF8, "application/json")).Result;
         }
 
         /// <summary>Signs in and returns the ASP_COOKIE value.</summary>

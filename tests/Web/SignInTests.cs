@@ -23,6 +23,10 @@ namespace MPPA.Tests.Web
             var wrong = JObject.Parse(_host.LogInResponse(HostFixture.Settings["MPPA_ADMIN_USER"], "not-the-password").Content.ReadAsStringAsync().Result);
             Assert.Equal("failed", (string)wrong["login"]);
             Assert.Equal("WrongCredentials", (string)wrong["message"]);
+
+            // A client that still sends an ended or altered token can sign in again.
+            var again = _host.LogInResponse(HostFixture.Settings["MPPA_ADMIN_USER"], HostFixture.Settings["MPPA_ADMIN_PASSWORD"], cookie: "altered-token");
+            Assert.Equal("success", (string)JObject.Parse(again.Content.ReadAsStringAsync().Result)["login"]);
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace MPPA.Tests.Web
         [Fact]
         public void NoWrongOrExpiredSessionIsRefusedWith401()
         {
-            foreach (var call in StaffCalls.Concat(AppCalls).Concat(new[] { "GET api/device/GetUserDevices" }))
+            foreach (var call in StaffCalls.Concat(AppCalls).Concat(new[] { "GET api/device/GetUserDevices", "POST api/controllers/v2/station/GetMixedStationsMobile" }))
                 Assert.True(Status(_host.Client(), call) == HttpStatusCode.Unauthorized, call);
             // The app's calls need the mobile session, a website session is not enough.
             var website = _host.Client(_host.LogIn(_data.Customer, TransactionJobData.Password));

@@ -60,25 +60,21 @@ namespace com.selvenex.services.mppa.api.App_Start
     }
 
     /// <summary>
-    /// For the calls of the mobile SDK (api/controllers/v2/...), some of which come before any sign-in
-    /// (LogIn, LogInGuest, CheckCode, the forgotten-password calls): a request without an ASP_COOKIE
-    /// goes on without a signed-in user; one with an ASP_COOKIE gets its user as in CookieAuthorize
-    /// and is refused with 401 when that token is altered or expired.
+    /// For the calls of the mobile SDK (api/controllers/v2/...). Those that come before any sign-in
+    /// (LogIn, LogInGuest, CheckCode, the forgotten-password calls) go on whatever ASP_COOKIE the client
+    /// still sends; the others need a valid token, as in CookieAuthorize, and are refused with 401 otherwise.
+    /// A valid token's user becomes the signed-in user.
     /// </summary>
     public class SDKCookieAuthorizeAttribute : AuthorizeAttribute
     {
+        private static readonly string[] SignInActions = { "LogIn", "LogInGuest", "CheckCode", "SendForgotPasswordEmailWithCode", "ChangeForgotPassword" };
+
         protected override bool IsAuthorized(HttpActionContext actionContext)
         {
-            string token = AuthorizationHelper.GetToken(actionContext);
-            if (token == null)
-            {
-                return true;
-            }
-
-            AuthenticationTicket ticket = AuthorizationHelper.GetTicket(token);
+            AuthenticationTicket ticket = AuthorizationHelper.GetTicket(AuthorizationHelper.GetToken(actionContext));
             if (ticket == null || ticket.Identity.Name == null)
             {
-                return false;
+                return SignInActions.Contains(actionContext.ActionDescriptor.ActionName);
             }
 
             AuthorizationHelper.SetUser(actionContext, new ClaimsPrincipal(ticket.Identity));

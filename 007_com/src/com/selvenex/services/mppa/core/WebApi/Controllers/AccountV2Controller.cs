@@ -581,7 +581,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                         station = sc.GetStation(terminal.StationGuid);
 
                         // search the existing pump for the given transaction
-                        PumpModel existingPump = pc.FindPumpByStationGuid(terminal.Guid).Where(p => p.PumpNumber == pumpModel.PumpNumber).ToList().FirstOrDefault();
+                        PumpModel existingPump = pc.FindPumpByStationGuid(terminal.StationGuid.GetValueOrDefault()).Where(p => p.PumpNumber == pumpModel.PumpNumber).ToList().FirstOrDefault();
 
                         pumpModel.PumpIdentifier = existingPump == null ? string.Empty : existingPump.PumpIdentifier;
                     }
