@@ -742,7 +742,7 @@ alter table "TransactionNotFinalizedStatus" add foreign key ("UserId") reference
 alter table "Transactions" add foreign key ("UserId") references "AspNetUsers" ("Id");
 alter table "ChargePointConnectors" add foreign key ("ConnectorsGuid") references "Connectors" ("Guid");
 alter table "ChargePointConnectors" add foreign key ("ChargePointGuid") references "ChargingPoints" ("Guid");
-alter table "MandatorFunctions" add foreign key ("FunctionId") references "Functions" ("Id");
+alter table "MandatorFunctions" add foreign key ("FunctionId") references "Functions" ("Id") on delete cascade;
 alter table "VehicleProductMappings" add foreign key ("ProductGuid") references "Products" ("Guid");
 alter table "ProductPumpLinks" add foreign key ("ProductGuid") references "Products" ("Guid");
 alter table "ArticleStationMappings" add foreign key ("StationGuid") references "Stations" ("Guid");
@@ -754,8 +754,10 @@ alter table "Transactions" add foreign key ("TerminalGuid") references "Terminal
 alter table "VeltatroPumps" add foreign key ("TerminalGuid") references "Terminals" ("Guid");
 alter table "Pumps" add foreign key ("TerminalGuid") references "Terminals" ("Guid");
 alter table "ProductPumpLinks" add foreign key ("PumpGuid") references "Pumps" ("Guid") on delete cascade;
+create unique index on "AspNetUsers" ("UserName");
+create unique index on "AspNetRoles" ("Name");
 
--- Fuel and charging transactions with their station, terminal and customer.
+-- Fuel and charging transactions with their station (through the terminal, else the charging point), terminal and customer.
 create view "TransactionView" as
 select t."Guid", t."UserId", t."StartDateTime", s."Guid" as "StationGuid", t."TerminalGuid", s."MandatorGuid",
        s."Name", t."ProductCode", t."PumpNumber",
@@ -764,7 +766,8 @@ select t."Guid", t."UserId", t."StartDateTime", s."Guid" as "StationGuid", t."Te
        u."IsPSP", te."EnviromentInUse" as "Environment", t."ExternalCustomer", u."MandatorGuid" as "UserMandator"
 from "Transactions" t
 left join "Terminals" te on te."Guid" = t."TerminalGuid"
-left join "Stations" s on s."Guid" = te."StationGuid"
+left join "ChargingPoints" cp on cp."Guid" = t."ChargingPointGuid"
+left join "Stations" s on s."Guid" = coalesce(te."StationGuid", cp."StationGuid")
 left join "AspNetUsers" u on u."Id" = t."UserId";
 
 -- Finished transactions and the still active ones, told apart by TransactionType.

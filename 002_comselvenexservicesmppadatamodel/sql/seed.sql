@@ -36,7 +36,8 @@ select f, null, false from unnest(array['Transaction List', 'Charging Point', 'C
 
 insert into "AspNetRoles" ("Id", "Name", "AccessLevel", "IsGlobalAdmin", "IsSendEmail", "isAssigned") values
     (gen_random_uuid()::text, 'Global Admin', 1, true, false, true),
-    (gen_random_uuid()::text, 'M-Commerce', 2, false, false, false);
+    (gen_random_uuid()::text, 'M-Commerce', 2, false, false, false),
+    (gen_random_uuid()::text, 'Customer', 3, false, false, false);
 
 insert into "RolePermissions" ("Guid", "RoleGuid", "ModulePermissionGuid")
 select gen_random_uuid(), r."Id", mp."Guid" from "AspNetRoles" r, "ModulePermissions" mp where r."Name" = 'Global Admin';
@@ -45,10 +46,10 @@ insert into "Countries" ("Guid", "Name") values (gen_random_uuid(), 'Switzerland
 
 -- Its mails go to the mail server of the settings (MPPA_SMTP_PORT, passed as :smtp_port); its Guid is the
 -- Web.config appSetting MandatorGuid, the mandator of registrations without one (UserClass.RegisterCustomerNoMandator).
-insert into "Mandators" ("Guid", "Name", "ShortName", "IsActive", "Amount", "SmtpHost", "SmtpPort", "SmtpSender", "CountryGuid", "IsPaymentPage",
+insert into "Mandators" ("Guid", "Name", "ShortName", "IsActive", "Amount", "NumberOfDecimals", "SmtpHost", "SmtpPort", "SmtpSender", "CountryGuid", "IsPaymentPage",
     "ChangePasswordEmailSubject", "ChangePasswordEmailBody", "RegisterUserEmailSubject", "RegisterUserEmailBody",
     "RegistrationInProcessEmailSubject", "RegistrationInProcessEmailBody")
-select '00000000-0000-0000-0000-000000000001', 'Admin', 'Admin', true, 0, '127.0.0.1', :smtp_port, 'mppa@127.0.0.1', c."Guid", false,
+select '00000000-0000-0000-0000-000000000001', 'Admin', 'Admin', true, 0, '2', '127.0.0.1', :smtp_port, 'mppa@127.0.0.1', c."Guid", false,
     'Your password', '<p>%n% (%u%): %p%%l%%d%</p>', 'Welcome', '<p>%n% (%u%): %p%</p>',
     'Registration in process', '<p>%n%: your registration is being processed.</p>' from "Countries" c;
 

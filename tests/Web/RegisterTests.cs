@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using com.selvenex.services.mppa.datamodel;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -37,6 +38,22 @@ namespace MPPA.Tests.Web
             Assert.True(UserArea.Mail(customer, "Subject: In process").Success);
             Assert.True(UserArea.Mail(UserArea.Contact, "Subject: Registration in process").Success);
             Assert.All(new[] { byEmail, withPassword, customer }, n => Assert.Equal(_mandator, (string)Pending(n)["MandatorGuid"]));
+        }
+
+        [Fact]
+        public void SelfRegistrationWithAKnownCardIsActiveWithTheCustomerRole()
+        {
+            var name = UserArea.NewUserName("card");
+            var pan = "7100" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            using (var db = new MPPAEntities())
+            {
+                db.Cards.Add(new Card { Guid = Guid.NewGuid(), IsActive = true, MandatorGuid = db.Mandators.Single(m => m.ShortName == "Admin").Guid, PAN = pan });
+                db.SaveChanges();
+            }
+            var form = new JObject { ["Email"] = name, ["Password"] = "Reg-Pass1", ["ConfirmPassword"] = "Reg-Pass1", ["MandatorShortName"] = "Admin", ["PAN"] = pan };
+            Assert.Equal("REGISTRATION_SUCCESS", Registered(UserArea.Post(null, "api/User/RegisterCustomerWithPasswordByEmail", form)));
+            using (var db = new MPPAEntities())
+                Assert.Equal("Customer", db.AspNetUsers.Where(u => u.UserName == pan).SelectMany(u => u.AspNetRoles).Single().Name);
         }
 
         [Fact]

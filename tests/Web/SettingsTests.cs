@@ -90,6 +90,9 @@ namespace MPPA.Tests.Web
             Assert.Equal("thirdParty.SuccessEditMessage", (string)AdminApi.Call(_admin, HttpMethod.Put, "odata/ThirdParties(" + guid + ")", body)["Message"]);
             Assert.Equal("u2", (string)AdminApi.Get(_admin, query).Single()["Username"]);
 
+            // A third party that a mandator has selected is deleted too.
+            var selected = new { Functions = new[] { new { Name = "3rd." + app, MandatorGuid = "00000000-0000-0000-0000-000000000001", IsSelected = true } } };
+            Assert.True((bool)AdminApi.Post(_admin, "api/Function/ChangeStatusFunction", selected)["Success"]);
             Assert.Equal("thirdParty.SuccessDeleteMessage", (string)AdminApi.Call(_admin, HttpMethod.Delete, "odata/ThirdParties(" + guid + ")")["Message"]);
             Assert.Empty(AdminApi.Get(_admin, query));
             Assert.DoesNotContain(app, AdminApi.Get(_admin, "api/Function/GetAllThirdParties").Values<string>());

@@ -135,6 +135,7 @@ namespace MPPA.Tests.Web
             var web = _host.Client(s.Web);
             var pump = Send(web, "api/Station/GetPumpByStationGuid", s.Station.ToString()).Single();
             Assert.Equal(s.Product, (string)pump["Products"][0]["ProductCode"]);
+            Assert.Equal(1.80m, (decimal)pump["Products"][0]["UnitPrice"]);
             Assert.Equal(1.80m, (decimal)Send(web, "api/Station/GetAllProductsByPumpId", s.Pump)[0]["UnitPrice"]);
         }
 

@@ -69,6 +69,9 @@ namespace MPPA.Tests.Web
             Assert.Equal("AC", (string)row["Article"]);
             Assert.Equal(12.5m, (decimal)row["Quantity"]);
             Assert.Equal(_data.StationName, (string)row["Name"]);
+            // The transaction list names the charging transaction's station too.
+            var listed = TransactionJobData.Json(_data.StaffPortal(_host), "GET", "odata/TransactionView?$filter=Guid eq " + guid)["value"].Single();
+            Assert.Equal(_data.StationName, (string)listed["Name"]);
         }
 
         [Fact]

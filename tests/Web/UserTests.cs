@@ -206,6 +206,8 @@ namespace MPPA.Tests.Web
             var user = Post(_staff, "api/User/GetUserInfo", id);
             Assert.Equal("Edited", (string)user["LastName"]);
             Assert.False((bool)user["HasMobileAccess"]);
+            var other = new JObject(edit) { ["Id"] = UserArea.NewUser(_staff, UserArea.NewUserName("other")) };
+            Assert.Equal("users.UniqueNameViolation", (string)Post(_staff, "api/User/EditUserDetails", other)["message"]);
 
             Assert.Equal("users.SuccessDeleteUserMessage", (string)Post(_staff, "api/User/DeleteUser", id)["message"]);
             Assert.False((bool)Get(_staff, "api/User/UserExists?username=" + name));
@@ -239,6 +241,7 @@ namespace MPPA.Tests.Web
             var role = "role-" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var below = UserArea.RoleId(_staff, "M-Commerce");
             Assert.Equal("true", (string)Post(_staff, "api/User/AddRole", new JObject { ["Name"] = role, ["HigherThanRoleId"] = below })["success"]);
+            Assert.Equal("profile.ExistingRole", (string)Post(_staff, "api/User/AddRole", new JObject { ["Name"] = role, ["HigherThanRoleId"] = below })["message"]);
             var id = UserArea.RoleId(_staff, role);
             var grid = Post(_staff, "api/User/GetRolePermissionsByRoleId", id)["PermissionsModelList"];
             Guid Pair(string module, string permission) => (Guid)grid.First(m => (string)m["ModuleName"] == module)["PermissionGrouped"].First(p => (string)p["PermissionName"] == permission)["ModulePermissionGuid"];
