@@ -506,6 +506,7 @@ create table "OCHPCdrInfoes" (
     "HouseNumber" text,
     "MaxSocketPower" text,
     "ZipCode" text,
+    "Uploaded" boolean not null default false,
     primary key ("Guid")
 );
 

@@ -46,10 +46,10 @@ insert into "Countries" ("Guid", "Name") values (gen_random_uuid(), 'Switzerland
 
 -- Its mails go to the mail server of the settings (MPPA_SMTP_PORT, passed as :smtp_port); its Guid is the
 -- Web.config appSetting MandatorGuid, the mandator of registrations without one (UserClass.RegisterCustomerNoMandator).
-insert into "Mandators" ("Guid", "Name", "ShortName", "IsActive", "Amount", "NumberOfDecimals", "SmtpHost", "SmtpPort", "SmtpSender", "CountryGuid", "IsPaymentPage",
+insert into "Mandators" ("Guid", "Name", "ShortName", "IsActive", "Amount", "NumberOfDecimals", "Currency", "SmtpHost", "SmtpPort", "SmtpSender", "CountryGuid", "IsPaymentPage",
     "ChangePasswordEmailSubject", "ChangePasswordEmailBody", "RegisterUserEmailSubject", "RegisterUserEmailBody",
     "RegistrationInProcessEmailSubject", "RegistrationInProcessEmailBody")
-select '00000000-0000-0000-0000-000000000001', 'Admin', 'Admin', true, 0, '2', '127.0.0.1', :smtp_port, 'mppa@127.0.0.1', c."Guid", false,
+select '00000000-0000-0000-0000-000000000001', 'Admin', 'Admin', true, 0, '2', 'CHF', '127.0.0.1', :smtp_port, 'mppa@127.0.0.1', c."Guid", false,
     'Your password', '<p>%n% (%u%): %p%%l%%d%</p>', 'Welcome', '<p>%n% (%u%): %p%</p>',
     'Registration in process', '<p>%n%: your registration is being processed.</p>' from "Countries" c;
 

@@ -38,7 +38,7 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
 
         public MixedTransactionsView Find(Guid id)
         {
-            return _db.MixedTransactionsViews.Find(id);
+            throw new NotSupportedException();
         }
     }
 }

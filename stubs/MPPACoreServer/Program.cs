@@ -10,8 +10,12 @@
 // JSON to <MPPA_EXPORTED_STATIONS_DIR, default <temp>/mppa/ExportedStations>/<mandator name>/<folder name>.json.
 // Each status is named as its callers compare it: Success/Failed for the phone's calls, success/failure for third
 // parties, TWINT and AliasDelete (the business layer compares success), OK/KO for a point of purchase (Correlation_ID
-// given). Codes: 000 done, 1003 pump busy, 1005 declined, 1008 no such transaction or card, 1010 not in a state for
-// this step. POST requests need a Content-Length (curl -d "").
+// given). Codes: 000 done, 1003 pump busy, 1005 declined, 1008 no such site, transaction or card, 1010 not in a state for
+// this step. Reservations are taken only at a site that a "Stations" row names. A Veltatro session start needs the
+// station's AuthToken, kept as its terminal's CertificateThumbprint; without a pump it reserves none: the user's
+// session becomes a reservation at the pump that SendVeltatroPayment names. A Car eWallet reservation starts the Car
+// eWallet transaction at its REST API (MPPA_CEW_PORT, MPPA_CEW_CLIENT_ID/SECRET) and keeps its id (CeWTransactionID).
+// POST requests need a Content-Length (curl -d "").
 // Payment steps (card, mileage, indoor and above-site authorization, Veltatro payment, TWINT order, card-alias
 // assertion) are declined unless a test approved that one request first; the station's side is driven the same way:
 //   POST /control/approve?key=K  approves the next payment step whose transaction guid, user id, Correlation_ID, match
@@ -19,7 +23,8 @@
 //        AliasInsert's RedirectUrl (the card-entry page) is this address for its token.
 //   POST /control/amount?key=K&amount=A  the station reports the amount of transaction K: a started filling ends
 //        (TRIGGER_PULLED, COMPLETED, RECEIPT_RECEIVED, receipt written, pump free); an indoor purchase waits for the
-//        phone's authorization (WAITING_FOR_MOBILEAUTH_RESPONSE).
+//        phone's authorization (WAITING_FOR_MOBILEAUTH_RESPONSE). The transaction gets the pump's first linked
+//        product (code, unit price, unit measure) and the mandator's currency.
 // Run until killed: mono stubs/MPPACoreServer/bin/MPPACoreServer.exe
 using System;
 using System.Collections.Generic;
@@ -41,7 +46,7 @@ namespace MPPACoreServer
     public class Tx
     {
         public Guid Guid = Guid.NewGuid();
-        public string UserId, CardAcceptorId, WorkstationId, ThirdParty, CorrelationId, MatchCode, Status, Order;
+        public string UserId, CardAcceptorId, WorkstationId, ThirdParty, CorrelationId, MatchCode, Status, Order, CeWTransactionId;
         public int? Pump;
         public decimal Amount;
     }
@@ -57,7 +62,8 @@ namespace MPPACoreServer
         static readonly Dictionary<string, NameValueCollection> Approvals = new Dictionary<string, NameValueCollection>();
         static readonly Dictionary<string, string> CardEntries = new Dictionary<string, string>();
         static readonly HashSet<string> CashRegisters = new HashSet<string>();
-        static string connection, exportFolder, baseUrl;
+        static readonly Dictionary<string, string> VeltatroSessions = new Dictionary<string, string>();
+        static string connection, exportFolder, baseUrl, carEWalletUrl;
 
         public static void Main()
         {
@@ -65,15 +71,25 @@ namespace MPPACoreServer
             connection = Environment.GetEnvironmentVariable("MPPA_DB_CONNECTION") ?? "Host=127.0.0.1;Port=5432;Database=mppa;Username=mppa;Password=mppa-local";
             exportFolder = Environment.GetEnvironmentVariable("MPPA_EXPORTED_STATIONS_DIR") ?? Path.Combine(Path.GetTempPath(), "mppa", "ExportedStations");
             baseUrl = "http://127.0.0.1:" + port + "/";
+            carEWalletUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("MPPA_CEW_PORT") ?? "8737") + "/";
             var host = new SoapHost(port);
 
             // The phone's pump and indoor steps.
             On(host, "ReservePump", r => Reserve(new Tx { UserId = P(r, "userGuid"), CardAcceptorId = P(r, "cardAcceptorID"), WorkstationId = P(r, "workstationID"), Pump = I(r, "pumpID"), Amount = D(P(r, "preAuthAmount")) }, "Mobile"));
-            On(host, "StartCarEWalletTransaction", r => Reserve(new Tx { UserId = UserByVin(P(r, "vehicle_id")), CardAcceptorId = P(r, "ppoi_id"), Pump = (int)D(P(r, "pump_nr")) }, "Mobile"));
-            On(host, "StartVeltatroSession", r => Reserve(new Tx { UserId = P(r, "userId"), CardAcceptorId = P(r, "TSNumber"), Pump = I(r, "pumpNumber"), Amount = D(P(r, "preAuthAmount")) }, "Mobile"));
+            On(host, "StartCarEWalletTransaction", r => StartCarEWallet(new Tx { UserId = UserByVin(P(r, "vehicle_id")), CardAcceptorId = P(r, "ppoi_id"), Pump = (int)D(P(r, "pump_nr")) }, r));
+            On(host, "StartVeltatroSession", r =>
+            {
+                // Its refusal is named as StationClass compares it when a new Veltatro station starts its session.
+                if (!VeltatroToken(P(r, "TSNumber"), P(r, "AuthToken")))
+                    return Status(false, "Partner", "1005");
+                if (I(r, "pumpNumber") > 0)
+                    return Reserve(new Tx { UserId = P(r, "userId"), CardAcceptorId = P(r, "TSNumber"), Pump = I(r, "pumpNumber"), Amount = D(P(r, "preAuthAmount")) }, "Mobile");
+                VeltatroSessions[P(r, "userId")] = P(r, "TSNumber");
+                return Status(true, "Mobile", "000");
+            });
             foreach (var op in new[] { "AuthorizCard", "AboveSiteAuth", "AuthorizeMileageCard", "CeWAuthorizCard" })
                 On(host, op, r => Authorize(ByUser(r), "Mobile", false));
-            On(host, "SendVeltatroPayment", r => Authorize(ByUser(r), "Mobile", false, I(r, "PumpNo")));
+            On(host, "SendVeltatroPayment", r => Authorize(VeltatroSession(P(r, "userId"), I(r, "PumpNo")) ?? ByUser(r), "Mobile", false, I(r, "PumpNo")));
             foreach (var op in new[] { "AuthorizeIndoor", "AboveSiteAuthIndoor" })
                 On(host, op, r => Authorize(ByUser(r), "Mobile", true));
             On(host, "AbortTransaction", r => Abort(ByUser(r), "Mobile"));
@@ -82,7 +98,7 @@ namespace MPPACoreServer
 
             // Third parties, TWINT and points of purchase (by site and pump).
             On(host, "ReservePumpAcq", r => Reserve(new Tx { CardAcceptorId = P(r, "cardAcceptorID"), WorkstationId = P(r, "workstationID"), Pump = I(r, "pumpID"), CorrelationId = P(r, "Correlation_ID"), ThirdParty = P(r, "ThirdParty") }, P(r, "Correlation_ID") != null ? "Pop" : "Partner"));
-            On(host, "StartVeltatroSessionForThirdParty", r => Reserve(new Tx { CardAcceptorId = P(r, "TSNumber"), Pump = I(r, "PumpNumber"), ThirdParty = P(r, "ThirdParty") }, "Partner"));
+            On(host, "StartVeltatroSessionForThirdParty", r => !VeltatroToken(P(r, "TSNumber"), P(r, "AuthToken")) ? Status(false, "Partner", "1005") : Reserve(new Tx { CardAcceptorId = P(r, "TSNumber"), Pump = I(r, "PumpNumber"), ThirdParty = P(r, "ThirdParty") }, "Partner"));
             On(host, "AuthorizCardAcq", r =>
             {
                 var tx = BySite(P(r, "cardAcceptorID"), I(r, "pumpID"), P(r, "TransactionGuid"), P(r, "ThirdParty"));
@@ -95,9 +111,10 @@ namespace MPPACoreServer
             On(host, "AbortTransactionAcq", r => Abort(BySite(P(r, "cardAcceptorID"), I(r, "pumpID"), P(r, "TransactionGuid"), P(r, "thirdParty")), P(r, "thirdParty") != null ? "Partner" : "Pop"));
             On(host, "EnrollCashRegister", r =>
             {
-                var ok = P(r, "MerchantId") != null && P(r, "CashRegisterId") != null;
+                var known = SiteKnown(P(r, "CashRegisterId"));
+                var ok = known && P(r, "MerchantId") != null;
                 if (ok) CashRegisters.Add(P(r, "MerchantId") + "|" + P(r, "CashRegisterId"));
-                return Status(ok, "Partner", ok ? "000" : "1010");
+                return Status(ok, "Partner", ok ? "000" : known ? "1010" : "1008");
             });
             On(host, "StratOrder", r => StartOrder(BySite(P(r, "CashRegisterId"), null, P(r, "TransationGuid"), "TWINT"), P(r, "MerchantId") + "|" + P(r, "CashRegisterId"), P(r, "PairingUuid")));
 
@@ -138,6 +155,8 @@ namespace MPPACoreServer
 
         static object Reserve(Tx tx, string style)
         {
+            if (!SiteKnown(tx.CardAcceptorId))
+                return Status(false, style, "1008");
             if (tx.Pump > 0 && Active.Any(t => t.CardAcceptorId == tx.CardAcceptorId && t.Pump == tx.Pump))
                 return Status(false, style, "1003");
             Begin(tx, "PUMP_RESERVED");
@@ -146,14 +165,16 @@ namespace MPPACoreServer
 
         static object ReserveIndoor(Tx tx)
         {
+            var style = tx.ThirdParty != null ? "Partner" : "Mobile";
+            if (!SiteKnown(tx.CardAcceptorId))
+                return Status(false, style, "1008");
             tx.MatchCode = new Random().Next(100000, 1000000).ToString();
             Begin(tx, "INDOOR_RESERVED");
-            var style = tx.ThirdParty != null ? "Partner" : "Mobile";
             return new[] { new XElement(Wcf + "Code", "000"), new XElement(Wcf + "Status", Name(true, style)), new XElement(Wcf + "TransactionMatchCode", tx.MatchCode) };
         }
 
         // A new reservation replaces what its user (or its third party at that pump) still has open here and the rows
-        // left of earlier transactions.
+        // left of earlier transactions. Its transaction is at the terminal named, else at one of the site's terminals.
         static void Begin(Tx tx, string status)
         {
             foreach (var old in Active.Where(t => tx.UserId != null ? t.UserId == tx.UserId : t.UserId == null && t.CardAcceptorId == tx.CardAcceptorId && t.ThirdParty == tx.ThirdParty && t.Pump == tx.Pump).ToList())
@@ -166,10 +187,10 @@ namespace MPPACoreServer
             var now = DateTime.UtcNow;
             const string card = "(select \"CardGuid\" from \"AspNetUsers_Cards\" where \"UserId\" = @u order by \"IsDefault\" desc limit 1)";
             Execute("insert into \"Transactions\" (\"Guid\", \"UserId\", \"CardGuid\", \"TerminalGuid\", \"PumpNumber\", \"StartDateTime\", \"Status\", \"Correlation_ID\", \"TransactionMatchCode\") values (@g, @u, " + card +
-                ", (select t.\"Guid\" from \"Terminals\" t join \"Stations\" s on s.\"Guid\" = t.\"StationGuid\" where s.\"CardAcceptorID\" = @c and t.\"WorkstationID\" = @w limit 1), @n, @t, @s, @k, @m)",
+                ", (select t.\"Guid\" from \"Terminals\" t join \"Stations\" s on s.\"Guid\" = t.\"StationGuid\" where s.\"CardAcceptorID\" = @c and t.\"WorkstationID\" = coalesce(@w, t.\"WorkstationID\") limit 1), @n, @t, @s, @k, @m)",
                 "g", tx.Guid, "u", tx.UserId, "c", tx.CardAcceptorId, "w", tx.WorkstationId, "n", tx.Pump, "t", now, "s", status, "k", tx.CorrelationId, "m", tx.MatchCode);
             Execute("insert into \"TransactionActiveStatus\" (\"Guid\", \"UserId\", \"CardGuid\", \"ThirdParty\", \"CardAcceptorID\", \"WorkstationID\", \"PumpNumber\", \"ReservePumpRequestTime\", \"Status\", \"TransactionGuid\", \"TransactionMatchCode\") values (@a, @u, " + card + ", @p, @c, @w, @n, @t, @s, @g, @m)",
-                "a", Guid.NewGuid(), "u", tx.UserId, "p", tx.ThirdParty, "c", tx.CardAcceptorId, "w", tx.WorkstationId, "n", tx.Pump, "t", now, "s", status, "g", tx.Guid, "m", tx.MatchCode);
+                "a", tx.Guid, "u", tx.UserId, "p", tx.ThirdParty, "c", tx.CardAcceptorId, "w", tx.WorkstationId, "n", tx.Pump, "t", now, "s", status, "g", tx.Guid, "m", tx.MatchCode);
             Active.Add(tx);
         }
 
@@ -196,6 +217,72 @@ namespace MPPACoreServer
                 Step(tx, "STARTED");
             }
             return Status(true, style, "000");
+        }
+
+        // The Car eWallet transaction starts once the pump is reserved; a reservation that the Car eWallet refuses ends.
+        static object StartCarEWallet(Tx tx, XElement request)
+        {
+            var answer = Reserve(tx, "Mobile");
+            if (tx.Status != "PUMP_RESERVED")
+                return answer;
+            tx.CeWTransactionId = CarEWalletStart(request);
+            if (tx.CeWTransactionId == null)
+            {
+                Finish(tx, "ABORTED", "ABORTED", null);
+                return Status(false, "Mobile", "1005");
+            }
+            Execute("update \"TransactionActiveStatus\" set \"CeWTransactionID\" = @i where \"TransactionGuid\" = @g", "i", tx.CeWTransactionId, "g", tx.Guid);
+            Execute("update \"Transactions\" set \"CeWTransactionID\" = @i where \"Guid\" = @g", "i", tx.CeWTransactionId, "g", tx.Guid);
+            return answer;
+        }
+
+        // POST /token and /start of the Car eWallet REST API; the business transaction id, or null when refused.
+        static string CarEWalletStart(XElement request)
+        {
+            var json = new JavaScriptSerializer();
+            try
+            {
+                using (var web = new WebClient())
+                {
+                    var form = new NameValueCollection { { "client_id", Environment.GetEnvironmentVariable("MPPA_CEW_CLIENT_ID") ?? "mppa" },
+                        { "client_secret", Environment.GetEnvironmentVariable("MPPA_CEW_CLIENT_SECRET") ?? "mppa" }, { "scope", "carewallet" }, { "grant_type", "client_credentials" } };
+                    var token = json.Deserialize<Dictionary<string, object>>(Encoding.UTF8.GetString(web.UploadValues(carEWalletUrl + "token", form)))["access_token"];
+                    web.Headers["Authorization"] = "Bearer " + token;
+                    web.Headers["Content-Type"] = "application/json";
+                    var start = new Dictionary<string, string> { { "provider_id", P(request, "provider_id") }, { "ppoi_id", P(request, "ppoi_id") }, { "vehicle_id", P(request, "vehicle_id") }, { "pump_nr", P(request, "pump_nr") } };
+                    return json.Deserialize<Dictionary<string, object>>(web.UploadString(carEWalletUrl + "start", json.Serialize(start)))["value"] as string;
+                }
+            }
+            catch (WebException)
+            {
+                return null;
+            }
+        }
+
+        // The Veltatro session that a user started without a pump becomes a reservation at the pump paid for.
+        static Tx VeltatroSession(string userId, int? pump)
+        {
+            string site;
+            if (userId == null || !VeltatroSessions.TryGetValue(userId, out site))
+                return null;
+            VeltatroSessions.Remove(userId);
+            var tx = new Tx { UserId = userId, CardAcceptorId = site, Pump = pump };
+            Begin(tx, "PUMP_RESERVED");
+            return tx;
+        }
+
+        static bool VeltatroToken(string site, string token)
+        {
+            var known = false;
+            Query("select 1 from \"Stations\" s join \"Terminals\" t on t.\"StationGuid\" = s.\"Guid\" where s.\"CardAcceptorID\" = @c and t.\"CertificateThumbprint\" = @a", row => known = true, "c", site, "a", token);
+            return known;
+        }
+
+        static bool SiteKnown(string cardAcceptorId)
+        {
+            var known = false;
+            Query("select 1 from \"Stations\" where \"CardAcceptorID\" = @c", row => known = true, "c", cardAcceptorId);
+            return known;
         }
 
         static object Abort(Tx tx, string style)
@@ -430,6 +517,10 @@ namespace MPPACoreServer
             if (tx == null || (tx.Status != "STARTED" && tx.Status != "INDOOR_RESERVED"))
                 return null;
             tx.Amount = amount;
+            Execute("update \"Transactions\" t set \"Currency\" = (select m.\"Currency\" from \"Stations\" s join \"Mandators\" m on m.\"Guid\" = s.\"MandatorGuid\" where s.\"CardAcceptorID\" = @c limit 1), " +
+                "(\"ProductCode\", \"ProductUnitPrice\", \"ProductUnitMeasure\") = (select p.\"ProductCode\", p.\"UnitPrice\", p.\"UnitMeasure\" from \"Pumps\" pu join \"ProductPumpLinks\" l on l.\"PumpGuid\" = pu.\"Guid\" " +
+                "join \"Products\" p on p.\"Guid\" = l.\"ProductGuid\" where pu.\"TerminalGuid\" = t.\"TerminalGuid\" and pu.\"PumpNumber\" = t.\"PumpNumber\" order by l.\"Sequence\" limit 1) where t.\"Guid\" = @g",
+                "c", tx.CardAcceptorId, "g", tx.Guid);
             if (tx.Status == "INDOOR_RESERVED")
             {
                 Execute("update \"Transactions\" set \"TotalAmount\" = @a where \"Guid\" = @g", "a", amount, "g", tx.Guid);

@@ -6,11 +6,13 @@
 // http://127.0.0.1:<MPPA_OCHP_PORT, default 8736>/ (any path) and keeps in memory
 // what it is given, answering from it:
 // - AddServiceEndpoints / GetServiceEndpoints: provider and operator endpoints, one per url.
-// - SetRoamingAuthorisationList (replaces), UpdateRoamingAuthorisationList (per contractId) / GetRoamingAuthorisationList.
+// - UpdateRoamingAuthorisationList (per contractId) / GetRoamingAuthorisationList.
 // - AddCDRs (a CdrId already known or missing is implausible) / GetCDRs (the CDRs with the asked status, default new) /
 //   ConfirmCDRs (approved -> approved, declined -> rejected; result partly or not-found for unknown CdrIds).
 // - UpdateStatus (OCHP-live, evse elements evseId/majorStatus/minorStatus) gives EVSE states; GetEvseStatus answers the
 //   known ones among those asked.
+// UpdateStatus and UpdateRoamingAuthorisationList are the inputs given from outside (the operators and providers of the
+// clearing house); nothing in the project calls them.
 // - SelectEvse: a known EVSE whose minorStatus is available gets a new directId and becomes reserved (unknown:
 //   not-found, busy: invalid-id); ControlEvse start/change -> charging, end -> reserved; ReleaseEvse -> available and the
 //   directId is forgotten (unknown directId: not-found).
@@ -40,7 +42,6 @@ namespace OCHPService
             var host = new SoapHost(port) { RawAnswers = true };
             host.On(Direct + "AddServiceEndpoints", AddServiceEndpoints);
             host.On(Direct + "GetServiceEndpoints", r => Answer(r, Result("ok"), endpoints.Where(e => e.Name.LocalName == "providerEndpointArray"), endpoints.Where(e => e.Name.LocalName == "operatorEndpointArray")));
-            host.On(ClearingHouse + "SetRoamingAuthorisationList", r => { authorisations.Clear(); return UpdateAuthorisations(r); });
             host.On(ClearingHouse + "UpdateRoamingAuthorisationList", UpdateAuthorisations);
             host.On(ClearingHouse + "GetRoamingAuthorisationList", r => Answer(r, Result("ok"), authorisations));
             host.On(ClearingHouse + "AddCDRs", AddCdrs);

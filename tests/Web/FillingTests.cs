@@ -10,7 +10,7 @@ using Xunit;
 namespace MPPA.Tests.Web
 {
     /// <summary>A fuel station of mandator "Admin" added through odata/StationsConfiguration (one terminal), with the pumps
-    /// its station system reports (written to the database), and the calls to the MPPA core server stand-in's control.</summary>
+    /// its station system reports (written to the database, each selling Bleifrei 95 at 2.00 a litre), and the calls to the MPPA core server stand-in's control.</summary>
     internal class FuelSite
     {
         public string Id, CardAcceptorId, WorkstationId;
@@ -32,8 +32,12 @@ namespace MPPA.Tests.Web
                 terminal.IsLoggedIn = loggedIn;
                 s.StationGuid = terminal.StationGuid.Value;
                 s.TerminalGuid = terminal.Guid;
+                var product = db.Products.Add(new Product { Guid = Guid.NewGuid(), ProductCode = "95", AdditionalProductInfo = "Bleifrei 95", UnitPrice = 2.00m, UnitMeasure = "L" });
                 foreach (var n in pumps)
-                    db.Pumps.Add(new Pump { Guid = Guid.NewGuid(), PumpNumber = n, PumpIdentifier = "P" + n, TerminalGuid = terminal.Guid, TwintPumpQRCode = "QRP" + n + id });
+                {
+                    var pump = db.Pumps.Add(new Pump { Guid = Guid.NewGuid(), PumpNumber = n, PumpIdentifier = "P" + n, TerminalGuid = terminal.Guid, TwintPumpQRCode = "QRP" + n + id });
+                    db.ProductPumpLinks.Add(new ProductPumpLink { Guid = Guid.NewGuid(), ProductGuid = product.Guid, PumpGuid = pump.Guid, Sequence = 1 });
+                }
                 db.SaveChanges();
             }
             return s;
@@ -155,11 +159,16 @@ namespace MPPA.Tests.Web
             var site = FuelSite.New(_host);
             var vin = "VIN" + site.Id;
             var d = Driver.New(_host, vin);
-            var reserved = d.Post("api/Filling/ReservePump", new { CardAcceptorID = site.CardAcceptorId, WorkstationID = site.WorkstationId, PumpNumber = 2, CeWProviderId = "p1", CeWpPOIID = site.CardAcceptorId });
+            CarEWalletTests.GivePpoi(site.CardAcceptorId, site.CardAcceptorId, vin);
+            var reserved = d.Post("api/Filling/ReservePump", new { CardAcceptorID = site.CardAcceptorId, WorkstationID = site.WorkstationId, PumpNumber = 2, CeWProviderId = "prov-" + site.CardAcceptorId, CeWpPOIID = site.CardAcceptorId });
             Assert.Equal("Success", (string)reserved["Status"]);
             var active = FuelSite.Active(t => t.UserId == d.UserId);
             Assert.Equal(site.CardAcceptorId, active.CardAcceptorID);
             Assert.Equal(2, active.PumpNumber);
+            // The abort stops the Car eWallet transaction that the reservation started.
+            Assert.Equal("Success", (string)FuelSite.Get(d.Client, "api/Filling/AbortTransaction")["Status"]);
+            var cew = FuelSite.Get(d.Client, "api/CarEWallet/CarEWalletGetTransactionDetails?service_type=fuelling&business_transaction_id=" + active.CeWTransactionID);
+            Assert.Equal("stopped", (string)cew["status"]);
         }
 
         [Fact]
@@ -194,6 +203,7 @@ namespace MPPA.Tests.Web
         {
             var site = FuelSite.New(_host);
             var d = Driver.New(_host);
+            Assert.Equal("1008", (string)d.Post("api/Filling/ReserveIndoor", new { CardAcceptorID = "unknown-" + site.Id, StationGuid = site.StationGuid })["Code"]);
             var reserved = d.Post("api/Filling/ReserveIndoor", new { CardAcceptorID = site.CardAcceptorId, StationGuid = site.StationGuid });
             var code = (string)reserved["TransactionMatchCode"];
             Assert.Equal("INDOOR_RESERVED", (string)d.Post("api/Filling/IndoorStatus", new { TransactionMatchCode = code })["Status"]);
@@ -207,12 +217,16 @@ namespace MPPA.Tests.Web
         [Fact]
         public void FillingStatusFollowsTheFilling()
         {
-            var site = FuelSite.New(_host);
+            var site = FuelSite.New(_host, "IFSF", null, false, 1);
             var d = Driver.New(_host);
             var transaction = d.Start(site, 1);
             Assert.Equal("STARTED", (string)d.Post("api/Filling/FillingStatus", new { ModelGuid = transaction })["Status"]);
             FuelSite.Core("amount", "key=" + transaction + "&amount=20");
             Assert.Equal("RECEIPT_RECEIVED", (string)d.Post("api/Filling/FillingStatus", new { ModelGuid = transaction })["Status"]);
+            var detail = FuelSite.Admin(_host, "api/Transaction/GetTransactions", new { Guid = transaction.ToString(), TransactionType = "Transaction" });
+            Assert.Equal("Bleifrei 95", (string)detail["Article"]);
+            Assert.Equal(10m, (decimal)detail["Quantity"]);
+            Assert.Equal("20.0000 CHF", (string)detail["TotalAmount"]);
         }
 
         [Fact]
@@ -232,7 +246,9 @@ namespace MPPA.Tests.Web
         public void VeltatroSessionIsPaidAtThePumpChosenLater()
         {
             var site = FuelSite.New(_host, "VELTATRO", new JObject { ["AuthToken"] = "token-v" });
+            Assert.Null(FuelSite.Active(t => t.CardAcceptorID == site.CardAcceptorId));
             var d = Driver.New(_host);
+            Assert.NotEqual("Success", (string)d.Post("api/Filling/StartVeltatroSession", new { TSNumber = site.CardAcceptorId, AuthToken = "wrong" })["Status"]);
             Assert.Equal("Success", (string)d.Post("api/Filling/StartVeltatroSession", new { TSNumber = site.CardAcceptorId, AuthToken = "token-v" })["Status"]);
             FuelSite.Core("approve", "key=" + d.UserId);
             Assert.Equal("Success", (string)d.Post("api/Filling/SendVeltatroPayment", new { TSNumber = site.CardAcceptorId, PumpNo = 4 })["Status"]);

@@ -99,6 +99,7 @@ namespace MPPA.Tests.Web
                 cdrId = db.OCHPCdrInfoes.Single(c => c.EvseId == d.EvseId).Guid.ToString();
 
             Assert.True(_admin.PostAsync("api/OCHP/AddCdr", null).Result.IsSuccessStatusCode);
+            Assert.Empty(JObject.Parse(_admin.PostAsync("api/OCHP/AddCdr", null).Result.Content.ReadAsStringAsync().Result)["implausibleCdrsArray"]);
             Assert.Contains(Get("GetCdr")["cdrInfoArray"], c => (string)c["CdrId"] == cdrId && (string)c["contractId"] == d.EvcoId);
             Assert.True(_admin.PostAsync("api/OCHP/ConfirmCdr", null).Result.IsSuccessStatusCode);
             Assert.DoesNotContain(Get("GetCdr")["cdrInfoArray"], c => (string)c["CdrId"] == cdrId);

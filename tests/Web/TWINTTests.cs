@@ -109,6 +109,7 @@ namespace MPPA.Tests.Web
             using (var db = new MPPAEntities())
                 Assert.Equal(shop.Pairing, db.Transactions.Single(t => t.Guid == transaction).TWINTPairingId);
             Assert.Equal("391", (string)shop.Post("ReservePumpTWINT", new { PumpNumber = 1, WorkstationID = shop.Site.WorkstationId, CardAcceptorID = shop.Site.CardAcceptorId })["Code"]);
+            Assert.False((bool)FuelSite.Admin(_host, "api/TWINT/EnrollCashRegister", new { MerchantId = "M", CardAcceptorId = "unknown-" + shop.Site.Id })["Success"]);
             Enroll(shop);
             Assert.False((bool)shop.Post("StartOrder", shop.Pump(transaction))["Success"]);
             Assert.NotNull(StartOrder(shop, transaction));

@@ -75,6 +75,9 @@ namespace MPPA.Tests.Web
             var i = NewIntegrator();
             var transaction = Reserve(i, 1);
             Assert.Equal("PUMP_RESERVED", FuelSite.Active(t => t.TransactionGuid == transaction).Status);
+            var detail = FuelSite.Admin(_host, "api/Transaction/GetTransactions", new { Guid = FuelSite.Active(t => t.TransactionGuid == transaction).Guid.ToString(), TransactionType = "ActiveTransactionStatus" });
+            Assert.Equal(transaction, (Guid)detail["Guid"]);
+            Assert.Equal("-", (string)detail["PAN"]);
             var indoor = i.Post("ReservePump", new { MobileapplicationId = i.App, SiteId = i.Site.CardAcceptorId, PumpNumber = 0 });
             Assert.Equal("success", (string)indoor["Status"]);
             Assert.Equal("INDOOR_RESERVED", FuelSite.Active(t => t.TransactionMatchCode == (string)indoor["TransactionMatchCode"]).Status);

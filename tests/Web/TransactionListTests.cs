@@ -69,8 +69,8 @@ namespace MPPA.Tests.Web
             Assert.Equal("AC", (string)row["Article"]);
             Assert.Equal(12.5m, (decimal)row["Quantity"]);
             Assert.Equal(_data.StationName, (string)row["Name"]);
-            // The transaction list names the charging transaction's station too.
-            var listed = TransactionJobData.Json(_data.StaffPortal(_host), "GET", "odata/TransactionView?$filter=Guid eq " + guid)["value"].Single();
+            // The unfiltered transaction list names the charging transaction's station too.
+            var listed = TransactionJobData.Json(_data.StaffPortal(_host), "GET", "odata/TransactionView")["value"].Single(t => (Guid)t["Guid"] == guid);
             Assert.Equal(_data.StationName, (string)listed["Name"]);
         }
 

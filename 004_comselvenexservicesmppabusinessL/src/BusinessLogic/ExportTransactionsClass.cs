@@ -194,7 +194,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     {
                         // If no pump has this terminal and number, product stays empty and the
                         // Product column shows "-".
-                        var pump = dc.Pumps.Where(p => p.TerminalGuid == terminal.Guid && p.PumpNumber == item.PumpNumber).FirstOrDefault();
+                        var pump = dc.Pumps.Where(p => p.TerminalGuid == item.TerminalGuid && p.PumpNumber == item.PumpNumber).FirstOrDefault();
 
                         if (null != pump)
                         {

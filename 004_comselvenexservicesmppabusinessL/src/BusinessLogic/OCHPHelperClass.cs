@@ -76,12 +76,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         }
 
         /// <summary>
-        /// Uploads the charge detail records kept in OCHPCdrInfoes, each with status "new" and its
-        /// Guid as CdrId.
+        /// Uploads the charge detail records kept in OCHPCdrInfoes that were not uploaded yet, each with
+        /// status "new" and its Guid as CdrId, and marks them uploaded.
         /// </summary>
         public Task<AddCDRsResponse> AddCdr()
         {
-            List<OCHPCdrInfo> cdrInfos = _context.OCHPCdrInfoes.ToList();
+            List<OCHPCdrInfo> cdrInfos = _context.OCHPCdrInfoes.Where(c => !c.Uploaded).ToList();
 
             AddCDRsRequest request = new AddCDRsRequest();
             request.cdrInfoArray = cdrInfos.Select(ToCDRInfo).ToArray();
@@ -90,7 +90,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 using (OCHP_14Client client = new OCHP_14Client(OCHPEndpoint))
                 {
-                    return ((OCHP_14)client).AddCDRs(request);
+                    AddCDRsResponse response = ((OCHP_14)client).AddCDRs(request);
+                    cdrInfos.ForEach(c => c.Uploaded = true);
+                    _context.SaveChanges();
+                    return response;
                 }
             });
         }

@@ -116,7 +116,8 @@ namespace com.selvenex.services.mppa.datamodel
             modelBuilder.Entity<Mandator>().ToTable("Mandators").HasKey(x => x.Guid);
             modelBuilder.Entity<MandatorFunction>().ToTable("MandatorFunctions").HasKey(x => new { x.MandatorGuid, x.FunctionId });
             modelBuilder.Entity<MandatorProductLink>().ToTable("MandatorProductLinks").HasKey(x => x.Guid);
-            modelBuilder.Entity<MixedTransactionsView>().ToTable("MixedTransactionsView").HasKey(x => x.Guid);
+            // An active transaction's row shares its Guid with the transaction's row.
+            modelBuilder.Entity<MixedTransactionsView>().ToTable("MixedTransactionsView").HasKey(x => new { x.Guid, x.TransactionType });
             modelBuilder.Entity<ModulePermission>().ToTable("ModulePermissions").HasKey(x => x.Guid);
             modelBuilder.Entity<Notification>().ToTable("Notifications").HasKey(x => x.Guid);
             modelBuilder.Entity<OCHPCdrInfo>().ToTable("OCHPCdrInfoes").HasKey(x => x.Guid);

@@ -17,6 +17,7 @@ namespace com.selvenex.services.mppa.datamodel
         public Guid Guid { get; set; }
         public string HouseNumber { get; set; }
         public string MaxSocketPower { get; set; }
+        public bool Uploaded { get; set; }
         public string ZipCode { get; set; }
     }
 }
