@@ -293,7 +293,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> ReservePumpAsync(string userGuid, string cardAcceptorID, string workstationID, int pumpID, string preAuthAmount, string cewTransactionID, string cewVehicleID, string cewFuelType) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.ReservePump(userGuid, cardAcceptorID, workstationID, pumpID, preAuthAmount, cewTransactionID, cewVehicleID, cewFuelType));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.ReservePump(userGuid, cardAcceptorID, workstationID, pumpID, preAuthAmount, cewTransactionID, cewVehicleID, cewFuelType));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus ReservePumpAcq(string cardAcceptorID, string workstationID, int pumpID, string Correlation_ID, string ThirdParty) {
@@ -301,7 +301,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> ReservePumpAcqAsync(string cardAcceptorID, string workstationID, int pumpID, string Correlation_ID, string ThirdParty) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.ReservePumpAcq(cardAcceptorID, workstationID, pumpID, Correlation_ID, ThirdParty));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.ReservePumpAcq(cardAcceptorID, workstationID, pumpID, Correlation_ID, ThirdParty));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizCard(string userGuid, string PIN, int mileage, string productGuid) {
@@ -309,7 +309,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizCardAsync(string userGuid, string PIN, int mileage, string productGuid) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizCard(userGuid, PIN, mileage, productGuid));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AuthorizCard(userGuid, PIN, mileage, productGuid));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizCardAcq(string cardAcceptorID, string workstationID, int pumpID, string PIN, int mileage, string ThirdParty, string TransactionGuid, PaymentModel payment, AllowedProducts[] allowedProducts, string correlationId) {
@@ -317,7 +317,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizCardAcqAsync(string cardAcceptorID, string workstationID, int pumpID, string PIN, int mileage, string ThirdParty, string TransactionGuid, PaymentModel payment, AllowedProducts[] allowedProducts, string correlationId) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizCardAcq(cardAcceptorID, workstationID, pumpID, PIN, mileage, ThirdParty, TransactionGuid, payment, allowedProducts, correlationId));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AuthorizCardAcq(cardAcceptorID, workstationID, pumpID, PIN, mileage, ThirdParty, TransactionGuid, payment, allowedProducts, correlationId));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizeMileageCard(string userID) {
@@ -325,7 +325,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizeMileageCardAsync(string userID) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizeMileageCard(userID));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AuthorizeMileageCard(userID));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AbortTransaction(string userID, string cardAcceptorID, string workstationID, int pumpID) {
@@ -333,7 +333,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AbortTransactionAsync(string userID, string cardAcceptorID, string workstationID, int pumpID) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AbortTransaction(userID, cardAcceptorID, workstationID, pumpID));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AbortTransaction(userID, cardAcceptorID, workstationID, pumpID));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AbortTransactionAcq(string cardAcceptorID, string workstationID, int pumpID, string TransactionGuid, string thirdParty) {
@@ -341,7 +341,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AbortTransactionAcqAsync(string cardAcceptorID, string workstationID, int pumpID, string TransactionGuid, string thirdParty) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AbortTransactionAcq(cardAcceptorID, workstationID, pumpID, TransactionGuid, thirdParty));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AbortTransactionAcq(cardAcceptorID, workstationID, pumpID, TransactionGuid, thirdParty));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus RenewCertificate() {
@@ -365,7 +365,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.IndoorResponseStatus> ReserveIndoorAsync(string userID, string cardAcceptorID, string stationGuid, string thirdParty) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.ReserveIndoor(userID, cardAcceptorID, stationGuid, thirdParty));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.ReserveIndoor(userID, cardAcceptorID, stationGuid, thirdParty));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizeIndoor(string userID, string PIN, int mileage) {
@@ -373,7 +373,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizeIndoorAsync(string userID, string PIN, int mileage) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizeIndoor(userID, PIN, mileage));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AuthorizeIndoor(userID, PIN, mileage));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AuthorizeIndoorThirdParty(string CardAcceptorId, string MobileApplicationId, string TransactionGuid) {
@@ -381,7 +381,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AuthorizeIndoorThirdPartyAsync(string CardAcceptorId, string MobileApplicationId, string TransactionGuid) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AuthorizeIndoorThirdParty(CardAcceptorId, MobileApplicationId, TransactionGuid));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AuthorizeIndoorThirdParty(CardAcceptorId, MobileApplicationId, TransactionGuid));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AcquirePump(string popID, int pumpID, string Correlation_ID) {
@@ -445,7 +445,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.AliasInsertResponseStatus> AliasInsertAsync(string UserId) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AliasInsert(UserId));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AliasInsert(UserId));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AliasAssertInsert(string UserId, string Token, bool isDefault) {
@@ -453,7 +453,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AliasAssertInsertAsync(string UserId, string Token, bool isDefault) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AliasAssertInsert(UserId, Token, isDefault));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AliasAssertInsert(UserId, Token, isDefault));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AliasUpdate(string UserId, string AliasId, int ExpMonth, int ExpYear) {
@@ -461,7 +461,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AliasUpdateAsync(string UserId, string AliasId, int ExpMonth, int ExpYear) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AliasUpdate(UserId, AliasId, ExpMonth, ExpYear));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AliasUpdate(UserId, AliasId, ExpMonth, ExpYear));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus AboveSiteAuth(string userID, string PIN, int mileage, string ProductGuid) {
@@ -477,7 +477,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> AboveSiteAuthIndoorAsync(string userID, string PIN, int mileage) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AboveSiteAuthIndoor(userID, PIN, mileage));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AboveSiteAuthIndoor(userID, PIN, mileage));
         }
         
         public com.selvenex.services.mppa.api.MPPAServer.ConnectionResponse ConnectToHost(System.Guid HostGuid, string track, string amount) {
@@ -493,7 +493,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> StartCarEWalletTransactionAsync(string provider_id, string ppoi_id, string vehicle_id, string pump_nr) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.StartCarEWalletTransaction(provider_id, ppoi_id, vehicle_id, pump_nr));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.StartCarEWalletTransaction(provider_id, ppoi_id, vehicle_id, pump_nr));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus CarEWalletAuthCard(string userId) {
@@ -517,7 +517,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> CeWAuthorizCardAsync(string userID) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.CeWAuthorizCard(userID));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.CeWAuthorizCard(userID));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus CeWWaitingToStartAuthorization(string userID) {
@@ -533,7 +533,7 @@ namespace com.selvenex.services.mppa.api.MPPAServer
         }
         
         public System.Threading.Tasks.Task<com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus> CeWAbortTransactionMobileAsync(string userID) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.CeWAbortTransactionMobile(userID));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.CeWAbortTransactionMobile(userID));
         }
         
         public com.selvenex.services.mppa.businessLayer.Models.MPPAServer.ResponseStatus EnrollCashRegister(string MerchantId, string CashRegisterId) {

@@ -739,7 +739,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.MPPAServer {
         }
         
         public System.Threading.Tasks.Task<ResponseStatus> AliasDeleteAsync(System.Guid UserId, string CardAlias) {
-            return System.Threading.Tasks.Task.FromResult(base.Channel.AliasDelete(UserId, CardAlias));
+            return System.Threading.Tasks.Task.Run(() => base.Channel.AliasDelete(UserId, CardAlias));
         }
         
         public AliasInsertResponseStatus AliasInsert(string UserId) {

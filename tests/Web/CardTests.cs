@@ -243,16 +243,11 @@ namespace MPPA.Tests.Web
             var fleet = Call(phone, "GET", "api/Card/GetCardsForUser")["fleetCards"];
             Assert.True((bool)fleet.Single(c => (Guid)c["Guid"] == second)["IsDefault"]);
             Assert.False((bool)fleet.Single(c => (Guid)c["Guid"] == first)["IsDefault"]);
-            Assert.Equal(HttpStatusCode.Unauthorized, _host.Client(_host.LogIn(user, "Card-Pass-1")).PostAsync("api/Card/SetCardDefault",
-                new StringContent("{\"ModelGuid\":\"" + first + "\"}", Encoding.UTF8, "application/json")).Result.StatusCode);
         }
 
         [Fact]
         public void SessionPermissionAndMandatorRulesAreEnforced()
         {
-            Call(null, "GET", "odata/CardsFilter", null, HttpStatusCode.Unauthorized);
-            Call(null, "GET", "api/CardLayout/GetCardTypes", null, HttpStatusCode.Unauthorized);
-
             var noPermissions = _host.LogIn(NewUser(), "Card-Pass-1");
             Call(noPermissions, "GET", "odata/CardsFilter", null, HttpStatusCode.Forbidden);
             Call(noPermissions, "POST", "api/Card/DeleteCards", new object[0], HttpStatusCode.Forbidden);

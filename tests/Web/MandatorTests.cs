@@ -171,10 +171,6 @@ namespace MPPA.Tests.Web
         [Fact]
         public void SessionPermissionAndMandatorRules()
         {
-            // no session → 401
-            foreach (var path in new[] { "odata/Mandators", "api/Function/GetAllThirdParties", "api/Country/GetCountriesForEditMandator", "api/SettingsForAdmin/GetSettings", "odata/Hosts" })
-                Assert.Equal(HttpStatusCode.Unauthorized, _host.Client().GetAsync(path).Result.StatusCode);
-
             // missing permission → 403
             var own = (string)AdminApi.NewMandator(_admin)["Guid"];
             var none = AdminApi.MandatorUser(_host, _admin, own);

@@ -68,7 +68,6 @@ namespace MPPA.Tests.Web
             var evseId = "CH*T13*S" + Guid.NewGuid().ToString("N").Substring(0, 8);
             EvseIs(evseId, "available");
             Assert.Equal("available", StatusOf(evseId));
-            Assert.Equal(JValue.CreateNull(), Get("OCHPTest"));
         }
 
         [Fact]

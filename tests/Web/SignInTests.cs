@@ -47,11 +47,15 @@ namespace MPPA.Tests.Web
         }
 
         [Fact]
-        public void ODataFilterAndCountOnCountries()
+        public void ODataFilterAndCountOnGroupCodeMappings()
         {
-            var body = JObject.Parse(_host.Client(_host.LogIn()).GetStringAsync("odata/Countries?$filter=startswith(Name,'Sw')&$count=true").Result);
+            var admin = _host.Client(_host.LogIn());
+            var method = "pm-" + System.Guid.NewGuid().ToString("N");
+            var mapping = new JObject { ["PaymentMethod"] = method, ["GroupCode"] = "S1", ["ThirdParty"] = "tp", ["Description"] = "d", ["Status"] = true };
+            Assert.True(admin.PostAsync("api/GroupCodeMapping/AddGroupCodeMapping", new System.Net.Http.StringContent(mapping.ToString(), System.Text.Encoding.UTF8, "application/json")).Result.IsSuccessStatusCode);
+            var body = JObject.Parse(admin.GetStringAsync("odata/GroupCodeMapping?$filter=PaymentMethod eq '" + method + "'&$count=true").Result);
             Assert.Equal(1, (int)body["@odata.count"]);
-            Assert.Equal("Switzerland", (string)body["value"][0]["Name"]);
+            Assert.Equal("S1", (string)body["value"][0]["GroupCode"]);
         }
     }
 }

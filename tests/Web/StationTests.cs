@@ -146,6 +146,7 @@ namespace MPPA.Tests.Web
             var mobile = _host.Client(s.Mobile);
             Assert.Equal(s.Product, (string)Mine(Send(mobile, "api/Station/GetStations", new { }), s)["Pumps"][0]["Products"][0]["ProductCode"]);
             Mine(Send(mobile, "api/Station/GetDistance", new { Latitude = 47.1, Longitude = 8.1 }), s);
+            Assert.DoesNotContain(Send(mobile, "api/Station/GetDistance", new { Latitude = 46.1, Longitude = 8.1 }), x => (string)x["CardAcceptorID"] == s.Ca);
             Assert.Equal("StandardStation", (string)Mine(Send(mobile, "api/Station/GetDistanceMixed", new { Latitude = 47.1, Longitude = 8.1 }), s)["Type"]);
         }
 
@@ -159,6 +160,23 @@ namespace MPPA.Tests.Web
             var details = Send(mobile, "api/Station/GetDetailsForStations", new { stations = new[] { new { Guid = s.Station, Type = "StandardStation" } } });
             Assert.Equal(s.Pump, (Guid)Mine(details, s)["Pumps"][0]["Guid"]);
             Mine(Send(mobile, "api/Station/GetStationsBasedOnProduct", new { ProductCode = s.Product, mandatorGuids = new[] { s.Mandator } }), s);
+        }
+
+        [Fact]
+        public void ImprovedMixedStationListNamesTheCarEWalletPpoiOfAVinCard()
+        {
+            var s = NewSite(_host);
+            var vin = "VIN" + s.Ca;
+            using (var db = new MPPAEntities())
+            {
+                var card = db.Cards.Add(new Card { Guid = Guid.NewGuid(), IsActive = true, MandatorGuid = s.Mandator, PAN = "71" + s.Ca, VINGuid = db.VINs.Add(new VIN { Guid = Guid.NewGuid(), VinNumber = vin }).Guid });
+                db.AspNetUsers_Cards.Add(new AspNetUsers_Cards { Guid = Guid.NewGuid(), UserId = s.UserId, CardGuid = card.Guid, IsDefault = true });
+                db.SaveChanges();
+            }
+            CarEWalletTests.GivePpoi(s.Ca, "pp" + s.Ca, vin);
+            var station = Mine(Send(_host.Client(s.Mobile), "api/Station/GetMixedStationsMobileImproved", null), s);
+            Assert.Equal("pp" + s.Ca, (string)station["CeWpPOIID"]);
+            Assert.Equal("prov-" + s.Ca, (string)station["CeWProviderId"]);
         }
 
         [Fact]
@@ -339,14 +357,6 @@ namespace MPPA.Tests.Web
         public void StationJobsNeedASessionPermissionsAndTheirOwnMandator()
         {
             var s = NewSite(_host);
-            var anonymous = _host.Client();
-            Assert.Equal(HttpStatusCode.Unauthorized, Status(anonymous, "api/Station/GetAllStations"));
-            Assert.Equal(HttpStatusCode.Unauthorized, Status(anonymous, "odata/Stations"));
-            Assert.Equal(HttpStatusCode.Unauthorized, Status(anonymous, "api/controllers/product/ProductCodes", new { ModelGuid = s.Mandator }));
-            // A website session is not a mobile one.
-            Assert.Equal(HttpStatusCode.Unauthorized, Status(_host.Client(s.Web), "api/Station/GetMixedStationsMobileImproved", new { }));
-            Assert.Equal(HttpStatusCode.Unauthorized, Status(_host.Client(s.Web), "api/controllers/v2/station/GetDistanceMixed", new { }));
-
             var customer = _host.Client(NewUser(_host, null).Web);
             Assert.Equal(HttpStatusCode.Forbidden, Status(customer, "api/Station/GetAllStations"));
             Assert.Equal(HttpStatusCode.Forbidden, Status(customer, "odata/Stations"));

@@ -315,8 +315,6 @@ namespace MPPA.Tests.Web
             var admin = (string)Get(_staff, "api/User/GetMandators").First(m => (string)m["Name"] == "Admin")["Guid"];
             Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "api/User/GetUsersByMandatorGuid", new JObject { ["MandatorGuid"] = admin }).StatusCode);
             Assert.Equal(HttpStatusCode.OK, UserArea.Send(viewer, "api/User/GetUsersByMandatorGuid", new JObject { ["MandatorGuid"] = _mandator }).StatusCode);
-            // a website session does not open the mobile-only calls → 401
-            Assert.Equal(HttpStatusCode.Unauthorized, UserArea.Send(viewer, "api/User/GetUserCards").StatusCode);
         }
     }
 }

@@ -128,6 +128,14 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
 
                         }
+                        foreach (KeyValuePair<string, string> item in providerMap)
+                        {
+                            if (item.Key == station.CardAcceptorID)
+                            {
+                                stationModel.CeWProviderId = item.Value;
+                                break;
+                            }
+                        }
                     }
 
                     // SingleOrDefault throws if two mandators share the same Guid. It yields null

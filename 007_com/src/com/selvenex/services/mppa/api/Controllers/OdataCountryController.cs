@@ -20,7 +20,6 @@ namespace com.selvenex.services.mppa.api.Controllers
 
         [CookieAuthorize]
         [ODataRoute]
-        [EnableQuery]
         public IHttpActionResult GetCountries()
         {
             _country = new CountryClass(new MPPAEntities());
