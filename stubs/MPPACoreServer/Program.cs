@@ -46,7 +46,7 @@ namespace MPPACoreServer
     public class Tx
     {
         public Guid Guid = Guid.NewGuid();
-        public string UserId, CardAcceptorId, WorkstationId, ThirdParty, CorrelationId, MatchCode, Status, Order, CeWTransactionId;
+        public string UserId, CardAcceptorId, WorkstationId, ThirdParty, CorrelationId, MatchCode, Status, Order;
         public int? Pump;
         public decimal Amount;
     }
@@ -225,14 +225,14 @@ namespace MPPACoreServer
             var answer = Reserve(tx, "Mobile");
             if (tx.Status != "PUMP_RESERVED")
                 return answer;
-            tx.CeWTransactionId = CarEWalletStart(request);
-            if (tx.CeWTransactionId == null)
+            var id = CarEWalletStart(request);
+            if (id == null)
             {
                 Finish(tx, "ABORTED", "ABORTED", null);
                 return Status(false, "Mobile", "1005");
             }
-            Execute("update \"TransactionActiveStatus\" set \"CeWTransactionID\" = @i where \"TransactionGuid\" = @g", "i", tx.CeWTransactionId, "g", tx.Guid);
-            Execute("update \"Transactions\" set \"CeWTransactionID\" = @i where \"Guid\" = @g", "i", tx.CeWTransactionId, "g", tx.Guid);
+            Execute("update \"TransactionActiveStatus\" set \"CeWTransactionID\" = @i where \"TransactionGuid\" = @g", "i", id, "g", tx.Guid);
+            Execute("update \"Transactions\" set \"CeWTransactionID\" = @i where \"Guid\" = @g", "i", id, "g", tx.Guid);
             return answer;
         }
 
@@ -273,16 +273,12 @@ namespace MPPACoreServer
 
         static bool VeltatroToken(string site, string token)
         {
-            var known = false;
-            Query("select 1 from \"Stations\" s join \"Terminals\" t on t.\"StationGuid\" = s.\"Guid\" where s.\"CardAcceptorID\" = @c and t.\"CertificateThumbprint\" = @a", row => known = true, "c", site, "a", token);
-            return known;
+            return Exists("select 1 from \"Stations\" s join \"Terminals\" t on t.\"StationGuid\" = s.\"Guid\" where s.\"CardAcceptorID\" = @c and t.\"CertificateThumbprint\" = @a", "c", site, "a", token);
         }
 
         static bool SiteKnown(string cardAcceptorId)
         {
-            var known = false;
-            Query("select 1 from \"Stations\" where \"CardAcceptorID\" = @c", row => known = true, "c", cardAcceptorId);
-            return known;
+            return Exists("select 1 from \"Stations\" where \"CardAcceptorID\" = @c", "c", cardAcceptorId);
         }
 
         static object Abort(Tx tx, string style)
@@ -556,6 +552,13 @@ namespace MPPACoreServer
                 using (var command = Command(db, sql, parameters))
                     return command.ExecuteNonQuery();
             }
+        }
+
+        static bool Exists(string sql, params object[] parameters)
+        {
+            var found = false;
+            Query(sql, row => found = true, parameters);
+            return found;
         }
 
         static void Query(string sql, Action<Dictionary<string, object>> onRow, params object[] parameters)
