@@ -38,7 +38,7 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
 
         public MixedTransactionsView Find(Guid id)
         {
-            throw new NotSupportedException();
+            return _db.MixedTransactionsViews.Find(id);
         }
     }
 }

@@ -24,7 +24,9 @@
 //   POST /control/amount?key=K&amount=A  the station reports the amount of transaction K: a started filling ends
 //        (TRIGGER_PULLED, COMPLETED, RECEIPT_RECEIVED, receipt written, pump free); an indoor purchase waits for the
 //        phone's authorization (WAITING_FOR_MOBILEAUTH_RESPONSE). The transaction gets the pump's first linked
-//        product (code, unit price, unit measure) and the mandator's currency.
+//        product (code, unit price, unit measure) and the mandator's currency. A third party's filling released with
+//        no amount (MaxAmount 0) is post-paid: it stops at COMPLETED, and AuthorizCardAcq for it is the payment
+//        (declined unless approved), after which it ends as above.
 // Run until killed: mono stubs/MPPACoreServer/bin/MPPACoreServer.exe
 using System;
 using System.Collections.Generic;
@@ -49,6 +51,7 @@ namespace MPPACoreServer
         public string UserId, CardAcceptorId, WorkstationId, ThirdParty, CorrelationId, MatchCode, Status, Order;
         public int? Pump;
         public decimal Amount;
+        public bool PostPaid;
     }
 
     public static class Program
@@ -103,8 +106,12 @@ namespace MPPACoreServer
             {
                 var tx = BySite(P(r, "cardAcceptorID"), I(r, "pumpID"), P(r, "TransactionGuid"), P(r, "ThirdParty"));
                 var limit = r.Descendants().FirstOrDefault(e => e.Name.LocalName == "MaxAmount");
+                var style = P(r, "correlationId") != null ? "Pop" : "Partner";
+                if (tx != null && tx.Status == "COMPLETED")
+                    return PayCompleted(tx, style);
                 if (tx != null && limit != null && D(limit.Value) > 0) tx.Amount = D(limit.Value);
-                return Authorize(tx, P(r, "correlationId") != null ? "Pop" : "Partner", false);
+                if (tx != null && tx.Status == "PUMP_RESERVED") tx.PostPaid = style == "Partner" && (limit == null || D(limit.Value) == 0);
+                return Authorize(tx, style, false);
             });
             On(host, "SendVeltatroPaymentForThirdParty", r => Authorize(Active.FirstOrDefault(t => t.CardAcceptorId == P(r, "TSNumber") && t.ThirdParty == P(r, "ThirdParty")), "Partner", false, I(r, "PumpNo")));
             On(host, "AuthorizeIndoorThirdParty", r => Authorize(BySite(P(r, "CardAcceptorId"), null, P(r, "TransactionGuid"), P(r, "MobileApplicationId")), "Partner", true));
@@ -216,6 +223,15 @@ namespace MPPACoreServer
                 }
                 Step(tx, "STARTED");
             }
+            return Status(true, style, "000");
+        }
+
+        // A post-paid filling that stopped at COMPLETED is paid (declined unless approved) and then ends.
+        static object PayCompleted(Tx tx, string style)
+        {
+            if (Approved(tx.Guid.ToString(), tx.CorrelationId) == null)
+                return Status(false, style, "1005");
+            Finish(tx, "SUCCEEDED", "RECEIPT_RECEIVED", Receipt(tx));
             return Status(true, style, "000");
         }
 
@@ -529,6 +545,8 @@ namespace MPPACoreServer
                     Step(tx, "TRIGGER_PULLED");
                     Step(tx, "COMPLETED");
                 }
+                if (tx.PostPaid)
+                    return tx.Guid + " " + tx.Status;
                 Finish(tx, "SUCCEEDED", "RECEIPT_RECEIVED", Receipt(tx));
             }
             return tx.Guid + " " + tx.Status;

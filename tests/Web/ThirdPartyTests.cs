@@ -107,6 +107,25 @@ namespace MPPA.Tests.Web
         }
 
         [Fact]
+        public void CardTransactionPaysAPostPaidFillingOnceApproved()
+        {
+            var i = NewIntegrator();
+            var transaction = Reserve(i, 2);
+            FuelSite.Core("approve", "key=" + transaction);
+            Assert.Equal("success", (string)i.Post("ReleasePump", Tx(i, 2, transaction, new { PaymentToken = "pay" }))["Status"]);
+            FuelSite.Core("amount", "key=" + transaction + "&amount=20.50");
+            Assert.Equal("COMPLETED", FuelSite.Active(t => t.TransactionGuid == transaction).Status);
+            var card = new { MobileApplicationId = i.App, SiteId = i.Site.CardAcceptorId, PumpNumber = 2, TransactionGuid = transaction.ToString(), Payment = new { PaymentToken = "pay" }, Amount = 20.50 };
+            Assert.Equal("1005", (string)i.Post("CardTransaction", card)["Code"]);
+            FuelSite.Core("approve", "key=" + transaction);
+            var answer = i.Post("CardTransaction", card);
+            Assert.Equal("success", (string)answer["Status"]);
+            Assert.Equal(transaction, (Guid)answer["TransactionGuid"]);
+            using (var db = new MPPAEntities())
+                Assert.Contains("Betrag 20.50", db.Transactions.Single(t => t.Guid == transaction).Receipt);
+        }
+
+        [Fact]
         public void AbortEndsTheReservation()
         {
             var i = NewIntegrator();

@@ -1007,6 +1007,16 @@ namespace com.selvenex.services.mppa.api.Controllers
                             ResponseStatus serverResponseStatus = new ResponseStatus();
                             try
                             {
+                                serverResponseStatus = await mppaServices.AuthorizCardAcqAsync(cardTransactionModel.SiteId,
+                                                                    terminal.WorkstationID,
+                                                                    cardTransactionModel.PumpNumber,
+                                                                    string.Empty,
+                                                                    -1,
+                                                                    cardTransactionModel.MobileApplicationId,
+                                                                    cardTransactionModel.TransactionGuid,
+                                                                    payment,
+                                                                    null,
+                                                                    null);
                             }
                             catch (Exception ex)
                             {
