@@ -133,12 +133,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
                 response.Add(new JProperty("success", "false"));
                 response.Add(new JProperty("message", "profile.ErrorAdding"));
-                response.Add(new JProperty("exception", e.InnerException.ToString()));
+                response.Add(new JProperty("exception", e.InnerException?.ToString()));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("AspNetRole/AddNewRole");
                 Log.WebAPI.Error("An error occured at adding a new class.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
 
             }
@@ -199,12 +199,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
                 response.Add(new JProperty("success", "false"));
                 response.Add(new JProperty("message", "profile.ErrorAdding"));
-                response.Add(new JProperty("exception", e.InnerException.ToString()));
+                response.Add(new JProperty("exception", e.InnerException?.ToString()));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("AspNetRole/AddNewRoleIfNotGlobalAdmin");
                 Log.WebAPI.Error("An error occured at adding a new role.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
 
             }
@@ -239,7 +239,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("AspNetRole/UpdateRoleIfNotGlobalAdmin");
                 Log.WebAPI.Error("An error occured at updating a role.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
 
             }
@@ -293,7 +293,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("AspNetRole/UpdateRole");
                 Log.WebAPI.Error("An error occured at updating a role.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
 
             }
@@ -321,7 +321,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("AspNetRole/AddRolePermission");
                 Log.WebAPI.Error("An error occured at adding a role permission.");
                 Log.WebAPI.Error("Message:" + exception.Message);
-                Log.WebAPI.Error("Inner Exception:" + exception.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + exception.InnerException?.ToString());
             }
             return roleModulePermission;
         }
@@ -360,7 +360,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     Log.WebAPI.Error("AspNetRole/DeleteRolePermissionByRoleId");
                     Log.WebAPI.Error("An error occured at deleting a role permission.");
                     Log.WebAPI.Error("Message:" + exception.Message);
-                    Log.WebAPI.Error("Inner Exception:" + exception.InnerException.ToString());
+                    Log.WebAPI.Error("Inner Exception:" + exception.InnerException?.ToString());
                     return response;
                 }
             }
@@ -398,7 +398,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     Log.WebAPI.Error("AspNetRole/DeleteRolePermissionByGuid");
                     Log.WebAPI.Error("An error occured at deleting a role permission.");
                     Log.WebAPI.Error("Message:" + exception.Message);
-                    Log.WebAPI.Error("Inner Exception:" + exception.InnerException.ToString());
+                    Log.WebAPI.Error("Inner Exception:" + exception.InnerException?.ToString());
                     return response;
                 }
             }
@@ -449,7 +449,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("AspNetRole/EditRolePermission");
                 Log.WebAPI.Error("An error occured at editing a role permission.");
                 Log.WebAPI.Error("Message:" + exception.Message);
-                Log.WebAPI.Error("Inner Exception:" + exception.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + exception.InnerException?.ToString());
                 return response;
             }
         }
@@ -480,7 +480,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("AspNetRole/AddRolePermission");
                 Log.WebAPI.Error("An error occured at adding a role permission.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
 
@@ -522,7 +522,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("AspNetRole/DeleteRole");
                 Log.WebAPI.Error("An error occured at deleting a role.");
                 Log.WebAPI.Error("Message:" + exception.Message);
-                Log.WebAPI.Error("Inner Exception:" + exception.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + exception.InnerException?.ToString());
                 return response;
             }
         }
