@@ -150,6 +150,7 @@ namespace MPPA.Tests.Web
             var type = Db(db => db.CardSystemTypes.Single(t => t.Description == "LoyaltyCard").Guid);
             Assert.True((bool)Call(_admin, "PUT", "odata/Cards(" + card + ")", CardBody((string)read["Number"] + "9", user, type))["Success"]);
             Assert.Equal((string)read["Number"] + "9", (string)Call(_admin, "GET", "odata/Cards(" + card + ")")["Number"]);
+            Assert.Single(Directory.GetFiles(Path.Combine(HostFixture.RunDir, "mail"), "*.eml").Select(File.ReadAllText).Where(m => m.Contains("Subject: Your card") && m.Contains("<" + user + ">")));
 
             Assert.Equal("cards.DeactiveCardWithUser", (string)Call(_admin, "DELETE", "odata/Cards(" + card + ")")["Message"]);
             Assert.False((bool)Call(_admin, "GET", "odata/Cards(" + card + ")")["IsActive"]);

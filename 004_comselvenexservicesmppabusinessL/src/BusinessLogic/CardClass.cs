@@ -381,11 +381,11 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 return response;
             }
 
-            _unitOfWork.CardRepository.Add(cardDb); 
-            _unitOfWork.Save();
-
             try 
             {
+                _unitOfWork.CardRepository.Add(cardDb); 
+                _unitOfWork.Save();
+
                 if (card.UsersList != null && card.UsersList.Count() > 0)
                 {
                     foreach (UsersFromCardModel user in card.UsersList)
@@ -671,7 +671,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 AspNetUser userDB = _unitOfWork.UserRepository.GetAll().Where(u => u.Id == user.UserId).SingleOrDefault();
                 if (userDB != null)
                 {
-                    if (!user.IsDefault)
+                    if (!user.IsDefault && !cardModel.UsersList.Any(u => u.UserId == userDB.Id))
                     {
                         userDB.NumberOfCards = userDB.NumberOfCards - 1;
                         _unitOfWork.Save();
@@ -701,7 +701,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
             foreach (AspNetUsers_Cards user in cardsUsers)
             {
-                if (!user.IsDefault)
+                if (!user.IsDefault && !cardModel.UsersList.Any(x => x.UserId == user.UserId))
                 {
                     _unitOfWork.AspNetUsers_CardsRepository.Delete(user);
                 }
@@ -1173,7 +1173,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     EnableSsl = mailSettings.Smtp.Network.EnableSsl,
                     DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
-                    Credentials = new System.Net.NetworkCredential(mailAddressFrom.Address, password)
+                    Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? mailAddressFrom.Address : mandator.SmtpUsername, password)
                 };
             }
 
@@ -1200,7 +1200,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         {
             string toReplace = mandator.RegisterUserEmailBody;
             string bodyParsed = toReplace.Replace("%n%", HttpUtility.HtmlEncode(lastName))
-                        .Replace("%p%", HttpUtility.HtmlEncode(passwordHash))
+                        .Replace("%p%", string.Empty)
                         .Replace("%u%", HttpUtility.HtmlEncode(userName))
                         .Replace("%e%", HttpUtility.HtmlEncode(email));
             return bodyParsed;
