@@ -170,12 +170,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 obj.Add(new JProperty("success", "false"));
                 obj.Add(new JProperty("message", "There is an error in editing the card layout details."));
-                obj.Add(new JProperty("exception", e.InnerException.ToString()));
+                obj.Add(new JProperty("exception", Convert.ToString(e.InnerException)));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("CardLayout/EditCardLayoutDerecated");
                 Log.WebAPI.Error("There is an error in editing the card layout details.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException);
 
                 return obj;
             }
@@ -206,12 +206,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 obj.Add(new JProperty("success", "false"));
                 obj.Add(new JProperty("message", "There is an error in deleting the card layout"));
-                obj.Add(new JProperty("exception", e.InnerException.ToString()));
+                obj.Add(new JProperty("exception", e.InnerException?.ToString()));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("CardLayout/DeleteCardLayout");
                 Log.WebAPI.Error("There is an error in deleting the card layout");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
 
                 return obj;
             }
@@ -334,7 +334,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     Log.WebAPI.Error("CardLayout/CreateCardLayout");
                     Log.WebAPI.Error("There was a problem adding the Card Layout");
                     Log.WebAPI.Error("Message:" + e.Message);
-                    Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                    Log.WebAPI.Error("Inner Exception:" + e.InnerException);
 
                     return obj;
                 }
@@ -483,7 +483,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     Log.WebAPI.Error("CardLayout/EditCardLayout");
                     Log.WebAPI.Error("An error occured at editing a card layout.");
                     Log.WebAPI.Error("Message:" + e.Message);
-                    Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                    Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                     return obj;
                 }
 
@@ -547,7 +547,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("CardLayout/RemoveCardLayout");
                 Log.WebAPI.Error("An error occured at deleting a card layout.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return obj;
             }
         }
