@@ -87,12 +87,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 json.Add(new JProperty("success", "false"));
                 json.Add(new JProperty("message", "An error occured at adding new card layout settings."));
-                json.Add(new JProperty("exception", e.InnerException.ToString()));
+                json.Add(new JProperty("exception", e.InnerException?.ToString()));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("CardLayoutSetting/AddCardLayoutSettings");
                 Log.WebAPI.Error("An error occured at adding new card layout settings.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return json;
             }
         }
@@ -142,12 +142,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 json.Add(new JProperty("success", "false"));
                 json.Add(new JProperty("message", "An error occured at editing card layout settings details."));
-                json.Add(new JProperty("exception", e.InnerException.ToString()));
+                json.Add(new JProperty("exception", e.InnerException?.ToString()));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("CardLayoutSetting/EditCardLayoutSettings");
                 Log.WebAPI.Error("An error occured at editing card layout settings details.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return json;
             }
         }
@@ -173,12 +173,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 json.Add(new JProperty("success", "false"));
                 json.Add(new JProperty("message", "An error occured at deleting card layout settings."));
-                json.Add(new JProperty("exception", e.InnerException.ToString()));
+                json.Add(new JProperty("exception", e.InnerException?.ToString()));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("CardLayoutSetting/DeleteCardLayoutSettings");
                 Log.WebAPI.Error("An error occured at deleting card layout settings.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return json;
             }
         }
