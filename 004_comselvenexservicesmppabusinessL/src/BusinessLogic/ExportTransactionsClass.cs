@@ -598,8 +598,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 }
                 else
                 {
-                    // The credential user name is the sender address, not SmtpUsername.
-                    // SmtpUsername only decides which branch is taken.
+                    // The credential user name is SmtpUsername, or the sender address when
+                    // SmtpUsername is empty.
                     client = new SmtpClient
                     {
                         Host = theChosenOne.SmtpHost,
@@ -607,7 +607,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         EnableSsl = mailSettings.Smtp.Network.EnableSsl,
                         DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                         UseDefaultCredentials = false,
-                        Credentials = new NetworkCredential(FromAddr.Address, password)
+                        Credentials = new NetworkCredential(string.IsNullOrEmpty(theChosenOne.SmtpUsername) ? FromAddr.Address : theChosenOne.SmtpUsername, password)
                     };
                 }
 
