@@ -82,7 +82,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 result.Add(new JProperty("success", "false"));
                 result.Add(new JProperty("message", "groupCodeMapping.ErrorAddGroupCode"));
-                result.Add(new JProperty("exception", ex.InnerException.ToString()));
+                result.Add(new JProperty("exception", ex.InnerException?.ToString()));
 
                 return result;
             }
@@ -124,7 +124,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 result.Add(new JProperty("success", "false"));
                 result.Add(new JProperty("message", "groupCodeMapping.ErrorDeleteGroupCode"));
-                result.Add(new JProperty("exception", ex.InnerException.ToString()));
+                result.Add(new JProperty("exception", ex.InnerException?.ToString()));
 
                 return result;
             }
@@ -185,7 +185,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 result.Add(new JProperty("success", "false"));
                 result.Add(new JProperty("message", "groupCodeMapping.ErrorEditGroupCode"));
-                result.Add(new JProperty("exception", ex.InnerException.ToString()));
+                result.Add(new JProperty("exception", ex.InnerException?.ToString()));
 
                 return result;
             }
