@@ -31,6 +31,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // Builds the full view of one host: its connection settings, its products, and for
             // each product its mandator links with the mandator's name.
             Host host = _unitOfWork.HostRepository.GetAll().Where(h => h.Guid == key).FirstOrDefault();
+            if (host == null)
+                return null;
 
             HostModel _host = new HostModel();
 
@@ -215,6 +217,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         {
             ResponseObject _response = new ResponseObject();
             Host host = _unitOfWork.HostRepository.Find(hostGuid);
+            if (host == null)
+            {
+                _response.Success = false;
+                _response.Message = "hosts.ErrorDeleteHost";
+                return _response;
+            }
             // A host that any card layout still points at is never deleted. Card layouts are
             // checked before anything is removed.
             IQueryable<CardLayout> DBcardLayout = _unitOfWork.CardLayoutRepository.GetAll().Where(cL => cL.HostGuid == hostGuid);
@@ -259,7 +267,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     logger.Log.WebAPI.Error("Host/DeleteHost");
                     logger.Log.WebAPI.Error("There is an error at deleting this host.");
                     logger.Log.WebAPI.Error("Message:" + ex.Message);
-                    logger.Log.WebAPI.Error("Inner Exception:" + ex.InnerException.ToString());
+                    logger.Log.WebAPI.Error("Inner Exception:" + ex.InnerException);
                 }
             }
             else
@@ -289,6 +297,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // the posted ones are inserted with new Guids, so product and link Guids change on
             // every edit.
             Host DBhost = _unitOfWork.HostRepository.GetAll().Where(h => h.Guid == key).FirstOrDefault();
+            if (DBhost == null)
+            {
+                _response.Success = false;
+                _response.Message = "hosts.ErrorEditHost";
+                return _response;
+            }
 
             DBhost.Name = host.Name;
             DBhost.IP = host.IP;
@@ -370,7 +384,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 logger.Log.WebAPI.Error("Host/EditHost");
                 logger.Log.WebAPI.Error("There is an error at editing this host.");
                 logger.Log.WebAPI.Error("Message:" + ex.Message);
-                logger.Log.WebAPI.Error("Inner Exception:" + ex.InnerException.ToString());
+                logger.Log.WebAPI.Error("Inner Exception:" + ex.InnerException);
             }
 
             return _response;
@@ -387,6 +401,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // marked default, the first one returned is used.
             AspNetUser user = _unitOfWork.UserRepository.GetAll().Where(u => u.Id == userId).FirstOrDefault();
             AspNetUsers_Cards userCard = user.AspNetUsers_Cards.Where(c => c.IsDefault == true).FirstOrDefault();
+            if (userCard == null)
+                return null;
             Card card = _unitOfWork.CardRepository.GetAll().Where(c => c.Guid == userCard.Guid).FirstOrDefault();
             CardLayout cardLayout = _unitOfWork.CardLayoutRepository.GetAll().Where(l => l.Guid == card.CardLayoutGuid).FirstOrDefault();
 
