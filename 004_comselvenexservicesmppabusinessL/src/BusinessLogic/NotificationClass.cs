@@ -177,6 +177,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             public NotificationViewModel GetNotification(Guid NotificationGuid)
             {
             var notification = _unitOfWork.NotificationRepository.Find(NotificationGuid);
+                if (notification == null)
+                {
+                    return null;
+                }
                 var active = false;
 
                 // This applies the active window to every message type, unlike the list mapping,
