@@ -178,10 +178,11 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         weekDates.Add(oDate);
                     }
 
-                    // The first point is the baseline of everyone registered up to the first date;
-                    // later points add each day's registrations to it. If the date range is empty,
-                    // FirstOrDefault gives DateTime.MinValue and this one point is still added.
-                    var countByDay = users.Where(u => u.RegistrationTime <= weekDates.FirstOrDefault()).Count();
+                    // The first point is the baseline of everyone registered up to the end of the
+                    // first date; later points add each day's registrations to it. If the date range
+                    // is empty, FirstOrDefault gives DateTime.MinValue and this one point is still added.
+                    var firstDayEnd = weekDates.FirstOrDefault().Date.AddDays(1);
+                    var countByDay = users.Where(u => u.RegistrationTime < firstDayEnd).Count();
                     var dateByDay = new DateObject { Day = weekDates.FirstOrDefault().Day, Month = CheckValueOfMonth(weekDates.FirstOrDefault().Month), Year = weekDates.FirstOrDefault().Year };
                     listWithCountByDay.Add(new RegisteredUsersModelForReport { Date = dateByDay, Count = countByDay });
 
@@ -727,18 +728,18 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     DateTime localDate = uDate.ToLocalTime();
                     transaciton.StartDateTime = localDate;
                 }
-                // Days are keyed by day of month, taken after the conversion to local time.
-                IEnumerable<int> ListOfDays = transactions.Select(c => c.StartDateTime.Value.Day).Distinct(); //list of days who have transactions
+                // Days are keyed by calendar date, taken after the conversion to local time.
+                IEnumerable<DateTime> ListOfDays = transactions.Select(c => c.StartDateTime.Value.Date).Distinct(); //list of days who have transactions
                 foreach (var day in ListOfDays)
                 {
-                    var trDay = transactions.Where(t => t.StartDateTime.Value.Day == day).ToList();
+                    var trDay = transactions.Where(t => t.StartDateTime.Value.Date == day).ToList();
                     foreach (var dayValue in ArrayCountByHour)
                     {
                         int intHour = (int)dayValue;
                         var groupByHour1 = trDay.Where(t => t.StartDateTime.Value.Hour == intHour);
 
                         var count = groupByHour1.Count();
-                        transactionsStat.Add(new StatisticTransactionPerHours { Day = day, Hour = intHour, Count = count });
+                        transactionsStat.Add(new StatisticTransactionPerHours { Day = day.Day, Hour = intHour, Count = count });
 
                     }
                 }
@@ -756,7 +757,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         }
 
         /// <summary>
-        /// Averages transactions per weekday over [StartDate, EndDate). Each day of the month that
+        /// Averages transactions per weekday over [StartDate, EndDate). Each calendar date that
         /// has transactions gives one count, and these counts are averaged per weekday. Unlike the
         /// hourly reports, no local-time conversion is applied here. Weekdays without transactions
         /// are absent from the result.
@@ -771,15 +772,15 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 {
                     var onlyTrsDates = _unitOfWork.TransactionViewRepository.GetAll().Where(t => t.MandatorGuid == StatisticReportModel.MandatorGuid && (t.StartDateTime >= StatisticReportModel.StartDate && t.StartDateTime < StatisticReportModel.EndDate)).Select(t => new { t = t.StartDateTime }).OrderBy(tr => tr.t).ToList();
                     var ArrayCountByDayOfWEek = Enum.GetValues(typeof(DaysPerWeek));
-                    IEnumerable<int> daysInPeriod = onlyTrsDates.Select(t => new { Day = t.t.Value.Day }).Distinct().Select(t => t.Day);
+                    IEnumerable<DateTime> daysInPeriod = onlyTrsDates.Select(t => t.t.Value.Date).Distinct();
                     foreach (var dayValue in ArrayCountByDayOfWEek)
                     {
                         foreach (var day in daysInPeriod)
                         {
-                            int dayInt = Convert.ToInt32(day);
+                            DateTime dayDate = day;
                             // DaysPerWeek member names must match System.DayOfWeek names, because
                             // the two are compared as strings.
-                            var countByDay = onlyTrsDates.Where(t => t.t.Value.DayOfWeek.ToString() == dayValue.ToString() && t.t.Value.Day == dayInt).Count();
+                            var countByDay = onlyTrsDates.Where(t => t.t.Value.DayOfWeek.ToString() == dayValue.ToString() && t.t.Value.Date == dayDate).Count();
                             if (countByDay > 0)
                             {
                                 transactions.Add(new StatisticTransactionsPerDays { DayOfWeek = dayValue.ToString(), Count = countByDay });
