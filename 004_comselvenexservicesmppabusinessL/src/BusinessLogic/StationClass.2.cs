@@ -365,6 +365,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                                                                         .Where(t => t.WorkstationID == newTerminal.OldWorkstationID &&
                                                                                     t.StationGuid == oldStation.Guid)
                                                                        .SingleOrDefault();
+                                if (modifiedTerminal == null)
+                                {
+                                    continue;
+                                }
                                 modifiedTerminal.WorkstationID = newTerminal.WorkstationID;
                                 modifiedTerminal.CertificateThumbprint = newTerminal.CertificateThumbprint;
                                 modifiedTerminal.PetroPointAccess = newTerminal.PetroPointAccess;
