@@ -100,9 +100,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 response.Add(new JProperty("success", "false"));
                 response.Add(new JProperty("message", "stations.FailedToDeleteStation"));
-                // Only the inner exception goes to the client, and it is empty when there is none.
-                // The top-level message is written only to the log.
-                response.Add(new JProperty("exception", ex.InnerException?.ToString() ?? ""));
+                // The client gets an empty exception field.
+                // The message and inner exception are written only to the log.
+                response.Add(new JProperty("exception", ""));
 
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("Station/DeleteStation");
