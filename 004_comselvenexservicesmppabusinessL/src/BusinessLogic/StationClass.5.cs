@@ -185,9 +185,22 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             var t = new Token();
             // The response body must deserialize into Token, whose AccessToken is returned to the
             // caller.
-            t = JsonConvert.DeserializeObject<Token>(responseToken.Content.ToString());
+            if (responseToken.StatusCode != HttpStatusCode.OK || string.IsNullOrEmpty(responseToken.Content))
+            {
+                Log.WebAPI.Debug("CarEWallet GetToken endpoint couldn't be called " + responseToken.StatusCode);
+                return null;
+            }
+            try
+            {
+                t = JsonConvert.DeserializeObject<Token>(responseToken.Content);
+            }
+            catch (JsonException ex)
+            {
+                Log.WebAPI.Debug("CarEWallet GetToken exception " + ex.Message);
+                return null;
+            }
 
-            return t.AccessToken;
+            return t == null ? null : t.AccessToken;
         }
 
         /// <summary>
@@ -199,6 +212,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             var token = GetToken();
 
             Log.WebAPI.Info("CarEWallet PPoI1 accessToken received: " + !string.IsNullOrEmpty(token));
+            if (string.IsNullOrEmpty(token))
+            {
+                return new List<CarEWalletPPoI>().AsQueryable();
+            }
 
             String url = WebConfigurationManager.AppSettings["CeWpPOIURL"] + "?vehicle_identifier=" + vehicle_identifier + "&radius=" + radius;
             Log.WebAPI.Info("CarEWallet PPoI1 URL " + url);
