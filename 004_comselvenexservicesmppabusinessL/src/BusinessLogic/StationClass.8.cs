@@ -28,6 +28,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
                     var mixedResult = new MixedStationShortModel();
                     var stationDetails = _unitOfWork.StationRepository.GetAll().Where(s => s.Guid == station.Guid).FirstOrDefault();
+                    if (stationDetails == null)
+                        continue;
                     if (station.Type == StationTypeEnum.MixtStation.ToString())
                     {
                         mixedResult.ChargingPoints = new List<ChargingPointModel>();
