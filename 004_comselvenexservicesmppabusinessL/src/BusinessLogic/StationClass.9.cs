@@ -355,7 +355,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                                                 // 1.6789 becomes 167.89, then 167, then 1.67. Any
                                                 // NumberOfDecimals other than "2" or "3" leaves
                                                 // UnitPrice unassigned.
-                                                productModel.UnitPrice = ((Math.Truncate(pumpproductlink.Product.UnitPrice.Value * 100)) / 100).ToString();
+                                                productModel.UnitPrice = pumpproductlink.Product.UnitPrice.HasValue ? ((Math.Truncate(pumpproductlink.Product.UnitPrice.Value * 100)) / 100).ToString() : pumpproductlink.Product.UnitPrice.ToString();
                                             }
                                             else if (numberOfDecimals == "3")
                                             {
