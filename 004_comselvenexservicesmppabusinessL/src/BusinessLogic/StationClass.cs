@@ -577,16 +577,17 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // This instance is what the catch block marks as failed if the server call throws
             // before assigning a response.
             ResponseStatus response = new ResponseStatus();
+            bool serverResponded = false;
             MPPAServicesClient client = new MPPAServicesClient();
             try
             {
                 // The server call comes first. The station lookup after it only feeds the log and
                 // does not affect the request.
                 response = client.StartVeltatroSession(TSNumber, AuthToken, user.Id, -1, null);
+                serverResponded = true;
 
-                // The lookup is inside the try. If it throws, even after the server call
-                // succeeded, the catch overwrites Code and Status on the server's response, and
-                // the caller sees a failure.
+                // The lookup is inside the try. If it throws after the server call returned, the
+                // catch only logs it and keeps the server's response.
                 var stationModel = GetStationByCardAcceptorId(TSNumber);
                 Guid guest = Guid.Parse("00000000-0000-0000-0000-000000000000");
 
@@ -606,11 +607,13 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             }
             catch (Exception ex)
             {
-                // Every exception in the try, whether from the server call, the station lookup or
-                // the logging, ends up as failure code 1046. Only the exception message is logged,
-                // without the stack trace.
-                response.Code = "1046";
-                response.Status = ResponseStatusEnum.failure;
+                // An exception before the server responded ends up as failure code 1046. Only the
+                // exception message is logged, without the stack trace.
+                if (!serverResponded)
+                {
+                    response.Code = "1046";
+                    response.Status = ResponseStatusEnum.failure;
+                }
                 Log.Socket.Info("There was an exception when sending message to the server at Start Session " + ex.Message);
             }
 
