@@ -65,6 +65,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         {
             var expireTimeMinutes = TimeSpan.FromMinutes(60);
             var webshopSession = _unitOfWork.TWINTSessionRepository.GetAll().Where(s => s.WebShopSessionID == WebShopSessionID).FirstOrDefault();
+            if (webshopSession == null)
+            {
+                return null;
+            }
             webshopSession.CreationReceiptTime = DateTime.UtcNow;
             webshopSession.ExpirationReceiptTime = DateTime.UtcNow.Add(expireTimeMinutes);
             webshopSession.ReceiptSessionID = Guid.NewGuid().ToString();
