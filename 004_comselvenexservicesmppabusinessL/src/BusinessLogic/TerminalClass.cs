@@ -154,12 +154,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 jobject.Add(new JProperty("success", "false"));
                 jobject.Add(new JProperty("message", "stations.ErrorAddTerminal"));
-                jobject.Add(new JProperty("exception", exception.InnerException.ToString()));
+                jobject.Add(new JProperty("exception", Convert.ToString(exception.InnerException)));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("An error occured at adding a new terminal.");
                 Log.WebAPI.Error("Terminal/AddNewTerminal");
                 Log.WebAPI.Error("Message:" + exception.Message);
-                Log.WebAPI.Error("Inner Exception:" + exception.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + Convert.ToString(exception.InnerException));
                 return jobject;
             }
         }
@@ -217,19 +217,19 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("Terminal/EditTerminal");
                 Log.WebAPI.Error("Please complete all the empty fields.");
                 Log.WebAPI.Error("Message:" + exception.Message);
-                Log.WebAPI.Error("Inner Exception:" + exception.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + Convert.ToString(exception.InnerException));
                 return jobject;
             }
             catch (Exception exception)
             {
                 jobject.Add(new JProperty("success", "false"));
                 jobject.Add(new JProperty("message", "stations.ErrorEditTerminal"));
-                jobject.Add(new JProperty("exception", exception.InnerException.ToString()));
+                jobject.Add(new JProperty("exception", Convert.ToString(exception.InnerException)));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("Terminal/EditTerminal");
                 Log.WebAPI.Error("An error occured at editing a terminal.");
                 Log.WebAPI.Error("Message:" + exception.Message);
-                Log.WebAPI.Error("Inner Exception:" + exception.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + Convert.ToString(exception.InnerException));
                 return jobject;
             }
         }
@@ -281,12 +281,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 jobject.Add(new JProperty("success", "false"));
                 jobject.Add(new JProperty("message", "stations.FailedToDeleteTerminal"));
-                jobject.Add(new JProperty("exception", exception.InnerException.ToString()));
+                jobject.Add(new JProperty("exception", Convert.ToString(exception.InnerException)));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("Terminal/DeleteTerminal");
                 Log.WebAPI.Error("An error occured at deleting a terminal.");
                 Log.WebAPI.Error("Message:" + exception.Message);
-                Log.WebAPI.Error("Inner Exception:" + exception.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + Convert.ToString(exception.InnerException));
                 return jobject;
             }
         }
@@ -374,6 +374,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // Matches the workstation ID across all stations and takes the first row found.
             // PetroPoint access, ping flag, environment and pumps are not filled in.
             Terminal terminalFromDB = _unitOfWork.TerminalRepository.GetAll().Where(t => t.WorkstationID.Equals(workstationId)).ToList().FirstOrDefault();
+            if (terminalFromDB == null)
+            {
+                return null;
+            }
 
             TerminalModel terminal = new TerminalModel
             {
@@ -395,6 +399,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // Both the workstation ID and the station's card acceptor ID must match; the first
             // matching terminal is used.
             Terminal terminalFromDB = _unitOfWork.TerminalRepository.GetAll().Where(t => t.WorkstationID.Equals(workstationId) && t.Station.CardAcceptorID.Equals(cardAcceptorId)).ToList().FirstOrDefault();
+            if (terminalFromDB == null)
+            {
+                return null;
+            }
 
             TerminalModel terminal = new TerminalModel
             {
