@@ -164,7 +164,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                    .FirstOrDefault();
                    // The rename keeps the pair matched. Changing "app1" to "app2" turns "3rd.app1"
                    // into "3rd.app2".
-                   function.FunctionName = "3rd." + thirdPartyModel.MobileApplicationId;
+                   if (function != null) {
+                       function.FunctionName = "3rd." + thirdPartyModel.MobileApplicationId;
+                   }
 
                    oldThirdParty.Username = thirdPartyModel.Username;
                     oldThirdParty.Password = thirdPartyModel.Password;
