@@ -101,6 +101,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             TransactionDetailsResponseModel responseModel = new TransactionDetailsResponseModel();
             Guid transactionGuid = Guid.Parse(transactionGUID);
             Transaction transactions = _context.Transactions.Where(t => t.Guid == transactionGuid).FirstOrDefault();
+            if (transactions == null)
+                return responseModel;
             Terminal terminal = _context.Terminals.Where(t => t.Guid == transactions.TerminalGuid).FirstOrDefault();
             Product Products = new Product();
             if (transactions.PumpNumber == -1)
