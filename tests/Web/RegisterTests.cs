@@ -31,6 +31,7 @@ namespace MPPA.Tests.Web
             var form = new JObject { ["Email"] = withPassword, ["FirstName"] = "W", ["LastName"] = "P", ["Password"] = "Reg-Pass1", ["ConfirmPassword"] = "Reg-Pass1", ["MobileApplicationId"] = UserArea.AppId };
             Assert.Equal("REGISTRATION_SUCCESS", Registered(UserArea.Post(null, "api/User/RegisterCustomerWithPasswordByEmail", form)));
             Assert.Equal("EMAIL_IN_USE", Registered(UserArea.Post(null, "api/User/RegisterCustomerByEmail", new JObject { ["Email"] = withPassword, ["MobileApplicationId"] = UserArea.AppId })));
+            Assert.Equal("EMAIL_IN_USE", Registered(UserArea.Post(null, "api/User/RegisterCustomerByEmail", new JObject { ["Email"] = withPassword.ToUpper(), ["MobileApplicationId"] = UserArea.AppId })));
 
             var customer = UserArea.NewUserName("customer");
             var register = new JObject { ["UserName"] = customer, ["Email"] = customer, ["Password"] = "Reg-Pass1", ["ConfirmPassword"] = "Reg-Pass1", ["MobileApplicationId"] = UserArea.AppId };

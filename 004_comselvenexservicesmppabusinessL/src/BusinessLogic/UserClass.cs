@@ -476,12 +476,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 response.Add(new JProperty("success", "false"));
                 response.Add(new JProperty("message", "users.UniqueNameViolation"));
-                response.Add(new JProperty("exception", e.InnerException.ToString()));
+                response.Add(new JProperty("exception", e.InnerException?.ToString()));
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("User/EditUserDetails");
                 Log.WebAPI.Error("There is an error in saving the user details.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
         }
@@ -583,7 +583,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/AddNewUser");
                 Log.WebAPI.Error("There was a problem in saving the user in database");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
             response.Add(new JProperty("success", "true"));
@@ -643,7 +643,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     Log.WebAPI.Error("User/AddNewUser");
                     Log.WebAPI.Error("There was a problem in saving the user in database");
                     Log.WebAPI.Error("Message:" + e.Message);
-                    Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                    Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                     return response;
                 }
                 response.Add(new JProperty("success", "true"));
@@ -720,7 +720,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/DeleteUser");
                 Log.WebAPI.Error("An error occured at deleting a user.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
         }
@@ -820,7 +820,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/EditPassword");
                 Log.WebAPI.Error("An error occured while saving the password.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
         }
@@ -880,7 +880,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/EditPasswordForUserLoggedIn");
                 Log.WebAPI.Error("An error occured while saving the password.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
         }
@@ -917,7 +917,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/EditPasswordForUserLoggedIn");
                 Log.WebAPI.Error("An error occured while saving the password.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 ResponseObject response = new ResponseObject { Success = false, Message = "PASSWORD_NOT_CHANGED" };
                 return response;
             }
@@ -957,7 +957,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/FirstEditPassword");
                 Log.WebAPI.Error("An error occured while saving the password.");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
         }
@@ -1071,8 +1071,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         /// <returns></returns>
         public bool UserExists(string username)
         {
+            string lowerUsername = username?.ToLower();
             bool userExists =
-                    _unitOfWork.UserRepository.GetAll().Any(x => x.UserName.ToLower() == username);
+                    _unitOfWork.UserRepository.GetAll().Any(x => x.UserName.ToLower() == lowerUsername);
             return userExists;
         }
         /// <summary>
@@ -1166,7 +1167,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/RegisterCustomer");
                 Log.WebAPI.Error("REGISTRATION_FAILED");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
         }
@@ -1225,7 +1226,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/RegisterCustomerByEmail");
                 Log.WebAPI.Error("REGISTRATION_FAILED");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
         }
@@ -1327,7 +1328,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/RegisterCustomer");
                 Log.WebAPI.Error("REGISTRATION_FAILED");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
         }
@@ -1349,7 +1350,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 user.PasswordHash = HashPassword(customer.Password);
                 user.CardNumber = customer.CardNumber;
                 AspNetUsers_Cards usercard = user.AspNetUsers_Cards.FirstOrDefault();
-                Card card = _unitOfWork.CardRepository.GetAll().Where(c => c.Guid == usercard.CardGuid).FirstOrDefault();
+                Card card = usercard == null ? null : _unitOfWork.CardRepository.GetAll().Where(c => c.Guid == usercard.CardGuid).FirstOrDefault();
                 if (card != null && usercard != null)
                 {
                     card.IsActive = true;
@@ -1379,7 +1380,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     Log.WebAPI.Error("User/RegisterCustomerByEmail");
                     Log.WebAPI.Error("REGISTRATION_FAILED");
                     Log.WebAPI.Error("Message:" + e.Message);
-                    Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                    Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                     return response;
                 }
             }
@@ -1636,7 +1637,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/RegisterCustomerByEmail");
                 Log.WebAPI.Error("REGISTRATION_FAILED");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
         }
@@ -1811,7 +1812,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
                     DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
-                    Credentials = new System.Net.NetworkCredential(senderAddress.Address, senderPassword)
+                    Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
             }
 
@@ -1887,7 +1888,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
                         DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
                         UseDefaultCredentials = false,
-                        Credentials = new System.Net.NetworkCredential(senderAddress.Address, senderPassword)
+                        Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                     };
                 }
 
@@ -1942,7 +1943,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
                     DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
-                    Credentials = new System.Net.NetworkCredential(senderAddress.Address, senderPassword)
+                    Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
             }
 
@@ -2125,7 +2126,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
                     DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
-                    Credentials = new System.Net.NetworkCredential(senderAddress.Address, senderPassword)
+                    Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
             }
 
@@ -2214,7 +2215,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
                     DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
-                    Credentials = new System.Net.NetworkCredential(senderAddress.Address, senderPassword)
+                    Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
             }
 
@@ -2469,7 +2470,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
                     DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
-                    Credentials = new System.Net.NetworkCredential(senderAddress.Address, senderPassword)
+                    Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
             }
 
@@ -2541,7 +2542,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("User/RegisterCustomerByEmail");
                 Log.WebAPI.Error("REGISTRATION_FAILED");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 return response;
             }
 
@@ -2726,7 +2727,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     Log.WebAPI.Error("Users/Manage Users");
                     Log.WebAPI.Error("An error occured at updating the mobile access property for the selected users.");
                     Log.WebAPI.Error("Message:" + e.Message);
-                    Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                    Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
                 }
             }
             return responseObject;
@@ -2764,7 +2765,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("Users/AssignCardsToUser");
                 Log.WebAPI.Error("An error occured when assigning cards to the user");
                 Log.WebAPI.Error("Message:" + e.Message);
-                Log.WebAPI.Error("Inner Exception:" + e.InnerException.ToString());
+                Log.WebAPI.Error("Inner Exception:" + e.InnerException?.ToString());
             }
             return responseObject;
         }
