@@ -67,6 +67,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 			{
 
 				_unitOfWork.PumpRepository.Delete(result);
+				_unitOfWork.Save();
 				// The success flag is the string "true" or "false", not a JSON boolean.
 				json.Add(new JProperty("success", "true"));
 				json.Add(new JProperty("message", "The pump was successfully deleted"));
@@ -135,7 +136,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 							optionsModel.details.unitPrice = transactionActiveStatus.Transaction.ProductUnitPrice.ToString();
 							optionsReturn.ProductCode = transactionActiveStatus.Transaction.ProductCode;
 
-							optionsModel.totalPrice = transactionActiveStatus.Transaction.TotalAmount.Value.ToString();
+							optionsModel.totalPrice = transactionActiveStatus.Transaction.TotalAmount.ToString();
 							mes = "READY";
 							try
 							{
@@ -271,6 +272,11 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
 			var terminal = _unitOfWork.TerminalRepository.GetAll().
 				Where(t => t.Guid == pump.TerminalGuid).FirstOrDefault();
+
+			if (terminal == null)
+			{
+				return null;
+			}
 
 			var station = _unitOfWork.StationRepository.GetAll().
 				Where(s => s.Guid == terminal.StationGuid).FirstOrDefault();
