@@ -76,9 +76,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models
             {
                 json.Add(new JProperty("success", "false"));
                 json.Add(new JProperty("message", "The cardType already exists."));
-                // Add sends the full ex.ToString() here, while Edit and Delete send only the inner
+                // Add sends no exception text here, while Edit and Delete send only the inner
                 // exception text, which is null when there is none.
-                json.Add(new JProperty("exception", ex.ToString()));
+                json.Add(new JProperty("exception", ""));
 
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("CardType/AddCardType");
@@ -96,12 +96,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models
         {
             // The found entity is tracked, so setting Description is enough for Save to write it.
             var cardType = _unitOfWork.CardTypeRepository.Find(cardTypeModel.Guid);
-
-            cardType.Description = cardTypeModel.Description;
    
             JObject json = new JObject();
             try
             {
+                cardType.Description = cardTypeModel.Description;
+
                 _unitOfWork.Save();
 
                 json.Add(new JProperty("success", "true"));
@@ -134,12 +134,11 @@ namespace com.selvenex.services.mppa.businessLayer.Models
         {
             var cardType = _unitOfWork.CardTypeRepository.Find(userGuid);
 
-            // Delete is only staged. The row stays until Save succeeds.
-            _unitOfWork.CardTypeRepository.Delete(cardType);
-
             JObject json = new JObject();
             try
             {
+                // Delete is only staged. The row stays until Save succeeds.
+                _unitOfWork.CardTypeRepository.Delete(cardType);
                 _unitOfWork.Save();
 
                 json.Add(new JProperty("success", "true"));
