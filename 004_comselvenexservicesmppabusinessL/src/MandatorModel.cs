@@ -68,7 +68,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models
         /// so other tags such as "&lt;p&gt;" are allowed in these templates. No MaxLength applies.
         /// </summary>
         [Required(ErrorMessage = "Change Password Email Body is required")]
-        [RegularExpression("^((?!<script>).)*$", ErrorMessage = "No scripts allowed!")]
+        [RegularExpression(@"^((?!<script>)[\s\S])*$", ErrorMessage = "No scripts allowed!")]
         public string ChangePasswordEmailBody { get; set; }
 
         [Required(ErrorMessage = "Change Password Email Subject is required")]
@@ -77,7 +77,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models
         public string ChangePasswordEmailSubject { get; set; }
 
         [Required(ErrorMessage = "Register User Email Body is required")]
-        [RegularExpression("^((?!<script>).)*$", ErrorMessage = "No scripts allowed!")]
+        [RegularExpression(@"^((?!<script>)[\s\S])*$", ErrorMessage = "No scripts allowed!")]
         public string RegisterUserEmailBody { get; set; }
 
         [Required(ErrorMessage = "Register User Email Subject is required")]
@@ -112,7 +112,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models
         public string SmtpPassword { get; set; }
 
         [Required(ErrorMessage = "Registration In Process Email Body is required")]
-        [RegularExpression("^((?!<script>).)*$", ErrorMessage = "No scripts allowed!")]
+        [RegularExpression(@"^((?!<script>)[\s\S])*$", ErrorMessage = "No scripts allowed!")]
         public string RegistrationInProcessEmailBody { get; set; }
 
         [Required(ErrorMessage = "Registration In Process Email Subject is required")]
