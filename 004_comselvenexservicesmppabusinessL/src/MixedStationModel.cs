@@ -66,7 +66,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models
         /// uses.
         /// </summary>
         [MaxLength(50, ErrorMessage = "Station Email is too long.")]
-        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.([a-zA-Z0-9-]+){2,})*$", ErrorMessage = "The email must be correct.")]
+        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.[a-zA-Z0-9-]{2,})*$", ErrorMessage = "The email must be correct.")]
         public string Email { get; set; }
 
         public List<TerminalModel> Terminals { get; set; }
