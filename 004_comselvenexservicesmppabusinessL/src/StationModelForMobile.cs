@@ -10,7 +10,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models
     /// </summary>
     public class StationModelForMobile
     {
-        [MaxLength(40, ErrorMessage = "Station Guid is too long.")]
         [RegularExpression(@"^((?!<.*>).)*$", ErrorMessage = "No HTML allowed!")]
         public Guid Guid { get; set; }
 
@@ -64,7 +63,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models
         [RegularExpression(@"^((?!<.*>).)*$", ErrorMessage = "No HTML allowed!")]
         public string Fax { get; set; }
 
-        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.([a-zA-Z0-9-]+){2,})*$", ErrorMessage = "The email must be correct.")]
+        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.[a-zA-Z0-9-]{2,})*$", ErrorMessage = "The email must be correct.")]
         public string Email { get; set; }
 
         /// <summary>
@@ -76,7 +75,6 @@ namespace com.selvenex.services.mppa.businessLayer.Models
         
         public List<PumpModel> Pumps { get; set; }
 
-        [MaxLength(40, ErrorMessage = "Mandator Guid is too long.")]
         [RegularExpression(@"^((?!<.*>).)*$", ErrorMessage = "No HTML allowed!")]
         public Guid MandatorGuid { get; set; }
 
