@@ -60,6 +60,7 @@ namespace com.selvenex.services.mppa.core.Assets
         public bool connected = false;
 
         private object consoleLock = new object();
+        private readonly SemaphoreSlim sendLock = new SemaphoreSlim(1, 1);
         private int connectionTries = 0;
         private bool isWSDisconnected = false;
         /// <summary>
@@ -160,7 +161,15 @@ namespace com.selvenex.services.mppa.core.Assets
             var bytesToSend = new ArraySegment<byte>(Encoding.UTF8.GetBytes(Json));
             // The whole JSON goes out as one text frame. ClientWebSocket allows only one SendAsync
             // in flight at a time, and likewise only one ReceiveAsync.
-            await webSocket.SendAsync(bytesToSend, WebSocketMessageType.Text, true, CancellationToken.None);
+            await sendLock.WaitAsync();
+            try
+            {
+                await webSocket.SendAsync(bytesToSend, WebSocketMessageType.Text, true, CancellationToken.None);
+            }
+            finally
+            {
+                sendLock.Release();
+            }
         }
 
         private async Task<string> ReceiveWEATMessage()
@@ -468,10 +477,7 @@ namespace com.selvenex.services.mppa.core.Assets
                             catch (Exception ex)
                             {
                                 connectionTries++;
-                                Log.Socket.Info("WEAT - Retry WebSocket handshake");
-                                // Connect is not awaited here. It runs until its first await and
-                                // then returns to this loop.
-                                Connect();
+                                Log.Socket.Info("WEAT - HTTP request before retry failed: " + ex.Message);
                             }
                             finally
                             {
@@ -479,6 +485,10 @@ namespace com.selvenex.services.mppa.core.Assets
                                 {
                                     connectionTries++;
                                     Log.Socket.Info("WEAT - Retry WebSocket handshake");
+                                    webSocket.Dispose();
+                                    webSocket = new ClientWebSocket();
+                                    // Connect is not awaited here. It runs until its first await and
+                                    // then returns to this loop.
                                     Connect();
                                 }
                             }
@@ -600,6 +610,7 @@ namespace com.selvenex.services.mppa.core.Assets
 
             // The station row is looked up by a fixed local CardAcceptorID chosen from
             // _cardAcceptorID. The siteId in the message stays _cardAcceptorID.
+            MPPAEntities db = new MPPAEntities();
             Station station = db.Stations.Where(s => s.CardAcceptorID == cardId).FirstOrDefault();
             if (station != null && station.GPSLat != null)
             {
@@ -791,9 +802,10 @@ namespace com.selvenex.services.mppa.core.Assets
             // Waits for the interval and then sends DIAGNOSIS in the background, unless a LOGOFF
             // succeeded in the meantime. The station is looked up by _cardAcceptorID itself, not
             // by the mapped local id.
+            MPPAEntities db = new MPPAEntities();
             var station = db.Stations.Where(s => s.CardAcceptorID == _cardAcceptorID).FirstOrDefault();
             var terminals = db.Terminals.Where(t => t.StationGuid == station.Guid && t.IsLoggedIn==true);
-            if (terminals != null)
+            if (terminals != null && terminals.Any())
             {
                 Log.Socket.Info("WEAT - The station: " + _cardAcceptorID + " has some terminals logged in and the next diagnosis request is in: " + interval.TotalSeconds + " seconds");
 
@@ -838,6 +850,7 @@ namespace com.selvenex.services.mppa.core.Assets
                 cardId = "555";
             }          
 
+            MPPAEntities db = new MPPAEntities();
             Station station = db.Stations.Where(s => s.CardAcceptorID == cardId).FirstOrDefault();
             if (station != null)
             {
@@ -1342,16 +1355,16 @@ namespace com.selvenex.services.mppa.core.Assets
                         // paymentSettlementList holds pumps already settled since their last
                         // reservation. The check keeps a second settlement from being sent for the
                         // same fuelling.
-                        if (!paymentSettlementList.Contains(pumpNumber))
+                        if (transaction != null && !paymentSettlementList.Contains(pumpNumber))
                         {
                             WEATPaymentSettlement(transaction.Guid).ConfigureAwait(false);
                         }
                     }
                     else
-                        if (activeTransaction.Status == TransactionStatusEnum.ABORTED.ToString())
+                        if (activeTransaction == null || activeTransaction.Status == TransactionStatusEnum.ABORTED.ToString())
                     {
                         WEATDeviceStatusPumpStatus weatPumpModel = new WEATDeviceStatusPumpStatus();
-                        weatPumpModel.pumpNumber = activeTransaction.PumpNumber.ToString();
+                        weatPumpModel.pumpNumber = pumpNb.ToString();
                         weatPumpModel.pumpStatus = "CANCELED";
                         weatPumpModel.mode = "OUTDOOR";
                         pumpStatuses.Add(weatPumpModel);
@@ -1505,9 +1518,9 @@ namespace com.selvenex.services.mppa.core.Assets
                         }
                     }
 
-                    // Thread.Sleep blocks the thread running this method for 10 s per pass. There
+                    // Each pass waits 10 s without holding the calling thread. There
                     // is no pass limit, only the loop condition.
-                    Thread.Sleep(10000);
+                    await Task.Delay(10000);
                     activeTransaction = db.TransactionActiveStatus.Where(t => t.PumpNumber == pumpNumber && t.CardAcceptorID == testCardAcc && t.ThirdParty == "WEAT").FirstOrDefault();
                     if (activeTransaction != null)
                     {
@@ -1784,15 +1797,21 @@ namespace com.selvenex.services.mppa.core.Assets
                 else
                 if (transaction != null && activeTransaction != null)
                 {
-                    // The loop blocks the calling thread, checking every 2 s with a fresh context,
-                    // for as long as the status is not SUCCEEDED. It uses a fresh context for the
-                    // same reason as CheckTransactionStatus.
+                    // The loop waits without holding the calling thread, checking every 2 s with a
+                    // fresh context, for as long as the status is not SUCCEEDED. It stops without
+                    // settling once the active row is gone or ABORTED. It uses a fresh context for
+                    // the same reason as CheckTransactionStatus.
                     while (transaction.Status != "SUCCEEDED")
                     {
-                        Thread.Sleep(2000);
+                        await Task.Delay(2000);
                         var db1 = new MPPAEntities();
+                        activeTransaction = db1.TransactionActiveStatus.Where(t => t.TransactionGuid == transactionGuid).FirstOrDefault();
                         transaction = db1.Transactions.Where(t => t.Guid == transactionGuid).FirstOrDefault();
-
+                        if (transaction.Status != "SUCCEEDED" && (activeTransaction == null || activeTransaction.Status == TransactionStatusEnum.ABORTED.ToString()))
+                        {
+                            Log.Socket.Error($"WEAT - The transaction with Guid {transactionGuid} ended without success, no settlement sent");
+                            return;
+                        }
                     }
                     WEATPaymentSettlementRequestModel paymentSettlement = new WEATPaymentSettlementRequestModel();
                     paymentSettlement.requestType = "PAYMENT-SETTLEMENT";
@@ -2013,6 +2032,7 @@ namespace com.selvenex.services.mppa.core.Assets
                 cardId = "555";
             }
 
+            MPPAEntities db = new MPPAEntities();
             Station station = db.Stations.Where(s => s.CardAcceptorID == cardId).FirstOrDefault();
             if (station != null)
             {
@@ -2098,6 +2118,7 @@ namespace com.selvenex.services.mppa.core.Assets
                 // savedWallets stops one reply from adding the same wallet twice. Rows added to
                 // the context are not returned by the query until SaveChanges runs.
                 List<string> savedWallets = new List<string>();
+                MPPAEntities db = new MPPAEntities();
 
                 response = WEATResponseMessageAdaption(response);
                 response = response.Replace("}}", "}");
