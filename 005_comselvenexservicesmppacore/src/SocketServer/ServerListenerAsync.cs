@@ -71,7 +71,7 @@ namespace com.selvenex.services.mppa.core.SocketServer
                 XElement rootElement = XElement.Parse(xmlMessage);
                 string xmlRootName = rootElement.Name.LocalName;
 
-                Type objectType = Type.GetType(xmlRootName);
+                Type objectType = new[] { typeof(ServiceRequest), typeof(DeviceRequest), typeof(CardServiceRequest), typeof(UnsolicitedResponse), typeof(ServiceResponse) }.FirstOrDefault(t => t.Name == xmlRootName);
 
                 OperationObject operationObject = new OperationObject(socket);
 
@@ -427,6 +427,11 @@ namespace com.selvenex.services.mppa.core.SocketServer
             XmlTools.ConvertToHostOrder(header);
 
             int contentLength = BitConverter.ToInt32(header, 0);
+            if (contentLength < 0)
+            {
+                Logoff(socket);
+                throw new ReadingAsyncException("Invalid message length: " + contentLength);
+            }
             byte[] chunk = new byte[Math.Min(contentLength, ReadChunkSize)];
             byte[] message;
 
