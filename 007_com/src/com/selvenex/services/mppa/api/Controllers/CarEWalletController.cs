@@ -26,6 +26,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             return _station.GetStationsForCarEWallet();
         }
 
+        [CookieAuthorize]
         public string GetToken()
         {
             var client = new RestClient(WebConfigurationManager.AppSettings["CeWTokenURL"]);
@@ -85,6 +86,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             return responseStatus;
         }
 
+        [CookieAuthorize]
         public IRestResponse CarEWalletStartTransaction2(string provider_id, string ppoi_id, string vehicle_id, string pump_nr, string fuel_type)
         {
             var token = GetToken();
@@ -206,7 +208,11 @@ namespace com.selvenex.services.mppa.api.Controllers
             var token = GetToken();
             RestClient client;
 
-            var url = WebConfigurationManager.AppSettings["CeWTransactionURL"] + "/" + service_type + "/" + business_transaction_id;
+            if (service_type == "." || service_type == ".." || business_transaction_id == "." || business_transaction_id == "..")
+            {
+                throw new HttpResponseException(HttpStatusCode.BadRequest);
+            }
+            var url = WebConfigurationManager.AppSettings["CeWTransactionURL"] + "/" + Uri.EscapeDataString(AsText(service_type)) + "/" + Uri.EscapeDataString(AsText(business_transaction_id));
 
             client = new RestClient(url);
             client.Timeout = -1;
