@@ -103,7 +103,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         {
             string cookie = HttpContext.Current.Request.Headers["Cookie"];
             var tokenSplit = cookie.Split('=');
-            var token = tokenSplit[1].Split(',')[0];
+            var token = tokenSplit[1].Split(';', ',')[0];
             CardAliasResponse response = new CardAliasResponse();
 
             UserClass userClass = new UserClass(new MPPAEntities());
