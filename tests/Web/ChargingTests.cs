@@ -81,19 +81,19 @@ namespace MPPA.Tests.Web
         public void TransactionDetailsFindTheRunningCharging()
         {
             var d = NewDriver(_host);
-            Assert.Equal(Guid.Empty, TransactionOf(d.UserName));
-            Assert.Equal(Start(_host, d), TransactionOf(d.UserName));
+            Assert.Equal(Guid.Empty, TransactionOf(d));
+            Assert.Equal(Start(_host, d), TransactionOf(d));
         }
 
         // [HttpGet] with [FromBody]: HttpWebRequest sends no body with GET, so the request is written by hand.
-        private Guid TransactionOf(string userName)
+        private Guid TransactionOf(Driver d)
         {
-            var body = Encoding.UTF8.GetBytes(new JObject { ["userName"] = userName }.ToString());
+            var body = Encoding.UTF8.GetBytes(new JObject { ["userName"] = d.UserName }.ToString());
             var uri = new Uri(_host.BaseUrl);
             using (var tcp = new TcpClient(uri.Host, uri.Port))
             {
                 var stream = tcp.GetStream();
-                var head = Encoding.ASCII.GetBytes("GET /api/Charging/GetTransactionDetails HTTP/1.1\r\nHost: " + uri.Authority + "\r\nContent-Type: application/json\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                var head = Encoding.ASCII.GetBytes("GET /api/Charging/GetTransactionDetails HTTP/1.1\r\nHost: " + uri.Authority + "\r\nCookie: ASP_COOKIE=" + d.Cookie + "\r\nContent-Type: application/json\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
                 stream.Write(head, 0, head.Length);
                 stream.Write(body, 0, body.Length);
                 var answer = new System.IO.StreamReader(stream).ReadToEnd();

@@ -42,8 +42,13 @@ namespace com.selvenex.services.mppa.api.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpGet]
+        [CookieAuthorize]
         public GetTransactionGuidModel GetTransactionDetails([FromBody] UserModelForTransaction UserModel)
         {
+            if (!String.Equals(UserModel.userName, User.Identity.Name, StringComparison.OrdinalIgnoreCase))
+            {
+                throw new HttpResponseException(HttpStatusCode.Unauthorized);
+            }
             _user = new UserClass(new MPPAEntities());
 
             var context = new MPPAEntities();
@@ -80,7 +85,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public async Task<StatusAuthorizeRemoteStart> AuthorizeRemoteStart([FromBody] AuthorizeRemoteStartModel authorizeStartModel)
         {
             #region [Authentication]
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
 
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
@@ -161,7 +166,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                 {
                     try
                     {
-                        serverResponseStatus = await chargingService.AuthorizeRemoteStartAsync(user.Id, authorizeStartModel.StationGuid, authorizeStartModel.EvseId, card.EvcoId);
+                        serverResponseStatus = await chargingService.AuthorizeRemoteStartAsync(user.Id, authorizeStartModel.StationGuid, authorizeStartModel.EvseId, card != null ? card.EvcoId : null);
                     }
                     catch (Exception ex)
                     {
@@ -320,7 +325,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public async Task<StatusAuthorizeRemoteStop> AuthorizeRemoteStop([FromBody] AuthorizeRemoteStopModel authorizeStopModel)
         {
             #region [Authentication]
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
 
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
@@ -539,7 +544,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public async Task<StatusGetChargingDetails> GetReceiptDetails([FromBody] GuidModel transactionGuid)
         {
             #region [Authentication]
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
 
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
