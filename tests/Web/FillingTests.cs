@@ -221,6 +221,7 @@ namespace MPPA.Tests.Web
             var d = Driver.New(_host);
             var transaction = d.Start(site, 1);
             Assert.Equal("STARTED", (string)d.Post("api/Filling/FillingStatus", new { ModelGuid = transaction })["Status"]);
+            Assert.Equal("STARTED", (string)FuelSite.Post(_host.Client(d.Cookie + "; lang=en"), "api/Filling/FillingStatus", new { ModelGuid = transaction })["Status"]);
             FuelSite.Core("amount", "key=" + transaction + "&amount=20");
             Assert.Equal("RECEIPT_RECEIVED", (string)d.Post("api/Filling/FillingStatus", new { ModelGuid = transaction })["Status"]);
             var detail = FuelSite.Admin(_host, "api/Transaction/GetTransactions", new { Guid = transaction.ToString(), TransactionType = "Transaction" });
@@ -256,6 +257,8 @@ namespace MPPA.Tests.Web
             Assert.Equal("STARTED", active.Status);
             Assert.Equal(4, active.PumpNumber);
             Assert.Equal("Success", (string)d.Reserve(site, 5)["Status"]);
+            var unpaid = JToken.Parse(d.Client.PostAsync("api/Filling/AuthorizeCard", new StringContent("", Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal("1046", (string)unpaid["Code"]);
         }
 
         [Fact]

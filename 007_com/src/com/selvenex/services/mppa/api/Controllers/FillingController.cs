@@ -50,7 +50,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public async Task<StatusReservePumpModel> ReservePump([FromBody]ReservePumpModel reservePumpModel)
         {
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -282,7 +282,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public async Task<AuthorizeCardModel> AuthorizeMileageCard()
         {
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -336,8 +336,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Authorize Mileage" + ex.Message);
                                 }
-                                responseStatus.Status = serverResponseStatus.Status.ToString();
-                                responseStatus.Code = serverResponseStatus.Code;
+                                responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                 _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                 transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                 if (transactionStatus != null)
@@ -363,8 +363,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Authorize Mileage" + ex.Message);
                                 }
-                                responseStatus.Status = serverResponseStatus.Status.ToString();
-                                responseStatus.Code = serverResponseStatus.Code;
+                                responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                 _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                 transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                 if (transactionStatus != null)
@@ -464,7 +464,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             MPPAEntities db = new MPPAEntities();
 
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -528,12 +528,14 @@ namespace com.selvenex.services.mppa.api.Controllers
                             var activeTrans = db.TransactionActiveStatus.Where(t => t.UserId == user.Id).FirstOrDefault();
                             if (serverResponseStatus == null)
                             {
+                                responseStatus.Status = ResponseStatusEnum.Failed.ToString();
+                                responseStatus.Code = "1044";
                                 if (activeTrans != null)
                                 {
                                     _activeTransactionStatusClass.DeleteActiveTransaction(activeTrans.UserId);
                                 }
                             }
-                            else
+                            else if (responseStatus.Code != "1046")
                             {
                                 responseStatus.Status = serverResponseStatus.Status.ToString();
                                 responseStatus.Code = serverResponseStatus.Code;
@@ -579,8 +581,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                             responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                             Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
                                         }
-                                        responseStatus.Status = serverResponseStatus.Status.ToString();
-                                        responseStatus.Code = serverResponseStatus.Code;
+                                        responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                        responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                         _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                         transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                         if (transactionStatus != null)
@@ -610,8 +612,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                             responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                             Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
                                         }
-                                        responseStatus.Status = serverResponseStatus.Status.ToString();
-                                        responseStatus.Code = serverResponseStatus.Code;
+                                        responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                        responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                         _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                         transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                         if (transactionStatus != null)
@@ -639,8 +641,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                             responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                             Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
                                         }
-                                        responseStatus.Status = serverResponseStatus.Status.ToString();
-                                        responseStatus.Code = serverResponseStatus.Code;
+                                        responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                        responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                         _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                         transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                         if (transactionStatus != null)
@@ -670,8 +672,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                             responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                             Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
                                         }
-                                        responseStatus.Status = serverResponseStatus.Status.ToString();
-                                        responseStatus.Code = serverResponseStatus.Code;
+                                        responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                        responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                         _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                         transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                         if (transactionStatus != null)
@@ -703,8 +705,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                             responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                             Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
                                         }
-                                        responseStatus.Status = serverResponseStatus.Status.ToString();
-                                        responseStatus.Code = serverResponseStatus.Code;
+                                        responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                        responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                         _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                         transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                         if (transactionStatus != null)
@@ -729,8 +731,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                             responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                             Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
                                         }
-                                        responseStatus.Status = serverResponseStatus.Status.ToString();
-                                        responseStatus.Code = serverResponseStatus.Code;
+                                        responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                        responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                         _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                         transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                         if (transactionStatus != null)
@@ -758,8 +760,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                             responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                             Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
                                         }
-                                        responseStatus.Status = serverResponseStatus.Status.ToString();
-                                        responseStatus.Code = serverResponseStatus.Code;
+                                        responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                        responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                         _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                         transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                         if (transactionStatus != null)
@@ -784,8 +786,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                             responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                             Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
                                         }
-                                        responseStatus.Status = serverResponseStatus.Status.ToString();
-                                        responseStatus.Code = serverResponseStatus.Code;
+                                        responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                        responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                         _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                         transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                         if (transactionStatus != null)
@@ -802,7 +804,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             else
                             {
                                 _receipt = new ReceiptClass(new MPPAEntities());
-                                receiptLines = _receipt.GetReceiptFromTransaction(user.Id, (Guid)responseStatus.TransactionGuid).OrderBy(r => r.OrderNumber).ToList();
+                                receiptLines = _receipt.GetReceiptFromTransaction(user.Id, transactionStatus.TransactionGuid ?? Guid.Empty).OrderBy(r => r.OrderNumber).ToList();
 
                                 if (transactionStatus.Status == TransactionStatusEnum.STARTED.ToString())
                                 {
@@ -876,6 +878,11 @@ namespace com.selvenex.services.mppa.api.Controllers
                     Log.WebAPI.Error("AID: " + aid + "  MobileAuth");
                     Log.WebAPI.Error("AID: " + aid + "  Filling/AuthorizeCard");
                     Log.WebAPI.Error("AID: " + aid + "  Error at AuthorizeCard Service.");
+                    if (responseStatus.Status == null)
+                    {
+                        responseStatus.Status = ResponseStatusEnum.Failed.ToString();
+                        responseStatus.Code = "1030";
+                    }
                 }
 
                 return responseStatus;
@@ -888,7 +895,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         {
 
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -948,8 +955,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Authorize Indoor Card" + ex.Message);
                                 }
-                                responseStatus.Status = serverResponseStatus.Status.ToString();
-                                responseStatus.Code = serverResponseStatus.Code;
+                                responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                 _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                 transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                 if (transactionStatus != null)
@@ -983,8 +990,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Authorize Indoor Card" + ex.Message);
                                 }
-                                responseStatus.Status = serverResponseStatus.Status.ToString();
-                                responseStatus.Code = serverResponseStatus.Code;
+                                responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                 _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                 transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                 if (transactionStatus != null)
@@ -1021,8 +1028,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Authorize Indoor Card" + ex.Message);
                                 }
-                                responseStatus.Status = serverResponseStatus.Status.ToString();
-                                responseStatus.Code = serverResponseStatus.Code;
+                                responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                 _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                 transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                 if (transactionStatus != null)
@@ -1055,8 +1062,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Authorize Indoor Card" + ex.Message);
                                 }
-                                responseStatus.Status = serverResponseStatus.Status.ToString();
-                                responseStatus.Code = serverResponseStatus.Code;
+                                responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
                                 _activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
                                 transactionStatus = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                                 if (transactionStatus != null)
@@ -1082,9 +1089,9 @@ namespace com.selvenex.services.mppa.api.Controllers
                         else
                         {
                             _receipt = new ReceiptClass(new MPPAEntities());
-                            if (responseStatus.TransactionGuid != null)
+                            if (transactionStatus.TransactionGuid != null)
                             {
-                                receiptLines = _receipt.GetReceiptFromTransaction(user.Id, (Guid)responseStatus.TransactionGuid).OrderBy(r => r.OrderNumber).ToList();
+                                receiptLines = _receipt.GetReceiptFromTransaction(user.Id, (Guid)transactionStatus.TransactionGuid).OrderBy(r => r.OrderNumber).ToList();
 
                                 if (transactionStatus.Status == TransactionStatusEnum.STARTED.ToString())
                                 {
@@ -1164,6 +1171,11 @@ namespace com.selvenex.services.mppa.api.Controllers
                     Log.WebAPI.Error("AID: " + aid + "  MobileAuth");
                     Log.WebAPI.Error("AID: " + aid + "  Filling/AuthorizeCard");
                     Log.WebAPI.Error("AID: " + aid + "  Error at AuthorizeCard Service.");
+                    if (responseStatus.Status == null)
+                    {
+                        responseStatus.Status = ResponseStatusEnum.Failed.ToString();
+                        responseStatus.Code = "1030";
+                    }
                 }
 
                 return responseStatus;
@@ -1175,7 +1187,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public StatusModel FillingStatus(GuidModel guidModel)
         {
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -1191,6 +1203,10 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             _user = new UserClass(new MPPAEntities());
             string userId = _user.GetUserInfoByUsername(this.User.Identity.Name).Id;
+            if (new MPPAEntities().TransactionActiveStatus.Any(t => t.TransactionGuid == guidModel.ModelGuid && t.UserId != userId))
+            {
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
 
             StatusModel responseStatus = _activeTransactionStatusClass.GetStatusByTransactionGuid(guidModel.ModelGuid);
             return responseStatus;
@@ -1201,7 +1217,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public IndoorStatusModel IndoorStatus(TransactionMatchCodeModel matchCode)
         {
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -1217,6 +1233,10 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             _user = new UserClass(new MPPAEntities());
             string userId = _user.GetUserInfoByUsername(this.User.Identity.Name).Id;
+            if (!new MPPAEntities().TransactionActiveStatus.Any(t => t.TransactionMatchCode == matchCode.TransactionMatchCode && t.UserId == userId))
+            {
+                return new IndoorStatusModel { Status = "failure", Code = "1039" };
+            }
 
             IndoorStatusModel responseStatus = _activeTransactionStatusClass.GetStatusByTransactionMatchCode(matchCode.TransactionMatchCode);
             if (responseStatus != null)
@@ -1234,7 +1254,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public IQueryable<ReceiptModel> GetReceipt([FromBody]GuidModel transactionGuid)
         {
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -1290,7 +1310,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public ReceiptListsModel GetLatestReceiptsAndUpdates([FromBody]IncompleteReceiptsStartDateModel receiptsModel)
         {
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -1330,7 +1350,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public async Task<StatusAbortTransactionModel> AbortTransaction()
         {
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -1409,8 +1429,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Abort transaction" + ex.Message);
                                 }
-                                responseStatus.Status = serverResponseStatus.Status.ToString();
-                                responseStatus.Code = serverResponseStatus.Code;
+                                responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
+                                responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
 
                                 Guid zero = Guid.Parse("00000000-0000-0000-0000-000000000000");
                                 if (responseStatus.Status == ResponseStatusEnum.Success.ToString())
@@ -1466,7 +1486,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         public async Task<StatusReserveIndoorModel> ReserveIndoor([FromBody]ReserveIndoorModel reserveIndoorModel)
         {
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -1548,9 +1568,12 @@ namespace com.selvenex.services.mppa.api.Controllers
                             responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                             Log.Socket.Info("There was an exception when sending message to the server at Reserve indoor" + ex.Message);
                         }
-                        responseStatus.Code = serverResponseStatus.Code;
-                        responseStatus.Status = serverResponseStatus.Status.ToString();
-                        responseStatus.TransactionMatchCode = serverResponseStatus.TransactionMatchCode;
+                        if (responseStatus.Code != "1046")
+                        {
+                            responseStatus.Code = serverResponseStatus.Code;
+                            responseStatus.Status = serverResponseStatus.Status.ToString();
+                            responseStatus.TransactionMatchCode = serverResponseStatus.TransactionMatchCode;
+                        }
 
                         Log.WebAPI.Error("-----------------------------------------------");
                         Log.WebAPI.Error("AID: " + aid + "  Filling/ReserveIndoor");
@@ -1570,9 +1593,12 @@ namespace com.selvenex.services.mppa.api.Controllers
                         responseStatus.Status = ResponseStatusEnum.Failed.ToString();
                         Log.Socket.Info("There was an exception when sending message to the server at Reserve indoor" + ex.Message);
                     }
-                    responseStatus.Code = serverResponseStatus.Code;
-                    responseStatus.Status = serverResponseStatus.Status.ToString();
-                    responseStatus.TransactionMatchCode = serverResponseStatus.TransactionMatchCode;
+                    if (responseStatus.Code != "1046")
+                    {
+                        responseStatus.Code = serverResponseStatus.Code;
+                        responseStatus.Status = serverResponseStatus.Status.ToString();
+                        responseStatus.TransactionMatchCode = serverResponseStatus.TransactionMatchCode;
+                    }
                 }
             }
             catch (Exception e)
@@ -1593,7 +1619,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             VeltatroResponseModel responseStatus = new VeltatroResponseModel();
 
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
@@ -1692,7 +1718,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             VeltatroResponseModel responseStatus = new VeltatroResponseModel();
 
             #region Authenticate
-            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var cleanToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             var userLoggedIn = _user.GetUserLoggedIn();
             var session = _user.GetUserMobileSession(userLoggedIn.Id);
             if(session == null || session.Token != cleanToken || session.ExpirationTime < DateTime.Now)
