@@ -698,6 +698,12 @@ namespace com.selvenex.services.mppa.api.Controllers
                         }
 
 
+                        if (!MimeMapping.GetMimeMapping(fileName).StartsWith("video/", StringComparison.OrdinalIgnoreCase))
+                        {
+                            File.Delete(file.LocalFileName);
+                            return BadRequest("stations.VideoUploadFailed");
+                        }
+
                         string newFile = Path.Combine(vehicleDirectory, fileName);
 
                         if (!IsInsideDirectory(vehicleDirectory, newFile))
@@ -968,6 +974,17 @@ namespace com.selvenex.services.mppa.api.Controllers
             UserClass _users = new UserClass(new MPPAEntities());
             UserModel userinfo = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userinfo);
+
+            var userPermssions = _users.GetUserPermissions(userinfo.Id);
+
+            if (!userPermssions.Contains("Mandators/Update"))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("Images/UploadMerchantLogo");
+                Log.WebAPI.Error("Invalid permissions for user: " + userinfo.UserName + " - " + userinfo.Id);
+
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
 
             var RequestContent = Request.Content;
             string root = HttpContext.Current.Server.MapPath("~/Uploads");
