@@ -48,9 +48,10 @@ namespace com.selvenex.services.mppa.api.Controllers
                 throw new HttpResponseException(HttpStatusCode.Forbidden);
             }
 
-            // Client options are added onto the set here. The cast below gives null if they
-            // reshape rows, such as with $select.
-            var queryResults = options.ApplyTo(entities.Pumps.AsQueryable());
+            // Client options are added onto the set here. Options that reshape rows, such as
+            // $select, are left out, so the result stays IQueryable<Pump> for the cast below.
+            var queryResults = options.ApplyTo(entities.Pumps.AsQueryable(),
+                AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
 
             var queryResultAsync = queryResults as IQueryable<Pump>;
 
