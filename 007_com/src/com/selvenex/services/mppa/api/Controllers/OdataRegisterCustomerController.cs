@@ -55,7 +55,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                 Log.WebAPI.Error($"Invalid permissions for user: {userIn.UserName} - {userIn.Id}");
                 throw new HttpResponseException(HttpStatusCode.Forbidden);
             }
-            var data = options.ApplyTo(context.AspNetUsers.AsQueryable());
+            var data = options.ApplyTo(context.AspNetUsers.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             var result = data as IQueryable<AspNetUser>;
             var users = _user.GetPendingCustomers(result);
             return Ok(users);
