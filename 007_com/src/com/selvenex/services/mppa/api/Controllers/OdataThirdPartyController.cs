@@ -51,9 +51,9 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             _thirdParty = new ThirdPartyClass(mppaEntities);
 
-            // Client options are added here. The cast below gives null for reshaped rows, such as
-            // with $select.
-            var queryResults = options.ApplyTo(mppaEntities.ThirdParties.AsQueryable());
+            // Client options are added here. $select and $expand are left out so the rows keep
+            // their type for the cast below.
+            var queryResults = options.ApplyTo(mppaEntities.ThirdParties.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
 
             var queryResultAsync = queryResults as IQueryable<ThirdParty>;
 
