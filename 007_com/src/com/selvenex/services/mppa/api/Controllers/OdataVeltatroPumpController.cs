@@ -51,10 +51,11 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             // Adds the client's $filter, $orderby, $top and $skip onto the set. Nothing is queried
             // yet.
-            var queryResults = options.ApplyTo(entities.VeltatroPumps.AsQueryable());
+            var queryResults = options.ApplyTo(entities.VeltatroPumps.AsQueryable(),
+                AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
 
-            // If the options reshape rows, such as with $select, the result is not
-            // IQueryable<VeltatroPump> and this cast gives null.
+            // Options that reshape rows, such as $select, are left out above, so the result
+            // stays IQueryable<VeltatroPump> for this cast.
             var queryResultAsync = queryResults as IQueryable<VeltatroPump>;
 
             var veltatroPumps = _veltatroPump.GetVeltatroPumps(queryResultAsync);
