@@ -146,7 +146,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         [CookieAuthorize]
         public AliasInsertResponseStatus AliasInsert()
         {
-            string token = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            string token = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
 
             AliasInsertResponseStatus responseAlias = new AliasInsertResponseStatus();
             UserClass _user = new UserClass(new MPPAEntities());
@@ -183,7 +183,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         [CookieAuthorize]
         public CardAliasResponse AliasAssertInsert([FromBody] AliasAssertInsertModel aliasModel)
         {
-            string token = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            string token = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             CardAliasResponse response = new CardAliasResponse();
             UserClass _user = new UserClass(new MPPAEntities());
             var loggedInUser = _user.GetUserLoggedIn();
@@ -225,7 +225,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         [CookieAuthorize]
         public CardAliasResponse AliasUpdate([FromBody] UpdateAliasModel Alias)
         {
-            string token = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            string token = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             CardAliasResponse response = new CardAliasResponse();
             UserClass _user = new UserClass(new MPPAEntities());
             var loggedInUser = _user.GetUserLoggedIn();
@@ -268,7 +268,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         [CookieAuthorize]
         public CardAliasResponse SetAliasDefault([FromBody] AliasModel Alias)
         {
-            string token = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            string token = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             CardAliasResponse response = new CardAliasResponse();
             UserClass _user = new UserClass(new MPPAEntities());
             var loggedInUser = _user.GetUserLoggedIn();
