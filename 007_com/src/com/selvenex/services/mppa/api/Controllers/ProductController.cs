@@ -57,6 +57,17 @@ namespace com.selvenex.services.mppa.api.Controllers
             var user = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, user);
 
+            //Check validity permission for this action
+            var permissions = _users.GetUserPermissions(user.Id);
+            if (!permissions.Contains("Reports/View"))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("Product/GetPricesProducts");
+                Log.WebAPI.Error("Invalid permissions for user: " + user.UserName + "- " + user.Id);
+                //Throw new http response exception 403
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
             var result = _product.GetProductDetails(guidModel.ModelGuid);
             return result;
         }
