@@ -193,6 +193,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                                             responseStatus.Code = "1046";
                                             responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                             Log.Socket.Info("There was an exception when sending message to the server at Reserve indoor" + ex.Message);
+                                            return responseStatus;
                                         }
 
 
@@ -221,6 +222,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                                         responseStatus.Code = "1046";
                                         responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                         Log.Socket.Info("There was an exception when sending message to the server at Reserve indoor" + ex.Message);
+                                        return responseStatus;
                                     }
 
 
@@ -407,6 +409,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             responseStatus.Code = "1046";
                             responseStatus.Status = ResponseStatusEnum.failure.ToString();
                             Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
+                            return responseStatus;
                         }
 
 
@@ -414,6 +417,8 @@ namespace com.selvenex.services.mppa.api.Controllers
 
                         if (serverResponseStatus == null)
                         {
+                            responseStatus.Status = ResponseStatusEnum.failure.ToString();
+                            responseStatus.Code = "1044";
                             if (activeTrans != null)
                             {
                                 var trans = db.Transactions.Where(t => t.Guid == activeTrans.TransactionGuid).FirstOrDefault();
@@ -493,6 +498,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Code = "1046";
                                     responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
+                                    return responseStatus;
                                 }
 
 
@@ -595,6 +601,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Code = "1046";
                                     responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Authorize Indoor Card" + ex.Message);
+                                    return responseStatus;
                                 }
 
 
@@ -636,6 +643,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     responseStatus.Code = "1046";
                                     responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                     Log.Socket.Info("There was an exception when sending message to the server at Authorize Indoor Card" + ex.Message);
+                                    return responseStatus;
                                 }
 
 
@@ -678,9 +686,9 @@ namespace com.selvenex.services.mppa.api.Controllers
                             else
                             {
                                 _receipt = new ReceiptClass(new MPPAEntities());
-                                if (responseStatus.TransactionGuid != null)
+                                if (transactionStatus.TransactionGuid != null)
                                 {
-                                    receiptLines = _receipt.GetReceiptForThirdParty(releaseModel.MobileApplicationId, (Guid)responseStatus.TransactionGuid).OrderBy(r => r.OrderNumber).ToList();
+                                    receiptLines = _receipt.GetReceiptForThirdParty(releaseModel.MobileApplicationId, (Guid)transactionStatus.TransactionGuid).OrderBy(r => r.OrderNumber).ToList();
 
                                     if (transactionStatus.Status == TransactionStatusEnum.STARTED.ToString())
                                     {
@@ -761,6 +769,9 @@ namespace com.selvenex.services.mppa.api.Controllers
                 Log.WebAPI.Error("MobileAuth");
                 Log.WebAPI.Error("Filling/AuthorizeCard");
                 Log.WebAPI.Error("Error at AuthorizeCard Service.");
+                Log.WebAPI.Error(ex.Message);
+                responseStatus.Status = ResponseStatusEnum.failure.ToString();
+                responseStatus.Code = "1030";
             }
 
             return responseStatus;
@@ -1023,6 +1034,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                                 responseStatus.Code = "1046";
                                 responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                 Log.Socket.Info("There was an exception when sending message to the server at Authorize Card" + ex.Message);
+                                return responseStatus;
                             }
 
 
@@ -1105,6 +1117,9 @@ namespace com.selvenex.services.mppa.api.Controllers
                 Log.WebAPI.Error("CardTransaction");
                 Log.WebAPI.Error("Filling/CardTransaction");
                 Log.WebAPI.Error("Error at CardTransaction Service.");
+                Log.WebAPI.Error(ex.Message);
+                responseStatus.Status = ResponseStatusEnum.failure.ToString();
+                responseStatus.Code = "1030";
             }
 
             return responseStatus;
