@@ -160,6 +160,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             businessLayer.Models.UserModel user = userClass.GetUserLoggedIn();
             api.Assets.Utils.CheckSessionValidity(userClass, user);
 
+            var userPermissions = userClass.GetUserPermissions(user.Id);
+            if (!userPermissions.Contains("Card layouts/Add"))
+            {
+                logger.Log.WebAPI.Error("-----------------------------------------------");
+                logger.Log.WebAPI.Error("CardLayout/AddCardType");
+                logger.Log.WebAPI.Error("Invalid permissions for user: " + user.UserName + " - " + user.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
             return _cardTypes.AddCardType(cardType);
         }
 
@@ -172,6 +181,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             businessLayer.Models.UserModel user = userClass.GetUserLoggedIn();
             api.Assets.Utils.CheckSessionValidity(userClass, user);
 
+            var userPermissions = userClass.GetUserPermissions(user.Id);
+            if (!userPermissions.Contains("Card layouts/Update"))
+            {
+                logger.Log.WebAPI.Error("-----------------------------------------------");
+                logger.Log.WebAPI.Error("CardLayout/EditCardType");
+                logger.Log.WebAPI.Error("Invalid permissions for user: " + user.UserName + " - " + user.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
             return _cardTypes.EditCardType(cardType);
         }
 
@@ -183,6 +201,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             var userClass = new UserClass(new datamodel.MPPAEntities());
             businessLayer.Models.UserModel user = userClass.GetUserLoggedIn();
             api.Assets.Utils.CheckSessionValidity(userClass, user);
+            var userPermissions = userClass.GetUserPermissions(user.Id);
+            if (!userPermissions.Contains("Card layouts/Delete"))
+            {
+                logger.Log.WebAPI.Error("-----------------------------------------------");
+                logger.Log.WebAPI.Error("CardLayout/DeleteCardType");
+                logger.Log.WebAPI.Error("Invalid permissions for user: " + user.UserName + " - " + user.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
             return _cardTypes.DeleteCardType(cardGuid);
         }
 
@@ -233,6 +260,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             var userClass = new UserClass(new datamodel.MPPAEntities());
             businessLayer.Models.UserModel user = userClass.GetUserLoggedIn();
             api.Assets.Utils.CheckSessionValidity(userClass, user);
+
+            var userPermissions = userClass.GetUserPermissions(user.Id);
+            if (!userPermissions.Contains("Card layouts/Delete"))
+            {
+                logger.Log.WebAPI.Error("-----------------------------------------------");
+                logger.Log.WebAPI.Error("CardLayout/DeleteCardLayoutSettings");
+                logger.Log.WebAPI.Error("Invalid permissions for user: " + user.UserName + " - " + user.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
 
             JObject result = _cardLayoutSettings.DeleteCardLayoutSettings(cardLayoutSettingGuid);
             return result;
