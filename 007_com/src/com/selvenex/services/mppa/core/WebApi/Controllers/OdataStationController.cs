@@ -43,7 +43,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
             var context = new MPPAEntities();
             _unitOfWork = new UnitOfWork(context);
-            var query = options.ApplyTo(context.Stations.AsQueryable());
+            var query = options.ApplyTo(context.Stations.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             var stationQuery = query as IQueryable<Station>;
             var result = _station.MappedStationsToMixed(stationQuery);
 
@@ -78,6 +78,13 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             }
 
             var station = _station.GetStationByKey(key);
+            if (!userLoggedIn.IsGlobalAdmin && station.Guid != Guid.Empty && station.MandatorGuid != userLoggedIn.MandatorGuid)
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("Station/GetStation");
+                Log.WebAPI.Error("Invalid user with mandatorGuid " + userLoggedIn.MandatorGuid + " (userName)" + userLoggedIn.UserName + " - (Id)" + userLoggedIn.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
             return Ok(station);
         }
 
