@@ -50,7 +50,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             }
 
             MPPAEntities entities = new MPPAEntities();
-            var result = options.ApplyTo(entities.TransactionViews.AsQueryable());
+            var result = options.ApplyTo(entities.TransactionViews.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             IQueryable<TransactionView> queryable = result as IQueryable<TransactionView>;
 
             List<TransactionView> transactionList = new List<TransactionView>();
@@ -118,7 +118,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             }
 
             MPPAEntities entities = new MPPAEntities();
-            var result = options.ApplyTo(entities.TransactionViews.AsQueryable());
+            var result = options.ApplyTo(entities.TransactionViews.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             IQueryable<TransactionView> queryable = result as IQueryable<TransactionView>;
             List<TransactionViewModelList> transactionList = new List<TransactionViewModelList>();
 
@@ -240,7 +240,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             }
 
             MPPAEntities entities = new MPPAEntities();
-            var result = options.ApplyTo(entities.MixedTransactionsViews.AsQueryable());
+            var result = options.ApplyTo(entities.MixedTransactionsViews.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             IQueryable<MixedTransactionsView> queryable = result as IQueryable<MixedTransactionsView>;
             List<MixedTransactionViewModelList> transactionList = new List<MixedTransactionViewModelList>();
 
@@ -267,7 +267,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 tr.TransactionType = transaction.TransactionType;
                 tr.Status = transaction.Status;
 
-                DateTime date = DateTime.UtcNow.AddMinutes(-40);
+                DateTime date = DateTime.Now.AddMinutes(-40);
                 if (tr.TransactionType.Equals("ActiveTransactionStatus") && (tr.StartDateTime <= date || tr.StartDateTime == null))
                 {
                     tr.Removable = true;
@@ -276,7 +276,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 var terminal = entities.Terminals.Where(t => t.Guid == transaction.TerminalGuid).FirstOrDefault();
 
                 Product prod = new Product();
-                if (transaction.PumpNumber == -1)
+                if (transaction.PumpNumber == -1 && terminal != null)
                 {
                     // Devices without pumps
                     var pumpsList = entities.Pumps.Where(p => p.TerminalGuid == terminal.Guid);
@@ -369,7 +369,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             {
                 //Get all the transactions in the DB
                 MPPAEntities entities = new MPPAEntities();
-                var result = options.ApplyTo(entities.TransactionViews.AsQueryable());
+                var result = options.ApplyTo(entities.TransactionViews.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
                 IQueryable<TransactionView> filteredTransactions = result as IQueryable<TransactionView>;
 
                 //Creating the folder
@@ -454,7 +454,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             {
                 //Get all the transactions in the DB
                 MPPAEntities entities = new MPPAEntities();
-                var result = options.ApplyTo(entities.TransactionViews.AsQueryable());
+                var result = options.ApplyTo(entities.TransactionViews.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
                 IQueryable<TransactionView> filteredTransactions = result as IQueryable<TransactionView>;
 
                 //Creating the folder
@@ -535,7 +535,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             Utils.CheckMobileSessionValidity(userClass, currentUser);
 
             var userId = currentUser.Id;
-            var result = options.ApplyTo(entities.Transactions.Where(t => t.UserId == userId).AsQueryable());
+            var result = options.ApplyTo(entities.Transactions.Where(t => t.UserId == userId).AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             IQueryable<Transaction> queryable = result as IQueryable<Transaction>;
             List<ReceiptFromTransactionModel> list = new List<ReceiptFromTransactionModel>();
             foreach (Transaction item in queryable)
@@ -623,7 +623,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             }
 
             MPPAEntities entities = new MPPAEntities();
-            var result = options.ApplyTo(entities.ElectricalTransactionsViews.AsQueryable());
+            var result = options.ApplyTo(entities.ElectricalTransactionsViews.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             IQueryable<ElectricalTransactionsView> queryable = result as IQueryable<ElectricalTransactionsView>;
 
             List<ElectricalTransactionsView> transactionList = new List<ElectricalTransactionsView>();
