@@ -293,6 +293,7 @@ namespace MPPA.Tests.Web
             Assert.All(active, u => Assert.StartsWith("odata-", (string)u["UserName"]));
             var without = Get(_staff, "odata/CustomersWithoutCard?$filter=UserName eq '" + name + "'");
             Assert.Equal(id, (string)without.Single()["Id"]);
+            Assert.Equal(id, (string)Get(_staff, "odata/ActiveUsers?$filter=UserName eq '" + name + "'&$select=UserName").Single()["Id"]);
         }
 
         [Fact]

@@ -47,11 +47,11 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             var userFunctions = _users.GetUserFunctions(user.MandatorGuid, false);
             if (userFunctions.Contains("Payment Service Provider (PSP)"))
             {
-                Users = options.ApplyTo(_db.AspNetUsers.AsQueryable());
+                Users = options.ApplyTo(_db.AspNetUsers.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             }
             else
             {
-                Users = options.ApplyTo(_db.AspNetUsers.AsQueryable().Where(u => u.IsPSP == null || u.IsPSP == false));
+                Users = options.ApplyTo(_db.AspNetUsers.AsQueryable().Where(u => u.IsPSP == null || u.IsPSP == false), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             }
 
 
@@ -82,7 +82,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 throw new HttpResponseException(HttpStatusCode.Forbidden);
             }
             
-            IQueryable Users = options.ApplyTo(_db.AspNetUsers.AsQueryable());
+            IQueryable Users = options.ApplyTo(_db.AspNetUsers.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
 
             IQueryable<AspNetUser> response = Users as IQueryable<AspNetUser>;
             var list = _users.GetCustomersWithoutCard(response);
