@@ -95,7 +95,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     var functionEntity = entity.Functions.Where(f => f.FunctionName == functionName).SingleOrDefault();
                     int functionId = functionEntity != null ? functionEntity.Id : 0;
                     Mandator mandator = entity.Mandators.Where(m => m.MobileApplicationId == MobileAppId.MobileApplicationId).FirstOrDefault();
-                    MandatorFunction pspFunction = entity.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    MandatorFunction pspFunction = mandator == null ? null : entity.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
                     if (pspFunction != null)
                     {
                         stations = entity.Stations.Where(x => x.MandatorGuid == mandator.Guid && !string.IsNullOrEmpty(x.TerminalID) && x.Protocol != "VELTATRO").ToList();
@@ -204,7 +204,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     var functionEntity = entity.Functions.Where(f => f.FunctionName == functionName).SingleOrDefault();
                     int functionId = functionEntity != null ? functionEntity.Id : 0;
                     Mandator mandator = entity.Mandators.Where(m => m.MobileApplicationId == body.MobileApplicationId).FirstOrDefault();
-                    MandatorFunction pspFunction = entity.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    MandatorFunction pspFunction = mandator == null ? null : entity.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
 
                     if (pspFunction != null)
                     {
