@@ -312,6 +312,7 @@ namespace MPPA.Tests.Web
             // missing permission → 403
             Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "api/User/GetRolePermissionsByRoleId", id).StatusCode);
             Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "odata/CustomersWithoutCard").StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "api/User/AddRolePermission", new JObject { ["RoleGuid"] = id, ["ModulePermissionGuid"] = usersView }).StatusCode);
             // another mandator's users → 403, its own → 200
             var admin = (string)Get(_staff, "api/User/GetMandators").First(m => (string)m["Name"] == "Admin")["Guid"];
             Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "api/User/GetUsersByMandatorGuid", new JObject { ["MandatorGuid"] = admin }).StatusCode);

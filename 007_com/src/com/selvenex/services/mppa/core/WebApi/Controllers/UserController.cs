@@ -44,7 +44,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 throw new HttpResponseException(HttpStatusCode.Forbidden);
             }
 
-            return _users.GetUserInfo(userId);
+            UserModel userInfo = _users.GetUserInfo(userId);
+            if (!userLoggedIn.IsGlobalAdmin && userInfo != null && userInfo.MandatorGuid != userLoggedIn.MandatorGuid)
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("User/GetUserInfo");
+                Log.WebAPI.Error("Invalid mandatorGuid " + userInfo.MandatorGuid + " for user: (userName)" + userLoggedIn.UserName + " - (Id)" + userLoggedIn.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+            return userInfo;
         }
 
         [HttpPost]
@@ -56,7 +64,19 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             UserModel userLoggedIn = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userLoggedIn);
 
-            return _users.GetUserInfoByUsername(userName);
+            UserModel userInfo = _users.GetUserInfoByUsername(userName);
+            if (userInfo != null && userInfo.Id != userLoggedIn.Id)
+            {
+                List<string> permissions = _users.GetUserPermissions(userLoggedIn.Id);
+                if (!(permissions.Contains("Users/View")) || (!userLoggedIn.IsGlobalAdmin && userInfo.MandatorGuid != userLoggedIn.MandatorGuid))
+                {
+                    Log.WebAPI.Error("-----------------------------------------------");
+                    Log.WebAPI.Error("User/GetUserInfoByUsername");
+                    Log.WebAPI.Error("Invalid permissions for user: " + userLoggedIn.UserName + " - " + userLoggedIn.Id);
+                    throw new HttpResponseException(HttpStatusCode.Forbidden);
+                }
+            }
+            return userInfo;
         }
 
         [HttpPost]
@@ -258,7 +278,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
             if (!userLoggedIn.IsGlobalAdmin)
             {
-                if (userLoggedIn.MandatorGuid != userModel.MandatorGuid)
+                if (userLoggedIn.MandatorGuid != userModel.MandatorGuid || (finalUser != null && finalUser.MandatorGuid != userLoggedIn.MandatorGuid))
                 {
                     Log.WebAPI.Error("-----------------------------------------------");
                     Log.WebAPI.Error("User/EditUserDetails");
@@ -998,6 +1018,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             UserModel userLoggedIn = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userLoggedIn);
 
+            List<string> permissions = _users.GetUserPermissions(userLoggedIn.Id);
+            if (!(permissions.Contains("User permissions/Add") || permissions.Contains("User permissions/Update")))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("User/AddRolePermission");
+                Log.WebAPI.Error("Invalid permissions for user: " + userLoggedIn.UserName + " - " + userLoggedIn.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
             return _roles.AddRolePermission(rolePermissionModel);
         }
 
@@ -1011,6 +1040,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             UserModel userLoggedIn = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userLoggedIn);
 
+            List<string> permissions = _users.GetUserPermissions(userLoggedIn.Id);
+            if (!(permissions.Contains("User permissions/Update") || permissions.Contains("User permissions/Delete")))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("User/DeleteRolePermission");
+                Log.WebAPI.Error("Invalid permissions for user: " + userLoggedIn.UserName + " - " + userLoggedIn.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
             return _roles.DeleteRolePermissionByGuid(rolePermissionGuid);
         }
 
@@ -1023,6 +1061,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
             UserModel userLoggedIn = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userLoggedIn);
+
+            List<string> permissions = _users.GetUserPermissions(userLoggedIn.Id);
+            if (!(permissions.Contains("User permissions/Update") || permissions.Contains("User permissions/Delete")))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("User/DeleteRolePermissionByRoleId");
+                Log.WebAPI.Error("Invalid permissions for user: " + userLoggedIn.UserName + " - " + userLoggedIn.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
 
             return _roles.DeleteRolePermissionByRoleId(roleId);
         }
@@ -1202,6 +1249,13 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("OdataMandator/GetMandators");
                 Log.WebAPI.Error("Invalid permissions for user: " + userLoggedIn.UserName + " - " + userLoggedIn.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+            if (!userLoggedIn.IsGlobalAdmin && userLoggedIn.MandatorGuid != guidModel.ModelGuid)
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("User/GetCustomerNameByMandatorGuid");
+                Log.WebAPI.Error("Invalid mandatorGuid " + guidModel.ModelGuid + " for user: (userName)" + userLoggedIn.UserName + " - (Id)" + userLoggedIn.Id);
                 throw new HttpResponseException(HttpStatusCode.Forbidden);
             }
             return usersClass.GetCustomerNameByMandator(guidModel.ModelGuid);
