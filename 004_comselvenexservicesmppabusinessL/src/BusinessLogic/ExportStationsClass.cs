@@ -130,8 +130,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
                 SmtpClient smtp = new SmtpClient();
                 // Default credentials from the configuration are used only when both the mandator
-                // username and password are empty. Otherwise it logs in with the sender address as
-                // user name and the mandator password; SmtpUsername is not used.
+                // username and password are empty. Otherwise it logs in with SmtpUsername, or the sender
+                // address when SmtpUsername is empty, and the mandator password.
                 if (string.IsNullOrEmpty(mandator.SmtpUsername) && string.IsNullOrEmpty(mandator.SmtpPassword))
                 {
                     smtp = new SmtpClient
@@ -153,7 +153,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         EnableSsl = settings.Smtp.Network.EnableSsl,
                         DeliveryMethod = settings.Smtp.DeliveryMethod,
                         UseDefaultCredentials = false,
-                        Credentials = new NetworkCredential(fromAddress.Address, fromPassword)
+                        Credentials = new NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? fromAddress.Address : mandator.SmtpUsername, fromPassword)
                     };
                 }
 
