@@ -217,7 +217,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             if (!(string.IsNullOrEmpty(mandator.SmtpUsername) && string.IsNullOrEmpty(mandator.SmtpPassword)))
             {
                 smtp.UseDefaultCredentials = false;
-                smtp.Credentials = new NetworkCredential(fromAddress.Address, mandator.SmtpPassword);
+                smtp.Credentials = new NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? fromAddress.Address : mandator.SmtpUsername, mandator.SmtpPassword);
             }
 
             using (MailMessage message = new MailMessage(fromAddress, toAddress))
