@@ -228,7 +228,7 @@ namespace com.selvenex.services.mppa.api.Controllers
         [CookieAuthorize]
         public TransactionModelExternal GetTransactionData ([FromUri] string transactionGUID)
         {
-            var sessionValue = System.Web.HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var sessionValue = System.Web.HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             UserClass User = new UserClass(new MPPAEntities());
             var user = User.GetUserLoggedIn();
             var session = User.GetUserMobileSession(user.Id);
