@@ -82,6 +82,7 @@ namespace MPPA.Tests.Web
             Assert.Empty(JToken.Parse(web.GetStringAsync("api/CarEWallet/CarEWalletPPoI?vehicle_identifier=VIN" + site + "&radius=1000&lat=46&lon=8").Result));
             Assert.Equal(HttpStatusCode.Unauthorized, _host.Client().GetAsync("api/CarEWallet/CarEWalletPPoI?vehicle_identifier=x&radius=1").Result.StatusCode);
             Assert.Equal(HttpStatusCode.Unauthorized, _host.Client().GetAsync("api/CarEWallet/GetToken").Result.StatusCode);
+            Assert.Equal(HttpStatusCode.Unauthorized, _host.Client().GetAsync("api/Station/GetToken").Result.StatusCode);
         }
     }
 }

@@ -301,7 +301,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
         [CookieAuthorize]
         public IQueryable<StationShortModel> GetStations(MobileApplicationModel MobileApp)
         {
-            var stsservicecookie = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var stsservicecookie = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             _users = new UserClass(new MPPAEntities());
             var user = _users.GetUserLoggedIn();
             var session = _users.GetUserMobileSession(user.Id);
@@ -322,7 +322,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
         [CookieAuthorize]
         public List<StationShortModel> GetDistance([FromBody] MandatorGeoLocation body)
         {
-            var stsservicecookie = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var stsservicecookie = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             _users = new UserClass(new MPPAEntities());
             var user = _users.GetUserLoggedIn();
             var session = _users.GetUserMobileSession(user.Id);
@@ -342,7 +342,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
         [CookieAuthorize]
         public List<MixedStationShortModel> GetDistanceMixed([FromBody] MandatorGeoLocation body)
         {
-            var stsservicecookie = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(',')[0];
+            var stsservicecookie = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             _users = new UserClass(new MPPAEntities());
             var user = _users.GetUserLoggedIn();
             var session = _users.GetUserMobileSession(user.Id);
@@ -393,7 +393,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
                     var functionId = fctId != null ? fctId.Id : 0;
                     var mandator = db.Mandators.Where(m => m.MobileApplicationId == body.MobileApplicationId).FirstOrDefault();
-                    var mndatFctPSP = db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    var mndatFctPSP = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
                     if (mndatFctPSP != null)
                     {
                         mandatorStations = db.Stations.Where(x => x.MandatorGuid == mandator.Guid && !string.IsNullOrEmpty(x.TerminalID) && x.Protocol != "VELTATRO").ToList();
@@ -881,7 +881,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
                     var functionId = fctId != null ? fctId.Id : 0;
                     var mandator = db.Mandators.Where(m => m.MobileApplicationId == MobileAppId.MobileApplicationId).FirstOrDefault();
-                    var mndatFctPSP = db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    var mndatFctPSP = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
                     if (mndatFctPSP != null)
                     {
                         mandatorStations = db.Stations.Where(x => x.MandatorGuid == mandator.Guid && !string.IsNullOrEmpty(x.TerminalID) && x.Protocol != "VELTATRO").ToList();
@@ -1008,7 +1008,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     var fctId1 = db.Functions.SingleOrDefault(f => f.FunctionName == functionName1);
                     var functionId1 = fctId1 != null ? fctId1.Id : 0;
                     var mandator = db.Mandators.Where(m => m.MobileApplicationId == MobileAppId.MobileApplicationId).FirstOrDefault();
-                    var mndatFctPSP = db.MandatorFunctions.Where(f => f.FunctionId == functionId1 && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    var mndatFctPSP = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId1 && f.MandatorGuid == mandator.Guid).FirstOrDefault();
                     if (mndatFctPSP != null)
                     {
                         {
@@ -1248,7 +1248,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
                     var functionId = fctId != null ? fctId.Id : 0;
                     var mandator = db.Mandators.Where(m => m.MobileApplicationId == MobileAppId.MobileApplicationId).FirstOrDefault();
-                    var mndatFctPSP = db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    var mndatFctPSP = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
                     if (mndatFctPSP != null)
                     {
                         mandatorStations = db.Stations.Where(x => x.MandatorGuid == mandator.Guid && x.Terminals.Any(t => t.IsLoggedIn) && !string.IsNullOrEmpty(x.TerminalID) && x.Protocol != "VELTATRO").ToList();
@@ -1365,6 +1365,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             return stationsList.AsQueryable();
         }
 
+        [CookieAuthorize]
         public string GetToken()
         {
             var client = new RestClient(WebConfigurationManager.AppSettings["CeWTokenURL"]);
@@ -1386,6 +1387,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             return token.AccessToken;
         }
 
+        [CookieAuthorize]
         public IQueryable<CarEWalletPPoI> CarEWalletPPoI(string vehicle_identifier, int radius)
         {
             string accessToken = GetToken();
