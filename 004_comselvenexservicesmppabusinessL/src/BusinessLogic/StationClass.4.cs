@@ -48,11 +48,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     string FunctionName = "Payment Service Provider (PSP)";
                     Function pspFunction = _unitOfWork.FunctionRepository.GetAll().Where(f => f.FunctionName == FunctionName).SingleOrDefault();
                     int functionId = pspFunction != null ? pspFunction.Id : 0;
-                    // MobileAppId must match a mandator, because mandator.Guid is read by the
-                    // following lookups. If no PSP function row exists, functionId is 0 and only
-                    // mandator functions with FunctionId 0 can match.
+                    // If no PSP function row exists, functionId is 0 and only mandator functions
+                    // with FunctionId 0 can match.
                     Mandator mandator =  _unitOfWork.MandatorRepository.GetAll().Where(m => m.MobileApplicationId == MobileAppId).FirstOrDefault();
-                    MandatorFunction pspMandator = _unitOfWork.MandatorFunctionRepository.GetAll().Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    MandatorFunction pspMandator = mandator == null ? null : _unitOfWork.MandatorFunctionRepository.GetAll().Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
 
                     //Check if PSP function is activated
                     if (pspMandator != null)
