@@ -61,7 +61,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models
         public string Fax { get; set; }
 
         [MaxLength(50, ErrorMessage = "Station Email is too long.")]
-        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.([a-zA-Z0-9-]+){2,})*$", ErrorMessage = "The email must be correct.")]
+        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.[a-zA-Z0-9-]{2,})*$", ErrorMessage = "The email must be correct.")]
         public string Email { get; set; }
 
         public decimal? GPSLat { get; set; }
