@@ -86,7 +86,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.Models
         [RegularExpression(@"^((?!<.*>).)*$", ErrorMessage = "No HTML allowed!")]
         public string LastName { get; set; }
         [MaxLength(100, ErrorMessage = "User Email is too long.")]
-        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.([a-zA-Z0-9-]+){2,})*$",
+        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.[a-zA-Z0-9-]{2,})*$",
             ErrorMessage = "The email must be correct.")]
         public string Email { get; set; }
         /// <summary>
@@ -120,7 +120,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.Models
         /// the two in step.
         /// </summary>
         [MaxLength(100, ErrorMessage = "User Email is too long.")]
-        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.([a-zA-Z0-9-]+){2,})*$",
+        [RegularExpression(@"^[a-zA-Z0-9.!#$%&’*+/=?^_`{|}~-]+@[a-zA-Z0-9-]+(?:\.[a-zA-Z0-9-]{2,})*$",
             ErrorMessage = "The email must be correct.")]
         public string Email { get; set; }
     }
