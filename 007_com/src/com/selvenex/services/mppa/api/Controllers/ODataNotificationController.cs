@@ -47,7 +47,7 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             // Client query options are added onto the whole set, and the result is mapped before
             // it is returned.
-            var queryResults = options.ApplyTo(mppaEntities.Notifications.AsQueryable());
+            var queryResults = options.ApplyTo(mppaEntities.Notifications.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
 
             var queryResultAsync = queryResults as IQueryable<Notification>;
 
@@ -79,7 +79,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             var queryResultAsync = mppaEntities.Notifications.Where(n=> currentDate >=n.StartDate && currentDate<n.EndDate)
                 .AsQueryable();
 
-            var queryResults = options.ApplyTo(queryResultAsync);
+            var queryResults = options.ApplyTo(queryResultAsync, AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
 
             var queryResultAsyncAfterFilters = queryResults as IQueryable<Notification>;
 
