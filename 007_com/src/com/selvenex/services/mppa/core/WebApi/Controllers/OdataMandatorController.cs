@@ -50,7 +50,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             }
             else
             {
-                var query = options.ApplyTo(entities.Mandators.AsQueryable());
+                var query = options.ApplyTo(entities.Mandators.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
                 var mandatorQuery = query as IQueryable<Mandator>;
                 var mandatorResult = _mandators.MapToMandatorModel(mandatorQuery);
                 return Ok(mandatorResult);
