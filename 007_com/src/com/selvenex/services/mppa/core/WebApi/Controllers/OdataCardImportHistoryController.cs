@@ -36,7 +36,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 throw new HttpResponseException(HttpStatusCode.Forbidden);
             }
             
-            IQueryable results = options.ApplyTo(_entities.CardImportHistories.AsQueryable());
+            IQueryable results = options.ApplyTo(_entities.CardImportHistories.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             IQueryable<datamodel.CardImportHistory> query = results as IQueryable<datamodel.CardImportHistory>;
 
             List<CardImportHistoryModel> _cardImportHistoryList = _cardImportHistory.GetCardImportHistories(query);
