@@ -1,10 +1,10 @@
 #!/usr/bin/env bash
 # Creates a fresh MPPA database on the local PostgreSQL 15 (started if not running) and loads
-# 002_.../sql/schema.sql and seed.sql. With --if-absent an existing database is left as it is.
+# com.selvenex.services.mppa.datamodel/sql/schema.sql and seed.sql. With --if-absent an existing database is left as it is.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 . scripts/settings.env
-sql=002_comselvenexservicesmppadatamodel/sql
+sql=com.selvenex.services.mppa.datamodel/sql
 aspg() { runuser -u postgres -- "$@"; }
 
 pg_lsclusters -h 15 main | grep -q online || pg_ctlcluster 15 main start

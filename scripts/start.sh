@@ -12,7 +12,7 @@ cd "$ROOT"
 set -a
 . scripts/settings.env
 set +a
-SITE="$(cd "${MPPA_SITE:-$ROOT/007_com/src/MPPAWebServices}" && pwd)"
+SITE="$(cd "${MPPA_SITE:-$ROOT/MPPAWebServices/src/MPPAWebServices}" && pwd)"
 RUN="${MPPA_RUN_DIR:-$ROOT/.run}"
 CHECK_PATH="${MPPA_CHECK_PATH:-/api/Currency/Get}"
 export MPPA_RUN_DIR="$RUN"

@@ -1,6 +1,6 @@
-// Stands in for the MPPA core server (folder 005), the server that commands the station terminals and pumps, as far
+// Stands in for the MPPA core server (folder com.selvenex.services.mppa.core), the server that commands the station terminals and pumps, as far
 // as the Web API sees it: its WCF service IMPPAServices (basicHttpBinding, http://tempuri.org/IMPPAServices/<op>) that
-// the Web API's two MPPAServicesClients call (003 Reference.cs/Reference.2.cs, 006 Reference.cs). Listens on
+// the Web API's two MPPAServicesClients call (com.selvenex.services.mppa.api.MPPAServer and com.selvenex.services.mppa.businessLayer.Models.MPPAServer). Listens on
 // http://127.0.0.1:<MPPA_CORE_PORT, default 8734>/MPPAServices and writes to the PostgreSQL database of
 // MPPA_DB_CONNECTION what the core server writes for the Web API to read back: the "Transactions" and
 // "TransactionActiveStatus" rows of each reservation and their status changes (TransactionStatusEnum names), the

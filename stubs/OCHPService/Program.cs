@@ -1,4 +1,4 @@
-// Stands in for the OCHP 1.4 SOAP services that the business layer's OCHP clients (004 src/OCHPDirect, used by
+// Stands in for the OCHP 1.4 SOAP services that the business layer's OCHP clients (com.selvenex.services.mppa.businessLayer/src/OCHPDirect, used by
 // OCHPHelperClass) call: the clearing house (OCHP_14, OCHP_14live; SOAPAction http://ochp.e-clearing.net/service/<Op>),
 // its OCHP-direct endpoint registry (OCHP_14direct) and an operator's OCHP-direct interface (Operator_OCHPdirect_02;
 // SOAPAction http://ochp.eu/direct/0.2/<Op>). XmlSerializer message contracts in namespace http://ochp.eu/1.4: each

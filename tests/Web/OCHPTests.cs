@@ -47,7 +47,7 @@ namespace MPPA.Tests.Web
         [Fact]
         public void AddEndpointRegistersThisProvidersDirectEndpoint()
         {
-            var settings = XDocument.Load(Path.Combine(HostFixture.Root, "007_com/src/MPPAWebServices/Web.config")).Descendants("add");
+            var settings = XDocument.Load(Path.Combine(HostFixture.Root, "MPPAWebServices/src/MPPAWebServices/Web.config")).Descendants("add");
             var url = (string)settings.Single(a => (string)a.Attribute("key") == "OCHPDirectProviderUrl").Attribute("value");
             Assert.Equal(0, (int)Get("AddEndpoint")["result"]["resultCode"]["resultCode"]);
             Assert.Contains(Get("GetEndpoint")["providerEndpointArray"], e => (string)e["url"] == url);
