@@ -1,7 +1,0 @@
-namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
-{
-
-    public partial class StationClass
-    {
-    }
-}
