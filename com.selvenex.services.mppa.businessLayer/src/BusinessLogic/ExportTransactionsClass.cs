@@ -562,7 +562,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             try
             {
                 MandatorClass mandatorClass = new MandatorClass(new MPPAEntities());
-                MandatorModel theChosenOne = mandatorClass.GetMandator(mandatorGuid);
+                MandatorModel mandator = mandatorClass.GetMandator(mandatorGuid);
 
                 string subject = WebConfigurationManager.AppSettings["EmailSubjectForExportTrans"];
                 string body = WebConfigurationManager.AppSettings["EmailBodyForExportTrans"];
@@ -575,21 +575,21 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
                 // A malformed sender or recipient address throws FormatException here, before any
                 // connection is made.
-                MailAddress FromAddr = new MailAddress(theChosenOne.SmtpSender, theChosenOne.Name);
+                MailAddress FromAddr = new MailAddress(mandator.SmtpSender, mandator.Name);
                 MailAddress ToAddr = new MailAddress(email);
-                string password = theChosenOne.SmtpPassword;
+                string password = mandator.SmtpPassword;
 
                 SmtpClient client = new SmtpClient();
 
                 //When the smtp username and password are empty the default smtp settings from web.config are used.
-                if (string.IsNullOrEmpty(theChosenOne.SmtpUsername) && string.IsNullOrEmpty(theChosenOne.SmtpPassword))
+                if (string.IsNullOrEmpty(mandator.SmtpUsername) && string.IsNullOrEmpty(mandator.SmtpPassword))
                 {
                     // Host and port always come from the mandator. Only SSL, delivery method,
                     // default credentials and delivery format come from web.config.
                     client = new SmtpClient
                     {
-                        Host = theChosenOne.SmtpHost,
-                        Port = theChosenOne.SmtpPort,
+                        Host = mandator.SmtpHost,
+                        Port = mandator.SmtpPort,
                         EnableSsl = mailSettings.Smtp.Network.EnableSsl,
                         DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                         UseDefaultCredentials = mailSettings.Smtp.Network.DefaultCredentials,
@@ -602,12 +602,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     // SmtpUsername is empty.
                     client = new SmtpClient
                     {
-                        Host = theChosenOne.SmtpHost,
-                        Port = theChosenOne.SmtpPort,
+                        Host = mandator.SmtpHost,
+                        Port = mandator.SmtpPort,
                         EnableSsl = mailSettings.Smtp.Network.EnableSsl,
                         DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                         UseDefaultCredentials = false,
-                        Credentials = new NetworkCredential(string.IsNullOrEmpty(theChosenOne.SmtpUsername) ? FromAddr.Address : theChosenOne.SmtpUsername, password)
+                        Credentials = new NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? FromAddr.Address : mandator.SmtpUsername, password)
                     };
                 }
 
