@@ -301,15 +301,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
         [CookieAuthorize]
         public IQueryable<StationShortModel> GetStations(MobileApplicationModel MobileApp)
         {
-            var stsservicecookie = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
+            var cookieToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             _users = new UserClass(new MPPAEntities());
             var user = _users.GetUserLoggedIn();
             var session = _users.GetUserMobileSession(user.Id);
-            if (session == null || session.Token != stsservicecookie || session.ExpirationTime < DateTime.Now)
+            if (session == null || session.Token != cookieToken || session.ExpirationTime < DateTime.Now)
             {
                 Log.WebAPI.Error(@"-----------------------------------------------");
                 Log.WebAPI.Error(@"Station/GetStations");
-                Log.WebAPI.Error(@"The session for token " + stsservicecookie + " has expired");
+                Log.WebAPI.Error(@"The session for token " + cookieToken + " has expired");
                 throw new HttpResponseException(HttpStatusCode.Unauthorized);
             }
             var mandatorGuid = GetMandatorGuid();
@@ -322,15 +322,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
         [CookieAuthorize]
         public List<StationShortModel> GetDistance([FromBody] MandatorGeoLocation body)
         {
-            var stsservicecookie = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
+            var cookieToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             _users = new UserClass(new MPPAEntities());
             var user = _users.GetUserLoggedIn();
             var session = _users.GetUserMobileSession(user.Id);
-            if (session == null || session.Token != stsservicecookie || session.ExpirationTime < DateTime.Now)
+            if (session == null || session.Token != cookieToken || session.ExpirationTime < DateTime.Now)
             {
                 Log.WebAPI.Error(@"-----------------------------------------------");
                 Log.WebAPI.Error(@"Station/GetDistance");
-                Log.WebAPI.Error(@"The session for token " + stsservicecookie + " has expired");
+                Log.WebAPI.Error(@"The session for token " + cookieToken + " has expired");
                 throw new HttpResponseException(HttpStatusCode.Unauthorized);
             }
             var mandatorGuid = GetMandatorGuid();
@@ -342,15 +342,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
         [CookieAuthorize]
         public List<MixedStationShortModel> GetDistanceMixed([FromBody] MandatorGeoLocation body)
         {
-            var stsservicecookie = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
+            var cookieToken = HttpContext.Current.Request.Headers["Cookie"].Split('=')[1].Split(';', ',')[0];
             _users = new UserClass(new MPPAEntities());
             var user = _users.GetUserLoggedIn();
             var session = _users.GetUserMobileSession(user.Id);
-            if (session == null || session.Token != stsservicecookie || session.ExpirationTime < DateTime.Now)
+            if (session == null || session.Token != cookieToken || session.ExpirationTime < DateTime.Now)
             {
                 Log.WebAPI.Error(@"-----------------------------------------------");
                 Log.WebAPI.Error(@"Station/GetDistance");
-                Log.WebAPI.Error(@"The session for token " + stsservicecookie + " has expired");
+                Log.WebAPI.Error(@"The session for token " + cookieToken + " has expired");
                 throw new HttpResponseException(HttpStatusCode.Unauthorized);
             }
             //getting the Mandator guid
@@ -365,14 +365,13 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 if (body.MobileApplicationId == null)
                 {
                     string functionName = "Payment Service Provider (PSP)";
-                    var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
-                    var functionId = fctId != null ? fctId.Id : 0;
-                    var mandatorIdFct = db.MandatorFunctions.Where(f => f.FunctionId == functionId);
+                    var pspFunction = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
+                    var functionId = pspFunction != null ? pspFunction.Id : 0;
+                    var pspMandatorFunctions = db.MandatorFunctions.Where(f => f.FunctionId == functionId);
                     List<Guid?> pspMandators = new List<Guid?>();
-                    foreach (var mandatorFunction in mandatorIdFct)
+                    foreach (var mandatorFunction in pspMandatorFunctions)
                     {
-                        var mandatorGuidGot = mandatorFunction.MandatorGuid;
-                        pspMandators.Add(mandatorGuidGot);
+                        pspMandators.Add(mandatorFunction.MandatorGuid);
                     }
                     foreach (var guid in pspMandators)
                     {
@@ -390,11 +389,11 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 else
                 {
                     string functionName = "Payment Service Provider (PSP)";
-                    var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
-                    var functionId = fctId != null ? fctId.Id : 0;
+                    var pspFunction = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
+                    var functionId = pspFunction != null ? pspFunction.Id : 0;
                     var mandator = db.Mandators.Where(m => m.MobileApplicationId == body.MobileApplicationId).FirstOrDefault();
-                    var mndatFctPSP = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
-                    if (mndatFctPSP != null)
+                    var pspMandatorFunction = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    if (pspMandatorFunction != null)
                     {
                         mandatorStations = db.Stations.Where(x => x.MandatorGuid == mandator.Guid && !string.IsNullOrEmpty(x.TerminalID) && x.Protocol != "VELTATRO").ToList();
                         finalList.AddRange(mandatorStations);
@@ -595,11 +594,11 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                                 modelGetCharginPointShort.AuthenticationModes = authenticationModesSeparetedValues;
                             }
 
-                            var OpeningTimegGuid = _unitOfWork.OperatingTimeRepository.GetAll().Where(x => x.Guid == chPoint.OpeningTimesGuid).FirstOrDefault();
+                            var openingTime = _unitOfWork.OperatingTimeRepository.GetAll().Where(x => x.Guid == chPoint.OpeningTimesGuid).FirstOrDefault();
 
-                            if (OpeningTimegGuid != null)
+                            if (openingTime != null)
                             {
-                                modelGetCharginPointShort.IsOpen24Hour = OpeningTimegGuid.twentyforseven;
+                                modelGetCharginPointShort.IsOpen24Hour = openingTime.twentyforseven;
                             }
 
                             if (modelGetCharginPointShort.IsOpen24Hour == null)
@@ -635,7 +634,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                             if (regularHoursList.Count() > 0)
                             {
                                 var openingtimeHubjectValues = new List<string>();
-                                var everydayValues = new List<string>();
+                                var weekDayNames = new List<string>();
                                 foreach (var day in regularHoursList)
                                 {
                                     if (day.Is24Hours == true)
@@ -644,7 +643,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                                     }
                                     if (day.periodBegin != null && day.periodEnd != null && day.WeekDaysAvailability != null && day.WeekDaysAvailability != "Everyday")
                                     {
-                                        everydayValues.Add(day.WeekDaysAvailability);
+                                        weekDayNames.Add(day.WeekDaysAvailability);
                                     }
 
                                     else if (day.periodBegin != null && day.periodEnd != null && day.WeekDaysAvailability != null && day.WeekDaysAvailability == "Everyday")
@@ -652,7 +651,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                                         openingtimeHubjectValues.Add(day.WeekDaysAvailability + ";" + day.periodBegin + "-" + day.periodEnd);
                                     }
                                 }
-                                string[] WeekDaysValues = everydayValues.ToArray();
+                                string[] WeekDaysValues = weekDayNames.ToArray();
 
                                 //sorting the week days
                                 var sortedDailyInfo = WeekDaysValues.OrderBy(s => Enum.Parse(typeof(DayOfWeek), s)).ToArray();
@@ -780,12 +779,12 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                             {
                                 //populate charging facilities based on Hubject list of CF
                                 var chargingFacilityHubjectList = new List<ChargingFacilityModel>();
-                                var chrTabls = _unitOfWork.ChargingPointChargingFacilityRepository.GetAll().Where(x => x.ChargingPointGuid == chPoint.Guid);
-                                if (chrTabls != null)
+                                var facilityLinks = _unitOfWork.ChargingPointChargingFacilityRepository.GetAll().Where(x => x.ChargingPointGuid == chPoint.Guid);
+                                if (facilityLinks != null)
                                 {
-                                    foreach (var chpchf in chrTabls)
+                                    foreach (var facilityLink in facilityLinks)
                                     {
-                                        var charFacility = _unitOfWork.ChargingFacilityRepository.GetAll().Where(x => x.Guid == chpchf.ChargingFacilitiesGuid).FirstOrDefault();
+                                        var charFacility = _unitOfWork.ChargingFacilityRepository.GetAll().Where(x => x.Guid == facilityLink.ChargingFacilitiesGuid).FirstOrDefault();
                                         if (charFacility != null)
                                         {
                                             var hubjectModel = new ChargingFacilityModel();
@@ -853,14 +852,13 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 if (MobileAppId == null)
                 {
                     string functionName = "Payment Service Provider (PSP)";
-                    var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
-                    var functionId = fctId != null ? fctId.Id : 0;
-                    var mandatorIdFct = db.MandatorFunctions.Where(f => f.FunctionId == functionId);
+                    var pspFunction = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
+                    var functionId = pspFunction != null ? pspFunction.Id : 0;
+                    var pspMandatorFunctions = db.MandatorFunctions.Where(f => f.FunctionId == functionId);
                     List<Guid?> pspMandators = new List<Guid?>();
-                    foreach (var mandatorFunction in mandatorIdFct)
+                    foreach (var mandatorFunction in pspMandatorFunctions)
                     {
-                        var mandatorGuidGot = mandatorFunction.MandatorGuid;
-                        pspMandators.Add(mandatorGuidGot);
+                        pspMandators.Add(mandatorFunction.MandatorGuid);
                     }
                     foreach (var guid in pspMandators)
                     {
@@ -878,11 +876,11 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 else
                 {
                     string functionName = "Payment Service Provider (PSP)";
-                    var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
-                    var functionId = fctId != null ? fctId.Id : 0;
+                    var pspFunction = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
+                    var functionId = pspFunction != null ? pspFunction.Id : 0;
                     var mandator = db.Mandators.Where(m => m.MobileApplicationId == MobileAppId.MobileApplicationId).FirstOrDefault();
-                    var mndatFctPSP = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
-                    if (mndatFctPSP != null)
+                    var pspMandatorFunction = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    if (pspMandatorFunction != null)
                     {
                         mandatorStations = db.Stations.Where(x => x.MandatorGuid == mandator.Guid && !string.IsNullOrEmpty(x.TerminalID) && x.Protocol != "VELTATRO").ToList();
                         stationsForPSP.AddRange(mandatorStations);
@@ -1004,12 +1002,12 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             {
                  if (MobileAppId != null)
                  {
-                    string functionName1 = "Payment Service Provider (PSP)";
-                    var fctId1 = db.Functions.SingleOrDefault(f => f.FunctionName == functionName1);
-                    var functionId1 = fctId1 != null ? fctId1.Id : 0;
+                    string functionName = "Payment Service Provider (PSP)";
+                    var pspFunction = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
+                    var functionId = pspFunction != null ? pspFunction.Id : 0;
                     var mandator = db.Mandators.Where(m => m.MobileApplicationId == MobileAppId.MobileApplicationId).FirstOrDefault();
-                    var mndatFctPSP = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId1 && f.MandatorGuid == mandator.Guid).FirstOrDefault();
-                    if (mndatFctPSP != null)
+                    var pspMandatorFunction = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    if (pspMandatorFunction != null)
                     {
                         {
                             //get those stations
@@ -1023,16 +1021,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     {
                         //get MandatorFunctions
                         string functionName = "Payment Service Provider (PSP)";
-                        var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
-                        var functionId = fctId != null ? fctId.Id : 0;
-                        var mandatorIdFct = db.MandatorFunctions.Where(f => f.FunctionId == functionId);
-                        if (mandatorIdFct != null)
+                        var pspFunction = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
+                        var functionId = pspFunction != null ? pspFunction.Id : 0;
+                        var pspMandatorFunctions = db.MandatorFunctions.Where(f => f.FunctionId == functionId);
+                        if (pspMandatorFunctions != null)
                         {
                             List<Guid?> mandators = new List<Guid?>();
-                            foreach (var mandatorFunction in mandatorIdFct)
+                            foreach (var mandatorFunction in pspMandatorFunctions)
                             {
-                                var mandatorGuidGot = mandatorFunction.MandatorGuid;
-                                mandators.Add(mandatorGuidGot);
+                                mandators.Add(mandatorFunction.MandatorGuid);
                             }
                             {
                                 foreach (var guid in mandators)
@@ -1094,8 +1091,8 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             var userinfo = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userinfo);
 
-            var userPermssions = _users.GetUserPermissions(userinfo.Id);
-            if (!userPermssions.Contains("Stations/View"))
+            var userPermissions = _users.GetUserPermissions(userinfo.Id);
+            if (!userPermissions.Contains("Stations/View"))
             {
                 Log.WebAPI.Error(@"-----------------------------------------------");
                 Log.WebAPI.Error(@"Stations/UploadStations");
@@ -1220,14 +1217,13 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 if (MobileAppId == null || MobileAppId.MobileApplicationId == null)
                 {
                     string functionName = "Payment Service Provider (PSP)";
-                    var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
-                    var functionId = fctId != null ? fctId.Id : 0;
-                    var mandatorIdFct = db.MandatorFunctions.Where(f => f.FunctionId == functionId);
+                    var pspFunction = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
+                    var functionId = pspFunction != null ? pspFunction.Id : 0;
+                    var pspMandatorFunctions = db.MandatorFunctions.Where(f => f.FunctionId == functionId);
                     List<Guid?> pspMandators = new List<Guid?>();
-                    foreach (var mandatorFunction in mandatorIdFct)
+                    foreach (var mandatorFunction in pspMandatorFunctions)
                     {
-                        var mandatorGuidGot = mandatorFunction.MandatorGuid;
-                        pspMandators.Add(mandatorGuidGot);
+                        pspMandators.Add(mandatorFunction.MandatorGuid);
                     }
                     foreach (var guid in pspMandators)
                     {
@@ -1245,11 +1241,11 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 else
                 {
                     string functionName = "Payment Service Provider (PSP)";
-                    var fctId = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
-                    var functionId = fctId != null ? fctId.Id : 0;
+                    var pspFunction = db.Functions.SingleOrDefault(f => f.FunctionName == functionName);
+                    var functionId = pspFunction != null ? pspFunction.Id : 0;
                     var mandator = db.Mandators.Where(m => m.MobileApplicationId == MobileAppId.MobileApplicationId).FirstOrDefault();
-                    var mndatFctPSP = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
-                    if (mndatFctPSP != null)
+                    var pspMandatorFunction = mandator == null ? null : db.MandatorFunctions.Where(f => f.FunctionId == functionId && f.MandatorGuid == mandator.Guid).FirstOrDefault();
+                    if (pspMandatorFunction != null)
                     {
                         mandatorStations = db.Stations.Where(x => x.MandatorGuid == mandator.Guid && x.Terminals.Any(t => t.IsLoggedIn) && !string.IsNullOrEmpty(x.TerminalID) && x.Protocol != "VELTATRO").ToList();
                         stationsForPSP.AddRange(mandatorStations);
