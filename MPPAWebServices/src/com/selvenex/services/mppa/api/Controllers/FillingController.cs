@@ -63,7 +63,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             #endregion
             string aid = session.AID;
 
-            bool ignorePin = false;
+            bool requestPin = false;
 
             MPPAServicesClient mppaServices = new MPPAServicesClient();
             {
@@ -158,7 +158,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         }
 
                         if (card != null)
-                            ignorePin = (bool)card.RequestPIN;
+                            requestPin = (bool)card.RequestPIN;
 
                         if (serverResponseStatus != null)
                         {
@@ -166,7 +166,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             responseStatus.Code = serverResponseStatus.Code;
                             responseStatus.RedirectUrl = serverResponseStatus.RedirectUrl;
                             responseStatus.Token = serverResponseStatus.Token;
-                            responseStatus.IgnorePin = !ignorePin;
+                            responseStatus.IgnorePin = !requestPin;
                         }
                         else
                         {

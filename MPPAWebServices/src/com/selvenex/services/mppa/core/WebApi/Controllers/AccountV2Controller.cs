@@ -663,11 +663,11 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 businessLayer.Models.CardModel cm = cc.GetCardByUserId(userInfo.Id);
 
                 FunctionClass fc = new FunctionClass(me);
-                // False = pin Required
-                bool ignorePIN = false;
+                // False = PIN not required
+                bool requestPin = false;
                 if (cm != null)
                 {
-                    ignorePIN = cm.RequestPIN.Value;
+                    requestPin = cm.RequestPIN.Value;
                 }
             #endregion Check has Request Pin
 
@@ -694,7 +694,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 new JProperty("functionsList", functionsList),
                 new JProperty("IsPSP", userInfo.IsCreditUser),
                 new JProperty("access_token", myCookie.Value),
-                new JProperty("ignorePin", !ignorePIN),
+                new JProperty("ignorePin", !requestPin),
                 new JProperty("chargingTransactionGuid", chargingTransactionGuid),
                 new JProperty("evseId", evseId != null ? evseId : "null")
             // Creating a JSON Object with all the permissions
