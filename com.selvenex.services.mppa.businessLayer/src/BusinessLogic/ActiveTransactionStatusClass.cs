@@ -136,7 +136,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         /// Failures are logged and not rethrown, so a failed delete looks the same to the caller as
         /// a missing row.
         /// </summary>
-        public void DeleteTransationByMatchCode(string transactionMatchCode)
+        public void DeleteTransactionByMatchCode(string transactionMatchCode)
         {
             try
             {

@@ -144,7 +144,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         /// <summary>
         /// Updates an existing layout's base fields and returns a JSON status.
         /// </summary>
-        public JObject EditCardLayoutDerecated(CardLayoutModel cardLayoutModel)
+        public JObject EditCardLayoutDeprecated(CardLayoutModel cardLayoutModel)
         {
             CardLayout cl = _unitOfWork.CardLayoutRepository.Find(cardLayoutModel.CardLayoutGuid);
             // Only the base fields are updated. Host, pre-authorisation, currency and settings are
@@ -172,7 +172,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 obj.Add(new JProperty("message", "There is an error in editing the card layout details."));
                 obj.Add(new JProperty("exception", Convert.ToString(e.InnerException)));
                 Log.WebAPI.Error("-----------------------------------------------");
-                Log.WebAPI.Error("CardLayout/EditCardLayoutDerecated");
+                Log.WebAPI.Error("CardLayout/EditCardLayoutDeprecated");
                 Log.WebAPI.Error("There is an error in editing the card layout details.");
                 Log.WebAPI.Error("Message:" + e.Message);
                 Log.WebAPI.Error("Inner Exception:" + e.InnerException);

@@ -177,7 +177,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         }
 
 
-        public TWINTTransactionDetailsResponseModel GetTransactionDataforTWINT(string transactionGUID, string session)
+        public TWINTTransactionDetailsResponseModel GetTransactionDataForTWINT(string transactionGUID, string session)
         {
             MPPAEntities _context = new MPPAEntities();
 

@@ -1311,7 +1311,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 try
                 {
                     SendRegistrationInProcessEmail(customer.UserName, customer.Email, mandator);
-                    SendREgistrationInProcessEmailForMandator(mandator);
+                    SendRegistrationInProcessEmailForMandator(mandator);
                 }
                 catch (Exception e)
                 {
@@ -1613,7 +1613,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     if (newUser.PendingRegistration == true)
                     {
                         SendRegistrationInProcessEmail(newUser.UserName, customer.Email, mandator);
-                        SendREgistrationInProcessEmailForMandator(mandator);
+                        SendRegistrationInProcessEmailForMandator(mandator);
                     }
                     else
                     {
@@ -1851,7 +1851,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         /// </summary>
         /// <param name="mandator"></param>
         /// <returns></returns>
-        private void SendREgistrationInProcessEmailForMandator(Mandator mandator)
+        private void SendRegistrationInProcessEmailForMandator(Mandator mandator)
         {
             string parsedRegistrationInProcessEmailSubject = WebConfigurationManager.AppSettings["EmailSubjectRegistrationInProcess"];
             string parsedRegistrationInProcessEmailBody = WebConfigurationManager.AppSettings["EmailBodyRegistrationInProcess"];

@@ -1243,7 +1243,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             {
                 if (responseStatus.Status == TransactionStatusEnum.ABORTED.ToString())
                 {
-                    _activeTransactionStatusClass.DeleteTransationByMatchCode(matchCode.TransactionMatchCode);
+                    _activeTransactionStatusClass.DeleteTransactionByMatchCode(matchCode.TransactionMatchCode);
                 }
             }
             return responseStatus;

@@ -527,7 +527,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             }
 
             IPrincipal session = HttpContext.Current.User;
-            TWINTTransactionDetailsResponseModel transaction = transactionClass.GetTransactionDataforTWINT(TransDetails.TransactionGuid, session.Identity.Name);
+            TWINTTransactionDetailsResponseModel transaction = transactionClass.GetTransactionDataForTWINT(TransDetails.TransactionGuid, session.Identity.Name);
 
             return transaction;
         }

@@ -885,7 +885,7 @@ namespace com.selvenex.services.mppa.datamodel.UnitOfWork
             {
                 if (this.electricalTransactionViewRepository == null)
                 {
-                    this.electricalTransactionViewRepository = new ElectricalTrransactionViewRepository(_context);
+                    this.electricalTransactionViewRepository = new ElectricalTransactionViewRepository(_context);
                 }
 
                 return electricalTransactionViewRepository;

@@ -8,11 +8,11 @@ namespace com.selvenex.services.mppa.datamodel.Repositories
     /// Repository over ElectricalTransactionsViews. Staged adds and removals are written only when
     /// the caller saves the context.
     /// </summary>
-    public class ElectricalTrransactionViewRepository:IRepository<ElectricalTransactionsView>
+    public class ElectricalTransactionViewRepository:IRepository<ElectricalTransactionsView>
     {
         private MPPAEntities _db;
 
-        public ElectricalTrransactionViewRepository(MPPAEntities db)
+        public ElectricalTransactionViewRepository(MPPAEntities db)
         {
             _db = db;
         }
