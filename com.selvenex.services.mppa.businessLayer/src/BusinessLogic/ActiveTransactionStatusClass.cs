@@ -69,17 +69,17 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         {
             StatusModel model = new StatusModel();
             var activeTransaction = _unitOfWork.ActiveTransactionStatusRepository.GetAll().Where(s => s.TransactionGuid == transactionGuid);
-            var trasactionNotfinalized = _unitOfWork.TransactionNotFinalizedStatusRepository.GetAll().Where(z => z.TransactionGuid == transactionGuid);
+            var notFinalizedStatuses = _unitOfWork.TransactionNotFinalizedStatusRepository.GetAll().Where(z => z.TransactionGuid == transactionGuid);
 
             if (activeTransaction.Any())
             {
                 model.Code = "0";
                 model.Status = activeTransaction.FirstOrDefault().Status;
             }
-            else if (trasactionNotfinalized.Any())
+            else if (notFinalizedStatuses.Any())
             {
                 model.Code = "1023";
-                model.Status = trasactionNotfinalized.FirstOrDefault().Status;
+                model.Status = notFinalizedStatuses.FirstOrDefault().Status;
             }
 
             return model;
@@ -229,17 +229,17 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         {
             StatusModel model = new StatusModel();
             var activeTransaction = _unitOfWork.ActiveTransactionStatusRepository.GetAll().Where(s => s.TransactionGuid == transactionGuid && s.CardAcceptorID == SiteId);
-            var transactionNotfinalized = _unitOfWork.TransactionNotFinalizedStatusRepository.GetAll().Where(z => z.TransactionGuid == transactionGuid && z.CardAcceptorID == SiteId);
+            var notFinalizedStatuses = _unitOfWork.TransactionNotFinalizedStatusRepository.GetAll().Where(z => z.TransactionGuid == transactionGuid && z.CardAcceptorID == SiteId);
 
             if (activeTransaction.Any())
             {
                 model.Code = "0";
                 model.Status = activeTransaction.FirstOrDefault().Status;
             }
-            else if (transactionNotfinalized.Any())
+            else if (notFinalizedStatuses.Any())
             {
                 model.Code = "1023";
-                model.Status = transactionNotfinalized.FirstOrDefault().Status;
+                model.Status = notFinalizedStatuses.FirstOrDefault().Status;
             }
             else
             {

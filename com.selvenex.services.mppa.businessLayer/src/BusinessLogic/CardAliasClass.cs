@@ -32,9 +32,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 MPPAServicesClient client = new MPPAServicesClient();
                 // Result blocks until the server answers; a failed call surfaces as an
                 // AggregateException instead of returning false.
-                var xx = client.AliasDeleteAsync(new Guid(Usuario.Id), CardAlias);
+                var aliasDeleteTask = client.AliasDeleteAsync(new Guid(Usuario.Id), CardAlias);
 
-                if (xx.Result.Status == MPPAServer.ResponseStatusEnum.success)
+                if (aliasDeleteTask.Result.Status == MPPAServer.ResponseStatusEnum.success)
                 {
                     #region En caso de que el alias sea el principal
 

@@ -31,8 +31,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             }
 
             var receiptList = ConvertReceiptTransactionToReceiptModelList(transaction.Receipt, transaction.Guid);
-            ActiveTransactionStatusClass resctivity = new ActiveTransactionStatusClass(new MPPAEntities());
-            resctivity.DeleteStatus(transaction.Guid);
+            ActiveTransactionStatusClass activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
+            activeTransactionStatusClass.DeleteStatus(transaction.Guid);
 
 
             return receiptList.OrderBy(r => r.OrderNumber);
@@ -212,8 +212,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             if (transaction != null)
             {
                 var receiptList = ConvertReceiptTransactionToReceiptModelList(transaction.Receipt, transaction.Guid);
-                ActiveTransactionStatusClass resctivity = new ActiveTransactionStatusClass(new MPPAEntities());
-                resctivity.DeleteStatus(transactionGuid);
+                ActiveTransactionStatusClass activeTransactionStatusClass = new ActiveTransactionStatusClass(new MPPAEntities());
+                activeTransactionStatusClass.DeleteStatus(transactionGuid);
                 return receiptList.OrderBy(r => r.OrderNumber);
             }
 
@@ -234,8 +234,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             DateTime actualTime = dateTimeUtcFromDatabase.ToLocalTime();
 
             string receipt = null;
-            string sationName = "         " + "Example Station";
-            receipt += sationName + "\n";
+            string stationName = "         " + "Example Station";
+            receipt += stationName + "\n";
             string address = "         " + cdrInfo.HouseNumber + " " + cdrInfo.Address;
             receipt += address + "\n" + "\n";
             string cityAddress = "         " + cdrInfo.ZipCode + " " + cdrInfo.City;

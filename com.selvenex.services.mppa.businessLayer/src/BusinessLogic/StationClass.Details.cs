@@ -148,12 +148,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         {
                             foreach (var veltatroPump in terminal.VeltatroPumps)
                             {
-                                PumpShortModel huthpumpShort = new PumpShortModel();
-                                huthpumpShort.PumpIdentifier = veltatroPump.PumpNo.ToString();
-                                huthpumpShort.PumpNumber = veltatroPump.PumpNo.Value;
-                                huthpumpShort.WorkstationId = terminal.WorkstationID;
-                                huthpumpShort.Products = new List<ProductModel>();
-                                mixedResult.Pumps.Add(huthpumpShort);
+                                PumpShortModel veltatroPumpShort = new PumpShortModel();
+                                veltatroPumpShort.PumpIdentifier = veltatroPump.PumpNo.ToString();
+                                veltatroPumpShort.PumpNumber = veltatroPump.PumpNo.Value;
+                                veltatroPumpShort.WorkstationId = terminal.WorkstationID;
+                                veltatroPumpShort.Products = new List<ProductModel>();
+                                mixedResult.Pumps.Add(veltatroPumpShort);
                             }
                         }
                         if (terminal.IsLoggedIn)

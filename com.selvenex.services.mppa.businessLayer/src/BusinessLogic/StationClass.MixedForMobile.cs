@@ -274,37 +274,37 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         model.EnviromentInUse = StationEnviromentEnum.Outdoor.ToString();
 
 
-                    foreach (Terminal termin in station.Terminals)
+                    foreach (Terminal terminal in station.Terminals)
                     {
                         // VELTATRO pumps are listed for every terminal, logged in or not, with an
                         // empty product list and no Guid. PumpNo must have a value, since .Value
                         // throws on null.
                         if (station.Protocol == "VELTATRO")
                         {
-                            foreach (var pump in termin.VeltatroPumps)
+                            foreach (var pump in terminal.VeltatroPumps)
                             {
                                 PumpShortModel modelpump = new PumpShortModel();
 
                                 modelpump.PumpIdentifier = pump.PumpNo.ToString();
                                 modelpump.PumpNumber = pump.PumpNo.Value;
-                                modelpump.WorkstationId = termin.WorkstationID;
+                                modelpump.WorkstationId = terminal.WorkstationID;
                                 modelpump.Products = new List<ProductModel>();
                                 model.Pumps.Add(modelpump);
                             }
                         }
 
                         // Only logged-in terminals contribute Pump entries with products.
-                        if (termin.IsLoggedIn)
+                        if (terminal.IsLoggedIn)
                         {
-                            foreach (Pump pump in termin.Pumps)
+                            foreach (Pump pump in terminal.Pumps)
                             {
                                 List<ProductModel> listNew = new List<ProductModel>();
                                 PumpShortModel modelpump = new PumpShortModel();
                                 modelpump.Guid = pump.Guid;
                                 modelpump.PumpIdentifier = pump.PumpIdentifier;
                                 modelpump.PumpNumber = pump.PumpNumber;
-                                modelpump.WorkstationId = termin.WorkstationID;
-                                modelpump.TerminalGuid = termin.Guid;
+                                modelpump.WorkstationId = terminal.WorkstationID;
+                                modelpump.TerminalGuid = terminal.Guid;
                                 List<ProductModel> listAll = new List<ProductModel>();
                                 // Without links, modelpump.Products stays null and listNew stays
                                 // empty.
@@ -321,9 +321,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                                         bool itsSpecial = false;
                                         ProductModel model2 = new ProductModel();
                                         List<VehicleProducMappingForMobileModel> vehicleMappings = new List<VehicleProducMappingForMobileModel>();
-                                        bool? test = userinfo.IsPSP;
                                         // A null IsPSP counts as not PSP.
-                                        if (test.GetValueOrDefault() == true && test != null)
+                                        if (userinfo.IsPSP == true)
                                         {
                                             model2.Guid = product.Product.Guid.ToString();
                                             model2.AdditionalProductCode = product.Product.AdditionalProductCode.HasValue ? product.Product.AdditionalProductCode.Value : 0;

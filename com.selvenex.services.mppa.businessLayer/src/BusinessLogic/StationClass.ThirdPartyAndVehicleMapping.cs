@@ -329,13 +329,13 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         {
                             if(terminal.Pumps.Any())
                             {
-                                foreach(var pumps in terminal.Pumps)
+                                foreach(var pump in terminal.Pumps)
                                 {
-                                    if(pumps.ProductPumpLinks.Any())
+                                    if(pump.ProductPumpLinks.Any())
                                     {
-                                        foreach(var ligByIds in pumps.ProductPumpLinks)
+                                        foreach(var link in pump.ProductPumpLinks)
                                         {
-                                            Product obj = ligByIds.Product;
+                                            Product obj = link.Product;
                                             if(obj.VehicleProductMappings.Any())
                                             {
                                                 _context.VehicleProductMappings.RemoveRange(obj.VehicleProductMappings);

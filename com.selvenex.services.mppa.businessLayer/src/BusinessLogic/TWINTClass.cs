@@ -162,7 +162,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Terminal terminal = entities.Terminals.Where(t => t.Guid == transaction.TerminalGuid).FirstOrDefault();
                 Station station = entities.Stations.Where(s => s.Guid == terminal.StationGuid).FirstOrDefault();
                 Mandator mandator = entities.Mandators.Where(m => m.Guid == station.MandatorGuid).FirstOrDefault();
-                TransactionActiveStatu transactionActiveStaus = entities.TransactionActiveStatus.Where(a => a.TransactionGuid == transaction.Guid).FirstOrDefault();
+                TransactionActiveStatu transactionActiveStatus = entities.TransactionActiveStatus.Where(a => a.TransactionGuid == transaction.Guid).FirstOrDefault();
                 using (Document document = new Document(PageSize.A4, 50, 50, 25, 25))
                 {
                     MemoryStream memoryStream = new MemoryStream();
@@ -200,9 +200,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     memoryStream.Seek(0, SeekOrigin.Begin);
                     // The status is removed only after the PDF is fully built, so a failure
                     // earlier leaves it in place.
-                    if (transactionActiveStaus != null)
+                    if (transactionActiveStatus != null)
                     {
-                        entities.TransactionActiveStatus.Remove(transactionActiveStaus);
+                        entities.TransactionActiveStatus.Remove(transactionActiveStatus);
                         entities.SaveChanges();
                     }
                     return memoryStream;

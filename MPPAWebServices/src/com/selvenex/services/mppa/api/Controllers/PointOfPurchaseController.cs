@@ -285,13 +285,13 @@ namespace com.selvenex.services.mppa.api.Controllers
                     var terminals = _unitOfWork.TerminalRepository.GetAll().Where(x => x.StationGuid == station.Guid);
                     // The first terminal of the station that owns the pump number. Its
                     // WorkstationID addresses all the service calls below.
-                    Terminal xxx = terminals.Where(x => x.Pumps.Any(z => z.PumpNumber == pumpNumber)).FirstOrDefault();
-                    if (xxx != null)
+                    Terminal terminal = terminals.Where(x => x.Pumps.Any(z => z.PumpNumber == pumpNumber)).FirstOrDefault();
+                    if (terminal != null)
                     {
-                        Pump thePump = xxx.Pumps.Where(x => x.PumpNumber == int.Parse(popModel.data.Id)).FirstOrDefault();
+                        Pump thePump = terminal.Pumps.Where(x => x.PumpNumber == int.Parse(popModel.data.Id)).FirstOrDefault();
                         // The same Correlation_ID is passed to the authorization, so both calls
                         // carry one identifier.
-                        response = await client.ReservePumpAcqAsync(station.CardAcceptorID, xxx.WorkstationID, pumpNumber, popModel.data.Correlation_ID, null);
+                        response = await client.ReservePumpAcqAsync(station.CardAcceptorID, terminal.WorkstationID, pumpNumber, popModel.data.Correlation_ID, null);
 
                         // Blocks the request thread for one second before either branch runs.
                         Thread.Sleep(1000);
@@ -303,13 +303,13 @@ namespace com.selvenex.services.mppa.api.Controllers
                             payment.MaxAmount = popModel.data.Attributes.PayLoad != null ? popModel.data.Attributes.PayLoad.PurchaseLimitEuro : Decimal.Zero;
                             // This overwrites the reservation result, so the final status reflects
                             // the authorization alone.
-                            response = await client.AuthorizCardAcqAsync(station.CardAcceptorID, xxx.WorkstationID, pumpNumber, "1212", -1, null, null, payment, null, popModel.data.Correlation_ID);
+                            response = await client.AuthorizCardAcqAsync(station.CardAcceptorID, terminal.WorkstationID, pumpNumber, "1212", -1, null, null, payment, null, popModel.data.Correlation_ID);
                         }
                         else
                         {
                             // The abort result is ignored. The response keeps the reservation's
                             // non-OK status, so the caller still gets 203.
-                            await client.AbortTransactionAcqAsync(station.CardAcceptorID, xxx.WorkstationID, pumpNumber, null, null);
+                            await client.AbortTransactionAcqAsync(station.CardAcceptorID, terminal.WorkstationID, pumpNumber, null, null);
                         }
                     }
                     else
