@@ -1402,10 +1402,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             if (customer.PAN != null)
             {
                 newUser.UserName = customer.PAN;
-                AspNetUser vaildatedUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
-                if (vaildatedUser != null)
+                AspNetUser existingUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
+                if (existingUser != null)
                 {
-                    if (vaildatedUser.IsActive == true)
+                    if (existingUser.IsActive == true)
                     {
                         ResponseObject response = new ResponseObject { Success = false, Message = "PAN_IN_USE", Exception = "" };
                         return response;
@@ -1423,10 +1423,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 {
                     newUser.UserName = customer.Email;
                     newUser.CardNumber = customer.CardNumber;
-                    AspNetUser vaildatedUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
-                    if (vaildatedUser != null)
+                    AspNetUser existingUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
+                    if (existingUser != null)
                     {
-                        if (vaildatedUser.IsActive == true)
+                        if (existingUser.IsActive == true)
                         {
                             ResponseObject response = new ResponseObject { Success = false, Message = "EMAIL_IN_USE", Exception = "" };
                             return response;
@@ -1442,10 +1442,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 {
                     newUser.UserName = customer.CardNumber;
                     newUser.CardNumber = customer.CardNumber;
-                    AspNetUser vaildatedUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
-                    if (vaildatedUser != null)
+                    AspNetUser existingUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
+                    if (existingUser != null)
                     {
-                        if (vaildatedUser.IsActive == true)
+                        if (existingUser.IsActive == true)
 
                         {
                             ResponseObject response = new ResponseObject { Success = false, Message = "CARD_NUMBER_IN_USE", Exception = "" };
@@ -1463,10 +1463,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             else
             {
                 newUser.UserName = customer.Email;
-                AspNetUser vaildatedUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
-                if (vaildatedUser != null)
+                AspNetUser existingUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
+                if (existingUser != null)
                 {
-                    if (vaildatedUser.IsActive == true)
+                    if (existingUser.IsActive == true)
                     {
                         ResponseObject response = new ResponseObject { Success = false, Message = "EMAIL_IN_USE", Exception = "" };
                         return response;
@@ -1681,8 +1681,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 return null;
             }
-            string cardNumbser = null;
-            string capsTestPAN = null;
+            string cardNumber = null;
+            string pan = null;
             bool displayCardNumber = false;
             Mandator mandator = _unitOfWork.MandatorRepository.GetAll().Where(m => m.Guid == user.MandatorGuid).SingleOrDefault();
             MandatorFunction mandatorFunction = _unitOfWork.MandatorFunctionRepository.GetAll().Where(mf => mf.MandatorGuid == user.MandatorGuid && mf.Function.FunctionName == "Link Cards Automatically").SingleOrDefault();
@@ -1690,7 +1690,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 if (user.CardNumber != null)
                 {
-                    cardNumbser = user.CardNumber;
+                    cardNumber = user.CardNumber;
                     if (user.CardNumber != user.UserName)
                     {
                         displayCardNumber = true;
@@ -1703,7 +1703,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 string mobileApplicationIdRALDEFEN = WebConfigurationManager.AppSettings["MobileApplicationIdRALDEFEN"];
                 if (mandator != null && mandator.MobileApplicationId == mobileApplicationIdRALDEFEN)
                 {
-                    capsTestPAN = user.UserName;
+                    pan = user.UserName;
                 }
             }
             else
@@ -1712,7 +1712,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 string mobileApplicationIdBraletia = WebConfigurationManager.AppSettings["MobileApplicationIdBraletia"];
                 if (mandator != null && (mandator.MobileApplicationId == mobileApplicationIdEnergie || mandator.MobileApplicationId == mobileApplicationIdBraletia))
                 {
-                    cardNumbser = user.CardNumber;
+                    cardNumber = user.CardNumber;
                     displayCardNumber = true;
                 }
             }
@@ -1742,8 +1742,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 PendingRegistration = user.PendingRegistration,
                 MandatorName = _unitOfWork.MandatorRepository.GetAll().Where(m => m.Guid == user.MandatorGuid).FirstOrDefault()?.Name,
                 MandatorIsActive = _unitOfWork.MandatorRepository.GetAll().Where(m => m.Guid == user.MandatorGuid).FirstOrDefault()?.IsActive,
-                CardNumber = cardNumbser,
-                PAN = capsTestPAN,
+                CardNumber = cardNumber,
+                PAN = pan,
                 DisplayCardNumber = displayCardNumber,
                 AutomaticLinking = user.AutomaticLinking,
                 CardList = list,
@@ -1784,33 +1784,33 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             MandatorModel mandator = _mandators.GetMandator(mandatorGuid);
             string subject = mandator.ChangePasswordEmailSubject;
             string body = ParseChangePasswordEmailBody(lastName, password, userName, email, mandator, "", "");
-            Configuration rootWebConfig1 = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
-            MailSettingsSectionGroup smtpSection1 = (MailSettingsSectionGroup)rootWebConfig1.GetSectionGroup("system.net/mailSettings");
+            Configuration rootWebConfig = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
+            MailSettingsSectionGroup mailSettings = (MailSettingsSectionGroup)rootWebConfig.GetSectionGroup("system.net/mailSettings");
             MailAddress senderAddress = new MailAddress(mandator.SmtpSender, mandator.Name);
             MailAddress receiverAddress = new MailAddress(email, lastName);
             string senderPassword = mandator.SmtpPassword;
-            SmtpClient smtpSection = new SmtpClient();
+            SmtpClient smtpClient = new SmtpClient();
 
             if (string.IsNullOrEmpty(mandator.SmtpUsername) && string.IsNullOrEmpty(mandator.SmtpPassword))
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
-                    UseDefaultCredentials = smtpSection1.Smtp.Network.DefaultCredentials,
-                    DeliveryFormat = smtpSection1.Smtp.DeliveryFormat,
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
+                    UseDefaultCredentials = mailSettings.Smtp.Network.DefaultCredentials,
+                    DeliveryFormat = mailSettings.Smtp.DeliveryFormat,
                 };
             }
             else
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
                     Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
@@ -1823,7 +1823,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             })
             {
                 message.IsBodyHtml = true;
-                smtpSection.Send(message);
+                smtpClient.Send(message);
             }
         }
         /// <summary>
@@ -1855,10 +1855,10 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         {
             string parsedRegistrationInProcessEmailSubject = WebConfigurationManager.AppSettings["EmailSubjectRegistrationInProcess"];
             string parsedRegistrationInProcessEmailBody = WebConfigurationManager.AppSettings["EmailBodyRegistrationInProcess"];
-            Configuration rootWebConfig1 = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
-            MailSettingsSectionGroup smtpSection1 = (MailSettingsSectionGroup)rootWebConfig1.GetSectionGroup("system.net/mailSettings");
+            Configuration rootWebConfig = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
+            MailSettingsSectionGroup mailSettings = (MailSettingsSectionGroup)rootWebConfig.GetSectionGroup("system.net/mailSettings");
             string senderPassword = mandator.SmtpPassword;
-            SmtpClient smtpSection = new SmtpClient();
+            SmtpClient smtpClient = new SmtpClient();
             //break contact email into array
             string[] contactEmails = mandator.ContactEmail.Split(';');
             //loop the array
@@ -1868,25 +1868,25 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 MailAddress receiverAddress = new MailAddress(contactEmails[i], mandator.Name);
                 if (string.IsNullOrEmpty(mandator.SmtpUsername) && string.IsNullOrEmpty(mandator.SmtpPassword))
                 {
-                    smtpSection = new SmtpClient
+                    smtpClient = new SmtpClient
                     {
                         Host = mandator.SmtpHost,
                         Port = mandator.SmtpPort,
-                        EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                        DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
-                        UseDefaultCredentials = smtpSection1.Smtp.Network.DefaultCredentials,
-                        DeliveryFormat = smtpSection1.Smtp.DeliveryFormat,
-                        PickupDirectoryLocation = smtpSection1.Smtp.SpecifiedPickupDirectory.PickupDirectoryLocation
+                        EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                        DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
+                        UseDefaultCredentials = mailSettings.Smtp.Network.DefaultCredentials,
+                        DeliveryFormat = mailSettings.Smtp.DeliveryFormat,
+                        PickupDirectoryLocation = mailSettings.Smtp.SpecifiedPickupDirectory.PickupDirectoryLocation
                     };
                 }
                 else
                 {
-                    smtpSection = new SmtpClient
+                    smtpClient = new SmtpClient
                     {
                         Host = mandator.SmtpHost,
                         Port = mandator.SmtpPort,
-                        EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                        DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
+                        EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                        DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                         UseDefaultCredentials = false,
                         Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                     };
@@ -1899,7 +1899,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 })
                 {
                     message.IsBodyHtml = true;
-                    smtpSection.Send(message);
+                    smtpClient.Send(message);
                 }
             }
         }
@@ -1914,34 +1914,34 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         {
             string parsedRegistrationInProcessEmailSubject = mandator.RegistrationInProcessEmailSubject.Replace("%u%", userName);
             string parsedRegistrationInProcessEmailBody = ParseRegistrationInProcessEmailBody(userName, email, mandator);
-            Configuration rootWebConfig1 = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
-            MailSettingsSectionGroup smtpSection1 = (MailSettingsSectionGroup)rootWebConfig1.GetSectionGroup("system.net/mailSettings");
+            Configuration rootWebConfig = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
+            MailSettingsSectionGroup mailSettings = (MailSettingsSectionGroup)rootWebConfig.GetSectionGroup("system.net/mailSettings");
             MailAddress senderAddress = new MailAddress(mandator.SmtpSender, mandator.Name);
             MailAddress receiverAddress = new MailAddress(email, userName);
             string senderPassword = mandator.SmtpPassword;
-            SmtpClient smtpSection = new SmtpClient();
+            SmtpClient smtpClient = new SmtpClient();
 
             if (string.IsNullOrEmpty(mandator.SmtpUsername) && string.IsNullOrEmpty(mandator.SmtpPassword))
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
-                    UseDefaultCredentials = smtpSection1.Smtp.Network.DefaultCredentials,
-                    DeliveryFormat = smtpSection1.Smtp.DeliveryFormat,
-                    PickupDirectoryLocation = smtpSection1.Smtp.SpecifiedPickupDirectory.PickupDirectoryLocation
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
+                    UseDefaultCredentials = mailSettings.Smtp.Network.DefaultCredentials,
+                    DeliveryFormat = mailSettings.Smtp.DeliveryFormat,
+                    PickupDirectoryLocation = mailSettings.Smtp.SpecifiedPickupDirectory.PickupDirectoryLocation
                 };
             }
             else
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
                     Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
@@ -1954,7 +1954,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             })
             {
                 message.IsBodyHtml = true;
-                smtpSection.Send(message);
+                smtpClient.Send(message);
             }
         }
         /// <summary>
@@ -2098,33 +2098,33 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             }
             _unitOfWork.Save();
             string body = ParseChangePasswordEmailBody(user.LastName, newPassword, user.UserName, user.Email, mandator, "", "");
-            Configuration rootWebConfig1 = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
-            MailSettingsSectionGroup smtpSection1 = (MailSettingsSectionGroup)rootWebConfig1.GetSectionGroup("system.net/mailSettings");
+            Configuration rootWebConfig = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
+            MailSettingsSectionGroup mailSettings = (MailSettingsSectionGroup)rootWebConfig.GetSectionGroup("system.net/mailSettings");
             MailAddress senderAddress = new MailAddress(mandator.SmtpSender, mandator.Name);
             MailAddress receiverAddress = new MailAddress(user.Email, user.LastName);
             string senderPassword = mandator.SmtpPassword;
-            SmtpClient smtpSection = new SmtpClient();
+            SmtpClient smtpClient = new SmtpClient();
 
             if (string.IsNullOrEmpty(mandator.SmtpUsername) && string.IsNullOrEmpty(mandator.SmtpPassword))
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
-                    UseDefaultCredentials = smtpSection1.Smtp.Network.DefaultCredentials,
-                    DeliveryFormat = smtpSection1.Smtp.DeliveryFormat,
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
+                    UseDefaultCredentials = mailSettings.Smtp.Network.DefaultCredentials,
+                    DeliveryFormat = mailSettings.Smtp.DeliveryFormat,
                 };
             }
             else
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
                     Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
@@ -2139,7 +2139,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 try
                 {
                     message.IsBodyHtml = true;
-                    smtpSection.Send(message);
+                    smtpClient.Send(message);
                     ResponseObject response = new ResponseObject { Success = true, Message = "EMAIL_SENT" };
                     return response;
                 }
@@ -2187,33 +2187,33 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             }
             _unitOfWork.Save();
 
-            Configuration rootWebConfig1 = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
-            MailSettingsSectionGroup smtpSection1 = (MailSettingsSectionGroup)rootWebConfig1.GetSectionGroup("system.net/mailSettings");
+            Configuration rootWebConfig = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
+            MailSettingsSectionGroup mailSettings = (MailSettingsSectionGroup)rootWebConfig.GetSectionGroup("system.net/mailSettings");
             MailAddress senderAddress = new MailAddress(mandator.SmtpSender, mandator.Name);
             MailAddress receiverAddress = new MailAddress(user.Email, user.LastName);
             string senderPassword = mandator.SmtpPassword;
-            SmtpClient smtpSection = new SmtpClient();
+            SmtpClient smtpClient = new SmtpClient();
 
             if (string.IsNullOrEmpty(mandator.SmtpUsername) && string.IsNullOrEmpty(mandator.SmtpPassword))
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
-                    UseDefaultCredentials = smtpSection1.Smtp.Network.DefaultCredentials,
-                    DeliveryFormat = smtpSection1.Smtp.DeliveryFormat,
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
+                    UseDefaultCredentials = mailSettings.Smtp.Network.DefaultCredentials,
+                    DeliveryFormat = mailSettings.Smtp.DeliveryFormat,
                 };
             }
             else
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
                     Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
@@ -2250,7 +2250,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 try
                 {
                     message.IsBodyHtml = true;
-                    smtpSection.Send(message);
+                    smtpClient.Send(message);
                     ResponseObject response = new ResponseObject { Success = true, Message = "EMAIL_SENT" };
                     return response;
                 }
@@ -2441,34 +2441,34 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             string emailLink = WebConfigurationManager.AppSettings["ActivateUserNoMandator"] + "?userGuid=" + Id;
             string parsedRegistrationInProcessEmailSubject = mandator.RegistrationInProcessEmailSubject.Replace("%u%", userName);
             string parsedRegistrationInProcessEmailBody = emailLink;
-            Configuration rootWebConfig1 = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
-            MailSettingsSectionGroup smtpSection1 = (MailSettingsSectionGroup)rootWebConfig1.GetSectionGroup("system.net/mailSettings");
+            Configuration rootWebConfig = System.Web.Configuration.WebConfigurationManager.OpenWebConfiguration(System.Web.HttpContext.Current.Request.ApplicationPath);
+            MailSettingsSectionGroup mailSettings = (MailSettingsSectionGroup)rootWebConfig.GetSectionGroup("system.net/mailSettings");
             MailAddress senderAddress = new MailAddress(mandator.SmtpSender, mandator.Name);
             MailAddress receiverAddress = new MailAddress(email, userName);
             string senderPassword = mandator.SmtpPassword;
-            SmtpClient smtpSection = new SmtpClient();
+            SmtpClient smtpClient = new SmtpClient();
 
             if (string.IsNullOrEmpty(mandator.SmtpUsername) && string.IsNullOrEmpty(mandator.SmtpPassword))
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
-                    UseDefaultCredentials = smtpSection1.Smtp.Network.DefaultCredentials,
-                    DeliveryFormat = smtpSection1.Smtp.DeliveryFormat,
-                    PickupDirectoryLocation = smtpSection1.Smtp.SpecifiedPickupDirectory.PickupDirectoryLocation
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
+                    UseDefaultCredentials = mailSettings.Smtp.Network.DefaultCredentials,
+                    DeliveryFormat = mailSettings.Smtp.DeliveryFormat,
+                    PickupDirectoryLocation = mailSettings.Smtp.SpecifiedPickupDirectory.PickupDirectoryLocation
                 };
             }
             else
             {
-                smtpSection = new SmtpClient
+                smtpClient = new SmtpClient
                 {
                     Host = mandator.SmtpHost,
                     Port = mandator.SmtpPort,
-                    EnableSsl = smtpSection1.Smtp.Network.EnableSsl,
-                    DeliveryMethod = smtpSection1.Smtp.DeliveryMethod,
+                    EnableSsl = mailSettings.Smtp.Network.EnableSsl,
+                    DeliveryMethod = mailSettings.Smtp.DeliveryMethod,
                     UseDefaultCredentials = false,
                     Credentials = new System.Net.NetworkCredential(string.IsNullOrEmpty(mandator.SmtpUsername) ? senderAddress.Address : mandator.SmtpUsername, senderPassword)
                 };
@@ -2481,7 +2481,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             })
             {
                 message.IsBodyHtml = true;
-                smtpSection.Send(message);
+                smtpClient.Send(message);
             }
         }
         /// <summary>
