@@ -674,22 +674,22 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     // The day is chosen on the stored StartDateTime, before any time-zone
                     // conversion.
                     transactions = _unitOfWork.TransactionViewRepository.GetAll().Where(t => t.MandatorGuid == StatisticReportModel.MandatorGuid && ((t.StartDateTime.Value.Year == StatisticReportModel.CurrentDate.Value.Year) && (t.StartDateTime.Value.Month == StatisticReportModel.CurrentDate.Value.Month) && (t.StartDateTime.Value.Day == StatisticReportModel.CurrentDate.Value.Day))).OrderBy(t => t.StartDateTime).ToList();
-                    foreach (var transaciton in transactions)
+                    foreach (var transaction in transactions)
                     {
-                        DateTime? hourDate = transaciton.StartDateTime;
+                        DateTime? hourDate = transaction.StartDateTime;
                         // SpecifyKind only relabels the stored value as UTC. ToLocalTime then
                         // shifts it to the server's time zone, and hours are bucketed on that
                         // local time. This overwrites StartDateTime on the loaded objects.
                         DateTime uDate = DateTime.SpecifyKind(hourDate.Value, DateTimeKind.Utc);
                         DateTime localDate = uDate.ToLocalTime();
-                        transaciton.StartDateTime = localDate;
+                        transaction.StartDateTime = localDate;
                     }
 
-                    var ArrayCountByHour = Enum.GetValues(typeof(HoursPerDay));
-                    foreach (var dayValue in ArrayCountByHour)
+                    var hoursOfDay = Enum.GetValues(typeof(HoursPerDay));
+                    foreach (var hourValue in hoursOfDay)
                     {
                         // Relies on each HoursPerDay value being equal to its hour of the day.
-                        int intHour = (int)dayValue;
+                        int intHour = (int)hourValue;
 
                         var groupByHour = transactions.Where(t => t.StartDateTime.Value.Hour == intHour);
                         var countTrStat = groupByHour.ToList().Count;
@@ -715,27 +715,27 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             List<StatisticTransactionPerHours> transactionsStat = new List<StatisticTransactionPerHours>();
             if (StatisticReportModel != null)
             {
-                var ArrayCountByHour = Enum.GetValues(typeof(HoursPerDay));
+                var hoursOfDay = Enum.GetValues(typeof(HoursPerDay));
 
                 if (StatisticReportModel.StartDate.HasValue && StatisticReportModel.EndDate.HasValue)
                 {
                     transactions = _unitOfWork.TransactionViewRepository.GetAll().Where(t => t.MandatorGuid == StatisticReportModel.MandatorGuid && (t.StartDateTime >= StatisticReportModel.StartDate && t.StartDateTime < StatisticReportModel.EndDate)).OrderBy(t => t.StartDateTime).ToList();
                 }
-                foreach (var transaciton in transactions)
+                foreach (var transaction in transactions)
                 {
-                    DateTime? hourDate = transaciton.StartDateTime;
+                    DateTime? hourDate = transaction.StartDateTime;
                     DateTime uDate = DateTime.SpecifyKind(hourDate.Value, DateTimeKind.Utc);
                     DateTime localDate = uDate.ToLocalTime();
-                    transaciton.StartDateTime = localDate;
+                    transaction.StartDateTime = localDate;
                 }
                 // Days are keyed by calendar date, taken after the conversion to local time.
                 IEnumerable<DateTime> ListOfDays = transactions.Select(c => c.StartDateTime.Value.Date).Distinct(); //list of days who have transactions
                 foreach (var day in ListOfDays)
                 {
                     var trDay = transactions.Where(t => t.StartDateTime.Value.Date == day).ToList();
-                    foreach (var dayValue in ArrayCountByHour)
+                    foreach (var hourValue in hoursOfDay)
                     {
-                        int intHour = (int)dayValue;
+                        int intHour = (int)hourValue;
                         var groupByHour1 = trDay.Where(t => t.StartDateTime.Value.Hour == intHour);
 
                         var count = groupByHour1.Count();
@@ -746,11 +746,11 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             }
             //group transaction by hour 
             var hourAvg = transactionsStat.GroupBy(l => l.Hour).Select(g => new { Hour = g.Key, Count = g.Average(l => l.Count) });
-            foreach (var dayValue in hourAvg)
+            foreach (var hourValue in hourAvg)
             {
                 // Convert.ToInt32 rounds half to even. Example: counts of 1 and 2 in one hour over
                 // two days average 1.5 and give 2; counts of 2 and 3 average 2.5 and also give 2.
-                transactionsAvg.Add(new StatisticTransactionPerHours { Hour = dayValue.Hour, Count = Convert.ToInt32(dayValue.Count) });
+                transactionsAvg.Add(new StatisticTransactionPerHours { Hour = hourValue.Hour, Count = Convert.ToInt32(hourValue.Count) });
             }
 
             return transactionsAvg;
@@ -771,9 +771,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 if (StatisticReportModel.StartDate.HasValue && StatisticReportModel.EndDate.HasValue)
                 {
                     var onlyTrsDates = _unitOfWork.TransactionViewRepository.GetAll().Where(t => t.MandatorGuid == StatisticReportModel.MandatorGuid && (t.StartDateTime >= StatisticReportModel.StartDate && t.StartDateTime < StatisticReportModel.EndDate)).Select(t => new { t = t.StartDateTime }).OrderBy(tr => tr.t).ToList();
-                    var ArrayCountByDayOfWEek = Enum.GetValues(typeof(DaysPerWeek));
+                    var daysOfWeek = Enum.GetValues(typeof(DaysPerWeek));
                     IEnumerable<DateTime> daysInPeriod = onlyTrsDates.Select(t => t.t.Value.Date).Distinct();
-                    foreach (var dayValue in ArrayCountByDayOfWEek)
+                    foreach (var dayValue in daysOfWeek)
                     {
                         foreach (var day in daysInPeriod)
                         {
