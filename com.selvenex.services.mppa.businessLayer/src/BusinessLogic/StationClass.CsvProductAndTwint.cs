@@ -81,8 +81,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         // Empty means absent, and text such as "x" throws.
                         for (int i = 9; i < csvTable.Columns.Count - 4; i++)
                         {
-                            bool hasArtilce = row.ItemArray[i].ToString() != "" ? Convert.ToBoolean(Convert.ToInt32(row.ItemArray[i])) : false;
-                            if (hasArtilce)
+                            bool hasArticle = row.ItemArray[i].ToString() != "" ? Convert.ToBoolean(Convert.ToInt32(row.ItemArray[i])) : false;
+                            if (hasArticle)
                             {
                                 stationEntity.ArticleStationMappings.Add(new ArticleStationMapping { Guid = Guid.NewGuid(), ArticleName = csvTable.Columns[i].ToString() });
                             }
@@ -119,9 +119,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         {
                             for (int i = 9; i < csvTable.Columns.Count - 4; i++)
                             {
-                                bool hasArtilce = row.ItemArray[i].ToString() != "" ? Convert.ToBoolean(Convert.ToInt32(row.ItemArray[i])) : false;
+                                bool hasArticle = row.ItemArray[i].ToString() != "" ? Convert.ToBoolean(Convert.ToInt32(row.ItemArray[i])) : false;
                                 string articleName = csvTable.Columns[i].ToString();
-                                if (hasArtilce)
+                                if (hasArticle)
                                 {
                                     // SingleOrDefault throws if the station already has two
                                     // mappings with this article name.
@@ -131,7 +131,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                                         oldStation.ArticleStationMappings.Add(new ArticleStationMapping { Guid = Guid.NewGuid(), ArticleName = articleName });
                                     }
                                 }
-                                else if (!hasArtilce)
+                                else if (!hasArticle)
                                 {
                                     // An empty or zero flag removes an existing mapping, so the
                                     // file is the full list of articles for this station.

@@ -464,15 +464,15 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // The function is matched by exact name. Stations are only returned for mandators
             // linked to it.
             var function = _unitOfWork.FunctionRepository.GetAll().Where(f => f.FunctionName == "CarEWallet").FirstOrDefault();
-            var mandadorFunctions = _unitOfWork.MandatorFunctionRepository.GetAll().Where(fm => fm.FunctionId == function.Id);
+            var mandatorFunctions = _unitOfWork.MandatorFunctionRepository.GetAll().Where(fm => fm.FunctionId == function.Id);
             List<Guid?> mandatorGuidList = new List<Guid?>();
             List<com.selvenex.services.mppa.datamodel.Station> fullStationList;
             //find the mandadorguid
-            foreach (com.selvenex.services.mppa.datamodel.MandatorFunction mandadorFunction in mandadorFunctions)
+            foreach (com.selvenex.services.mppa.datamodel.MandatorFunction mandatorFunction in mandatorFunctions)
             {
                 // A mandator linked more than once is listed again here, and its stations are then
                 // added once per link.
-                mandatorGuidList.Add(mandadorFunction.MandatorGuid);
+                mandatorGuidList.Add(mandatorFunction.MandatorGuid);
             }
             fullStationList = new List<com.selvenex.services.mppa.datamodel.Station>();
             //check if in this mandator there are any stations

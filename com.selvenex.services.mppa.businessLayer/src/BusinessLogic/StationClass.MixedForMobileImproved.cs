@@ -29,9 +29,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             {
                 List<Station> modifiedStations = new List<Station>();
 
-                string CeWpPOIRaduis = System.Web.Configuration.WebConfigurationManager.AppSettings["CeWRadius"];
+                string radiusSetting = System.Web.Configuration.WebConfigurationManager.AppSettings["CeWRadius"];
                 // A missing or non-numeric setting leaves radius at 0, and 0 is still passed on.
-                int.TryParse(CeWpPOIRaduis, out int radius);
+                int.TryParse(radiusSetting, out int radius);
                 var ppois = CarEWalletPPoI(card.VIN, radius);
                 Log.WebAPI.Info("CarEWallet radius1 " + radius);
                 if (ppois != null)

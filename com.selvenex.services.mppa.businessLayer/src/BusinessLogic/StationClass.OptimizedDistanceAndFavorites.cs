@@ -33,7 +33,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // Despite its name, this is the caller's position; every station's distance is
             // measured from it.
             var stationLocation = new GeoCoordinate(GPSLat, GPSLong);
-            List<StationShortModel> sstat = new List<StationShortModel>();
+            List<StationShortModel> shortStations = new List<StationShortModel>();
             UserClass userClass = new UserClass(new MPPAEntities());
             UserModel userinfo = userClass.GetUserLoggedIn();
 
@@ -280,7 +280,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         // unless that terminal's value is null or "Outdoor"; with no logged-in
                         // terminal it is Outdoor.
                         var terminalLoggedIn = station.Terminals.FirstOrDefault(t => t.IsLoggedIn);
-                        sstat.Add(new StationShortModel
+                        shortStations.Add(new StationShortModel
                         {
                             CardAcceptorID = station.CardAcceptorID,
                             Guid = station.Guid,
@@ -305,7 +305,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 }
             }
             // Callers get null rather than an empty list when no station is in range.
-            return sstat.Count > 0 ? sstat : null;
+            return shortStations.Count > 0 ? shortStations : null;
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             int.TryParse(range2, out range);
             double distance = 0;
             var stationLocation = new GeoCoordinate(GPSLat, GPSLong);
-            List<MixedStationShortModel> sstat = new List<MixedStationShortModel>();
+            List<MixedStationShortModel> shortStations = new List<MixedStationShortModel>();
             // The query is only executed when the foreach below enumerates it.
             IQueryable<MixedStationShortModel> ccStations = MappedStationsToMixedForMobile(filteredStations);
 
@@ -343,7 +343,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     {
                         // A new model is built for each station in range. Only the properties
                         // listed here are carried over.
-                        sstat.Add(new MixedStationShortModel
+                        shortStations.Add(new MixedStationShortModel
                         {
                             CardAcceptorID = station.CardAcceptorID,
                             Guid = station.Guid,
@@ -371,7 +371,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 }
             }
             // As above, null instead of an empty list when nothing is in range.
-            return sstat.Count > 0 ? sstat : null;
+            return shortStations.Count > 0 ? shortStations : null;
         }
 
         /// <summary>

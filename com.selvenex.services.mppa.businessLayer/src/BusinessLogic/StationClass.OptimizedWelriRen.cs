@@ -63,7 +63,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     .ToList();
             }
 
-            List<StationShortModel> sstat = new List<StationShortModel>();
+            List<StationShortModel> shortStations = new List<StationShortModel>();
             foreach (Station station in allStations)
             {
                 List<PumpShortModel> pumps = new List<PumpShortModel>();
@@ -122,7 +122,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
                 Mandator mandator = _unitOfWork.MandatorRepository.GetAll().Where(m => m.Guid == station.MandatorGuid).SingleOrDefault();
                 var terminalLoggedIn = station.Terminals.FirstOrDefault(t => t.IsLoggedIn);
-                sstat.Add(new StationShortModel
+                shortStations.Add(new StationShortModel
                 {
                     CardAcceptorID = station.CardAcceptorID,
                     Guid = station.Guid,
@@ -144,7 +144,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 });
             }
 
-            return sstat.OrderBy(s => s.Town).ThenBy(s => s.Street1).AsQueryable();
+            return shortStations.OrderBy(s => s.Town).ThenBy(s => s.Street1).AsQueryable();
         }
     }
 }

@@ -6,7 +6,7 @@ namespace com.selvenex.services.mppa.api.Controllers
 {
     public class CurrencyController : ApiController
     {
-        private CurrencyClass _currecies;
+        private CurrencyClass _currencies;
 
         [CookieAuthorize]
         public IHttpActionResult Get()
@@ -17,10 +17,10 @@ namespace com.selvenex.services.mppa.api.Controllers
             // currencies are fetched only after this call returns.
             Assets.Utils.CheckSessionValidity(userClass, loggedUser);
             // This gets its own MPPAEntities context, separate from the one given to UserClass.
-            _currecies = new CurrencyClass(new datamodel.MPPAEntities());
-            var currecies = _currecies.GetCurrencies();
+            _currencies = new CurrencyClass(new datamodel.MPPAEntities());
+            var currencies = _currencies.GetCurrencies();
 
-            return Ok(currecies);
+            return Ok(currencies);
         }
     }
 }

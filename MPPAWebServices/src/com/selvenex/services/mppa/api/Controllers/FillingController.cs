@@ -1386,8 +1386,8 @@ namespace com.selvenex.services.mppa.api.Controllers
                     }
                     else
                     {
-                        var stattion = _station.GetStationByCardAcceptorId(transactionStatus.CardAcceptorID);
-                        if (stattion.Protocol == "VELTATRO")
+                        var station = _station.GetStationByCardAcceptorId(transactionStatus.CardAcceptorID);
+                        if (station.Protocol == "VELTATRO")
                         {
                             _activeTransactionStatusClass.UpdateTransaction(transactionStatus.TransactionGuid);
                             _activeTransactionStatusClass.DeleteActiveTransaction(user.Id);

@@ -331,10 +331,10 @@ namespace com.selvenex.services.mppa.api.Controllers
                     }
 
                     string AssetsPath = WebConfigurationManager.AppSettings["AssetsPath"];
-                    string EmailTemplatessPath = WebConfigurationManager.AppSettings["EmailTemplatesPath"];
+                    string emailTemplatesPath = WebConfigurationManager.AppSettings["EmailTemplatesPath"];
 
                     string Assets = HttpContext.Current.Server.MapPath(AssetsPath);
-                    string EmailTemplates = Path.Combine(Assets, EmailTemplatessPath);
+                    string EmailTemplates = Path.Combine(Assets, emailTemplatesPath);
 
                     try
                     {
@@ -413,11 +413,11 @@ namespace com.selvenex.services.mppa.api.Controllers
             UserModel userinfo = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userinfo);
 
-            var userPermssions = _users.GetUserPermissions(userinfo.Id);
+            var userPermissions = _users.GetUserPermissions(userinfo.Id);
 
             #region check permissions
 
-            if (!userPermssions.Contains("Mandators/Update"))
+            if (!userPermissions.Contains("Mandators/Update"))
             {
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("OdataMandator/GetMandators");
@@ -975,9 +975,9 @@ namespace com.selvenex.services.mppa.api.Controllers
             UserModel userinfo = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userinfo);
 
-            var userPermssions = _users.GetUserPermissions(userinfo.Id);
+            var userPermissions = _users.GetUserPermissions(userinfo.Id);
 
-            if (!userPermssions.Contains("Mandators/Update"))
+            if (!userPermissions.Contains("Mandators/Update"))
             {
                 Log.WebAPI.Error("-----------------------------------------------");
                 Log.WebAPI.Error("Images/UploadMerchantLogo");

@@ -444,7 +444,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                 }
                 else
                 {
-                    StationModel stattion = _station.GetStationByCardAcceptorId(abortModel.CardAcceptorId);
+                    StationModel station = _station.GetStationByCardAcceptorId(abortModel.CardAcceptorId);
                     if (transactionStatus.Status != TransactionStatusEnum.TRIGGER_PULLED.ToString() &&
                         transactionStatus.Status != TransactionStatusEnum.COMPLETED.ToString() &&
                         transactionStatus.Status != TransactionStatusEnum.RECEIPT_RECEIVED.ToString())

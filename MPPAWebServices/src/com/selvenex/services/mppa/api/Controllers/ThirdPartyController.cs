@@ -815,9 +815,9 @@ namespace com.selvenex.services.mppa.api.Controllers
                 }
                 else
                 {
-                    StationModel stattion = _station.GetStationByCardAcceptorId(abortModel.SiteId);
+                    StationModel station = _station.GetStationByCardAcceptorId(abortModel.SiteId);
 
-                    if (stattion.Protocol == "VELTATRO")
+                    if (station.Protocol == "VELTATRO")
                     {
                         _activeTransactionStatusClass.UpdateTransaction(transactionStatus.TransactionGuid);
                         _activeTransactionStatusClass.DeleteActiveTransactionForThirdParty(transGuid);
