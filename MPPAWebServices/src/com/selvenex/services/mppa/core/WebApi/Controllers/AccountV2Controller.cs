@@ -48,10 +48,10 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             //username is tosat with all lower cases
             string username = userLoginModel.Username.ToLower();
 
-            UserController mpc = new UserController();
+            UserController userController = new UserController();
 
             //the user is active
-            if (!userLoginModel.IsPSP && !mpc.UserIsActive(username))
+            if (!userLoginModel.IsPSP && !userController.UserIsActive(username))
             {
                 tokenResponse = new JObject(
                     new JProperty("login", "failed"),
@@ -62,7 +62,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             }
 
             //the user exists
-            if (!mpc.UserExists(username))
+            if (!userController.UserExists(username))
             {
                 tokenResponse = new JObject(
                     new JProperty("login", "failed"),
@@ -77,7 +77,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
             if (!userLoginModel.ComesFromWebsite)
             {
-                bool hasMobileAccess = mpc.HasMobileAccess(username);
+                bool hasMobileAccess = userController.HasMobileAccess(username);
 
                 if (!hasMobileAccess && !userLoginModel.IsPSP)
                 {
@@ -114,7 +114,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
                                 // devicemobile is the same device imei just login
                                 uc.DeleteSession(existingUserSession.Guid);
-                                return GenerateClaims(userInfo, mpc, userLoginModel, uc);
+                                return GenerateClaims(userInfo, userController, userLoginModel, uc);
                             case SignInStatus.Failure:
                                 tokenResponse = new JObject(
                                     new JProperty("login", "failed"),
@@ -186,7 +186,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
                                         // the session of the other device is replaced
                                         uc.DeleteSession(existingUserSession.Guid);
-                                        return GenerateClaims(userInfo, mpc, userLoginModel, uc);
+                                        return GenerateClaims(userInfo, userController, userLoginModel, uc);
 
                                     case SignInStatus.Failure:
                                         tokenResponse = new JObject(
@@ -218,7 +218,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     switch (logInStatus)
                     {
                         case SignInStatus.Success:
-                            return GenerateClaims(userInfo, mpc, userLoginModel, uc);
+                            return GenerateClaims(userInfo, userController, userLoginModel, uc);
                         case SignInStatus.Failure:
                             tokenResponse = new JObject(
                                 new JProperty("login", "failed"),
@@ -250,7 +250,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 switch (logInStatus)
                 {
                     case SignInStatus.Success:
-                        return GenerateClaims(userInfo, mpc, userLoginModel, uc);
+                        return GenerateClaims(userInfo, userController, userLoginModel, uc);
                     case SignInStatus.Failure:
                         tokenResponse = new JObject(
                             new JProperty("login", "failed"),
@@ -291,17 +291,17 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
             string username = userLoginModel.Username;
 
-            UserController mpc = new UserController();
+            UserController userController = new UserController();
 
             UserClass uc = new UserClass(new MPPAEntities());
 
             //the user exists
-            if (!mpc.UserExists(username))
+            if (!userController.UserExists(username))
             {
                 // Create New user
-                UserGuestModel UGM = new UserGuestModel();
-                UGM.UserName = username;
-                tokenResponse = _user.AddNewGuestUser(UGM);
+                UserGuestModel guestUser = new UserGuestModel();
+                guestUser.UserName = username;
+                tokenResponse = _user.AddNewGuestUser(guestUser);
                 UserModel userInfo = uc.GetUserInfoByUsername(username);
 
                 IEnumerable<JToken> jTokens =
@@ -316,7 +316,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     switch (logInStatus)
                     {
                         case SignInStatus.Success:
-                            return GenerateClaims(userInfo, mpc, userLoginModel, uc);
+                            return GenerateClaims(userInfo, userController, userLoginModel, uc);
                         case SignInStatus.Failure:
                             tokenResponse = new JObject(
                                 new JProperty("login", "failed"),
@@ -337,7 +337,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             {
                 UserModel userInfo = uc.GetUserInfoByUsername(username);
 
-                if (!mpc.UserIsActive(username))
+                if (!userController.UserIsActive(username))
                 {
                     tokenResponse = new JObject(
                          new JProperty("login", "failed"),
@@ -361,7 +361,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                                 uc.DeleteSession(existingUserSession.Guid);
                             }
 
-                            return GenerateClaims(userInfo, mpc, userLoginModel, uc);
+                            return GenerateClaims(userInfo, userController, userLoginModel, uc);
                         case SignInStatus.Failure:
                             tokenResponse = new JObject(
                                 new JProperty("login", "failed"),
@@ -523,7 +523,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             return s;
         }
 
-        private JObject GenerateClaims(UserModel userInfo, UserController mpc, com.selvenex.services.mppa.businessLayer.Models.UserLoginModel userLoginModel, UserClass uc)
+        private JObject GenerateClaims(UserModel userInfo, UserController userController, com.selvenex.services.mppa.businessLayer.Models.UserLoginModel userLoginModel, UserClass uc)
         {
             JObject tokenResponse = new JObject();
 
@@ -547,10 +547,10 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             string accessToken = Startup.OAuthBearerOptions.AccessTokenFormat.Protect(ticket);
 
             // Get permissions
-            List<string> permisionList = mpc.GetUserPermissions(userInfo.Id);
+            List<string> permisionList = userController.GetUserPermissions(userInfo.Id);
 
             // Get functions
-            List<string> functionsList = mpc.GetUserFunctions(userInfo.MandatorGuid, false);
+            List<string> functionsList = userController.GetUserFunctions(userInfo.MandatorGuid, false);
 
             //get Active Transactions
             ActiveTransactionStatusClass atsc = new ActiveTransactionStatusClass(new MPPAEntities());
