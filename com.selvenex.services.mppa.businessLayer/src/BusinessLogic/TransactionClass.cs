@@ -94,18 +94,18 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
         public TransactionDetailsResponseModel GetTransactionData(string transactionGUID,string SiteId,string MobileapplicationId)
         {
-            int toRounding = 1, TaxPercentageValu = 100;
+            int toRounding = 1, percentDivisor = 100;
 
             MPPAEntities _context = new MPPAEntities();
 
             TransactionDetailsResponseModel responseModel = new TransactionDetailsResponseModel();
             Guid transactionGuid = Guid.Parse(transactionGUID);
-            Transaction transactions = _context.Transactions.Where(t => t.Guid == transactionGuid).FirstOrDefault();
-            if (transactions == null)
+            Transaction transaction = _context.Transactions.Where(t => t.Guid == transactionGuid).FirstOrDefault();
+            if (transaction == null)
                 return responseModel;
-            Terminal terminal = _context.Terminals.Where(t => t.Guid == transactions.TerminalGuid).FirstOrDefault();
-            Product Products = new Product();
-            if (transactions.PumpNumber == -1)
+            Terminal terminal = _context.Terminals.Where(t => t.Guid == transaction.TerminalGuid).FirstOrDefault();
+            Product product = new Product();
+            if (transaction.PumpNumber == -1)
             {
                 var pumps = _context.Pumps.Where(p => p.TerminalGuid == terminal.Guid);
 
@@ -115,29 +115,29 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     foreach (ProductPumpLink prod in ProductPumpLinks)
                     {
                         var product1 = _context.Products.AsQueryable().Where(p => p.Guid == prod.ProductGuid).FirstOrDefault();
-                        if (product1.ProductCode==transactions.ProductCode)
+                        if (product1.ProductCode==transaction.ProductCode)
                         {
-                            Products = product1;
+                            product = product1;
                             break;
                         }  
                     }
 
-                    if (Products.AdditionalProductInfo != null)
+                    if (product.AdditionalProductInfo != null)
                         break;
                 }
             }
             else
             {
-                var pump = _context.Pumps.Where(p => p.TerminalGuid == terminal.Guid && p.PumpNumber == transactions.PumpNumber).FirstOrDefault();
+                var pump = _context.Pumps.Where(p => p.TerminalGuid == terminal.Guid && p.PumpNumber == transaction.PumpNumber).FirstOrDefault();
                 if (pump != null)
                 {
                     var ProductPumpLinks = _context.ProductPumpLinks.Where(l => l.PumpGuid == pump.Guid);
                     foreach (ProductPumpLink prod in ProductPumpLinks)
                     {
                         var product1 = _context.Products.AsQueryable().Where(p => p.Guid == prod.ProductGuid).FirstOrDefault();
-                        if (product1.ProductCode==transactions.ProductCode)
+                        if (product1.ProductCode==transaction.ProductCode)
                         {
-                            Products=product1;
+                            product=product1;
                             break;
                         } 
                     }
@@ -145,30 +145,30 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             }
 
 
-            if (transactions != null)
+            if (transaction != null)
             {
-                Station stations = _context.Stations.Where(s => s.CardAcceptorID == SiteId).FirstOrDefault();
-                Mandator mandators = _context.Mandators.Where(m => m.Guid == stations.MandatorGuid).FirstOrDefault();
-                responseModel.PumpNumber = transactions.PumpNumber;
-                responseModel.ProductCode = transactions.ProductCode;
-                responseModel.AdditionalProductCode = (Products != null) ? Products.AdditionalProductCode.ToString(): null;
-                responseModel.AdditionalProductText = (Products != null) ? Products.AdditionalProductInfo : null;
-                responseModel.Quantity = (!transactions.TotalAmount.HasValue || !transactions.ProductUnitPrice.HasValue || transactions.ProductUnitPrice.Value == 0) ? 0 : Math.Round(transactions.TotalAmount.Value / transactions.ProductUnitPrice.Value, 2);
-                responseModel.Amount = transactions.TotalAmount;
-                responseModel.NetAmount = Math.Round(((mandators.TaxPercentage == null) ? transactions.TotalAmount / toRounding : transactions.TotalAmount / (toRounding + mandators.TaxPercentage / TaxPercentageValu)).Value, 3);
-                responseModel.UnitPrice = transactions.ProductUnitPrice;
-                responseModel.UnitMeasure = transactions.ProductUnitMeasure;
-                responseModel.TaxPercentage = mandators.TaxPercentage;
-                responseModel.Currency = transactions.Currency;
-                if (transactions.StartDateTime.HasValue)
+                Station station = _context.Stations.Where(s => s.CardAcceptorID == SiteId).FirstOrDefault();
+                Mandator mandator = _context.Mandators.Where(m => m.Guid == station.MandatorGuid).FirstOrDefault();
+                responseModel.PumpNumber = transaction.PumpNumber;
+                responseModel.ProductCode = transaction.ProductCode;
+                responseModel.AdditionalProductCode = (product != null) ? product.AdditionalProductCode.ToString(): null;
+                responseModel.AdditionalProductText = (product != null) ? product.AdditionalProductInfo : null;
+                responseModel.Quantity = (!transaction.TotalAmount.HasValue || !transaction.ProductUnitPrice.HasValue || transaction.ProductUnitPrice.Value == 0) ? 0 : Math.Round(transaction.TotalAmount.Value / transaction.ProductUnitPrice.Value, 2);
+                responseModel.Amount = transaction.TotalAmount;
+                responseModel.NetAmount = Math.Round(((mandator.TaxPercentage == null) ? transaction.TotalAmount / toRounding : transaction.TotalAmount / (toRounding + mandator.TaxPercentage / percentDivisor)).Value, 3);
+                responseModel.UnitPrice = transaction.ProductUnitPrice;
+                responseModel.UnitMeasure = transaction.ProductUnitMeasure;
+                responseModel.TaxPercentage = mandator.TaxPercentage;
+                responseModel.Currency = transaction.Currency;
+                if (transaction.StartDateTime.HasValue)
                 {
-                    DateTime start = DateTime.SpecifyKind(transactions.StartDateTime.Value, DateTimeKind.Utc);
+                    DateTime start = DateTime.SpecifyKind(transaction.StartDateTime.Value, DateTimeKind.Utc);
                     DateTime StartLocalTime = start.ToLocalTime();
                     responseModel.StartDate = StartLocalTime;
                 }
-                if (transactions.EndDateTime.HasValue)
+                if (transaction.EndDateTime.HasValue)
                 {
-                    DateTime end = DateTime.SpecifyKind(transactions.EndDateTime.Value, DateTimeKind.Utc);
+                    DateTime end = DateTime.SpecifyKind(transaction.EndDateTime.Value, DateTimeKind.Utc);
                     DateTime EndLocalTime = end.ToLocalTime();
                     responseModel.EndDate = EndLocalTime;
                 }
@@ -183,24 +183,24 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
             TWINTTransactionDetailsResponseModel responseModel = new TWINTTransactionDetailsResponseModel();
             Guid transactionGuid = Guid.Parse(transactionGUID);
-            Transaction transactions = _context.Transactions.Where(t => t.Guid == transactionGuid).FirstOrDefault();
-            Terminal terminal = _context.Terminals.Where(t => t.Guid == transactions.TerminalGuid).FirstOrDefault();
-            Station stations = _context.Stations.Where(s => s.Guid == terminal.StationGuid).FirstOrDefault();
-            Mandator mandators = _context.Mandators.Where(m => m.Guid == stations.MandatorGuid).FirstOrDefault();
+            Transaction transaction = _context.Transactions.Where(t => t.Guid == transactionGuid).FirstOrDefault();
+            Terminal terminal = _context.Terminals.Where(t => t.Guid == transaction.TerminalGuid).FirstOrDefault();
+            Station station = _context.Stations.Where(s => s.Guid == terminal.StationGuid).FirstOrDefault();
+            Mandator mandator = _context.Mandators.Where(m => m.Guid == station.MandatorGuid).FirstOrDefault();
 
 
-            if (transactions.Status != "SUCCEEDED" && transactions.Status != "ABORTED")
+            if (transaction.Status != "SUCCEEDED" && transaction.Status != "ABORTED")
             {
-                responseModel.StationName = stations.Name;
-                responseModel.Town = stations.Town;
-                responseModel.MerchantLogo = mandators.MerchantLogo;
-                responseModel.Status = transactions.Status;
+                responseModel.StationName = station.Name;
+                responseModel.Town = station.Town;
+                responseModel.MerchantLogo = mandator.MerchantLogo;
+                responseModel.Status = transaction.Status;
             }
             else
             {
-                Product Products = new Product();
+                Product product = new Product();
 
-                if (transactions.PumpNumber == -1)
+                if (transaction.PumpNumber == -1)
                 {
                     var pumps = _context.Pumps.Where(p => p.TerminalGuid == terminal.Guid);
                     foreach (Pump pmp in pumps)
@@ -209,29 +209,29 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         foreach (ProductPumpLink prod in ProductPumpLinks)
                         {
                             var product1 = _context.Products.AsQueryable().Where(p => p.Guid == prod.ProductGuid).FirstOrDefault();
-                            if (product1.ProductCode == transactions.ProductCode)
+                            if (product1.ProductCode == transaction.ProductCode)
                             {
-                                Products = product1;
+                                product = product1;
                                 break;
                             }
                         }
 
-                        if (Products.AdditionalProductInfo != null)
+                        if (product.AdditionalProductInfo != null)
                             break;
                     }
                 }
                 else
                 {
-                    var pump = _context.Pumps.Where(p => p.TerminalGuid == terminal.Guid && p.PumpNumber == transactions.PumpNumber).FirstOrDefault();
+                    var pump = _context.Pumps.Where(p => p.TerminalGuid == terminal.Guid && p.PumpNumber == transaction.PumpNumber).FirstOrDefault();
                     if (pump != null)
                     {
                         var ProductPumpLinks = _context.ProductPumpLinks.Where(l => l.PumpGuid == pump.Guid);
                         foreach (ProductPumpLink prod in ProductPumpLinks)
                         {
                             var product1 = _context.Products.AsQueryable().Where(p => p.Guid == prod.ProductGuid).FirstOrDefault();
-                            if (product1.ProductCode == transactions.ProductCode)
+                            if (product1.ProductCode == transaction.ProductCode)
                             {
-                                Products = product1;
+                                product = product1;
                                 break;
                             }
                         }
@@ -240,27 +240,27 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
 
 
-                responseModel.StationName = stations.Name;
-                responseModel.PumpNumber = transactions.PumpNumber;
-                responseModel.Town = stations.Town;
-                responseModel.ProductCode = transactions.ProductCode;
-                responseModel.AdditionalProductText = (Products != null) ? Products.AdditionalProductInfo : null;
-                responseModel.Quantity = (!transactions.TotalAmount.HasValue || !transactions.ProductUnitPrice.HasValue || transactions.ProductUnitPrice.Value == 0) ? 0 : Math.Round(transactions.TotalAmount.Value / transactions.ProductUnitPrice.Value, 2);
-                responseModel.Amount = transactions.TotalAmount;
-                responseModel.UnitPrice = transactions.ProductUnitPrice;
-                responseModel.UnitMeasure = transactions.ProductUnitMeasure;
-                responseModel.Currency = transactions.Currency;
-                responseModel.MerchantLogo = mandators.MerchantLogo;
-                responseModel.Status = transactions.Status;
-                if (transactions.StartDateTime.HasValue)
+                responseModel.StationName = station.Name;
+                responseModel.PumpNumber = transaction.PumpNumber;
+                responseModel.Town = station.Town;
+                responseModel.ProductCode = transaction.ProductCode;
+                responseModel.AdditionalProductText = (product != null) ? product.AdditionalProductInfo : null;
+                responseModel.Quantity = (!transaction.TotalAmount.HasValue || !transaction.ProductUnitPrice.HasValue || transaction.ProductUnitPrice.Value == 0) ? 0 : Math.Round(transaction.TotalAmount.Value / transaction.ProductUnitPrice.Value, 2);
+                responseModel.Amount = transaction.TotalAmount;
+                responseModel.UnitPrice = transaction.ProductUnitPrice;
+                responseModel.UnitMeasure = transaction.ProductUnitMeasure;
+                responseModel.Currency = transaction.Currency;
+                responseModel.MerchantLogo = mandator.MerchantLogo;
+                responseModel.Status = transaction.Status;
+                if (transaction.StartDateTime.HasValue)
                 {
-                    DateTime start = DateTime.SpecifyKind(transactions.StartDateTime.Value, DateTimeKind.Utc);
+                    DateTime start = DateTime.SpecifyKind(transaction.StartDateTime.Value, DateTimeKind.Utc);
                     DateTime StartLocalTime = start.ToLocalTime();
                     responseModel.StartDate = StartLocalTime;
                 }
-                if (transactions.EndDateTime.HasValue)
+                if (transaction.EndDateTime.HasValue)
                 {
-                    DateTime end = DateTime.SpecifyKind(transactions.EndDateTime.Value, DateTimeKind.Utc);
+                    DateTime end = DateTime.SpecifyKind(transaction.EndDateTime.Value, DateTimeKind.Utc);
                     DateTime EndLocalTime = end.ToLocalTime();
                     responseModel.EndDate = EndLocalTime;
                 }
@@ -276,7 +276,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             TWINTActiveTransactionStatusModel responseModel = new TWINTActiveTransactionStatusModel();
             Guid transactionGuid = Guid.Parse(transactionGUID);
             TransactionActiveStatu transactionActiveStatus = _context.TransactionActiveStatus.Where(t => t.TransactionGuid == transactionGuid).FirstOrDefault();
-            TWINTSession twintsessions = _context.TWINTSessions.Where(s => s.WebShopSessionID == sessionId).FirstOrDefault();
+            TWINTSession twintSession = _context.TWINTSessions.Where(s => s.WebShopSessionID == sessionId).FirstOrDefault();
             if (transactionActiveStatus != null)
             {
                 responseModel.Status = transactionActiveStatus.Status;
@@ -284,12 +284,12 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             }
             else
             {
-                Transaction transactions = _context.Transactions.Where(t => t.Guid == transactionGuid).FirstOrDefault();
-                responseModel.Status = transactions.Status;
+                Transaction transaction = _context.Transactions.Where(t => t.Guid == transactionGuid).FirstOrDefault();
+                responseModel.Status = transaction.Status;
             }
-            if (twintsessions != null)
+            if (twintSession != null)
             {
-                responseModel.ReceiptSessionId = twintsessions.ReceiptSessionID;
+                responseModel.ReceiptSessionId = twintSession.ReceiptSessionID;
             }
             return responseModel;
         }
