@@ -421,7 +421,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         }
                         else
                         {
-                            if((roleModel != null && (bool)roleModel.IsSendEmail == true) || userDB.NumberOfCards >= 1)
+                            if((roleModel != null && roleModel.IsSendEmail) || userDB.NumberOfCards >= 1)
                             {
                                 userDB.NumberOfCards = userDB.NumberOfCards + 1;
                                 _unitOfWork.Save();
@@ -770,7 +770,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                             }
                             else
                             {
-                                if ((roleModel != null && (bool)roleModel.IsSendEmail == true) || userDB.NumberOfCards >= 1)
+                                if ((roleModel != null && roleModel.IsSendEmail) || userDB.NumberOfCards >= 1)
                                 {
                                     AspNetUsers_Cards userCard = new AspNetUsers_Cards
                                     {

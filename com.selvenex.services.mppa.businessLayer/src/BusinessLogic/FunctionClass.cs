@@ -96,9 +96,9 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                         // These are mandator-level settings copied into every model. If no
                         // mandator matches the Guid, this access throws and the catch returns only
                         // the models built so far.
-                        model.ReserveStationDistance = mandator.ReserveStationDistance == null ? (int?)null : mandator.ReserveStationDistance;
+                        model.ReserveStationDistance = mandator.ReserveStationDistance;
 
-                        model.AssignUsersTimer = (mandator.AssignUsersTimer == null ? (string)null : mandator.AssignUsersTimer);
+                        model.AssignUsersTimer = mandator.AssignUsersTimer;
                         listFunctions.Add(model);
                     }
                 }

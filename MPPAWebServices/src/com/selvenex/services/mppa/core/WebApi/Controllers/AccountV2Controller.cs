@@ -687,7 +687,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 new JProperty("userGuid", userInfo.Id),
                 new JProperty("status", status != null ? status.Status : "null"),
                 new JProperty("TransactionMatchCode", status != null ? status.TransactionMatchCode : null),
-                new JProperty("transactionGuid", status == null ? (Guid?)null : (status.TransactionGuid == null ? (Guid?)null : status.TransactionGuid)),
+                new JProperty("transactionGuid", status?.TransactionGuid),
                 new JProperty("requestMileage", cm != null ? (object)cm.RequestMileage : null),
                 new JProperty("pump", status != null ? transactionStatusList.Contains(status.Status) ? JObject.Parse(JsonConvert.SerializeObject(pumpModel)) : null : null),
                 new JProperty("station", status != null ? transactionStatusList.Contains(status.Status) ? JObject.Parse(JsonConvert.SerializeObject(station)) : null : null),
