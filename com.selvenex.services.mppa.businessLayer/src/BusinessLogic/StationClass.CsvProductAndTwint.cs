@@ -214,7 +214,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     // logged-in terminal is dereferenced without a null check.
                     IQueryable<Station> stations = _unitOfWork.StationRepository.GetAll().Where(s => s.MandatorGuid == mandator && s.Terminals.Any(t => t.IsLoggedIn));
 
-                    Guid emptystationguid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                    Guid emptyMandatorGuid = Guid.Empty;
                     _card = new CardClass(new MPPAEntities());
                     CardModel myuserscard = _card.GetCardByUserId(userinfo.Id);
                     Dictionary<string, string> stationppois = new Dictionary<string, string>();
@@ -325,7 +325,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                                 // becomes LNGStation. For example, "ChargingStation" here becomes
                                 // LNGStation. Otherwise the stored type is kept as is.
                                 shortModel.Type = 
-                                    station.MandatorGuid != emptystationguid && station.StationType != StationTypeEnum.MixtStation.ToString() ? 
+                                    station.MandatorGuid != emptyMandatorGuid && station.StationType != StationTypeEnum.MixtStation.ToString() ? 
                                     station.StationType == null ? StationTypeEnum.StandardStation.ToString() : StationTypeEnum.LNGStation.ToString() : 
                                     station.StationType;
                             }

@@ -19,7 +19,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // The user is read through a new MPPAEntities instance, not through _unitOfWork.
             UserClass userClass = new UserClass(new MPPAEntities());
             var userinfo = userClass.GetUserLoggedIn();
-            Guid emptyGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+            Guid emptyGuid = Guid.Empty;
             // A null request yields an empty result rather than an error.
             if (stations != null)
             {

@@ -31,7 +31,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             UserClass user = new UserClass(new MPPAEntities());
             UserModel userinfo = user.GetUserLoggedIn();
 
-            Guid EmptyMandatorGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+            Guid EmptyMandatorGuid = Guid.Empty;
             // A station passes with any one of: a logged-in terminal, EmptyMandatorGuid as
             // mandator, protocol VELTATRO, or Hubject over OICP. Only the first of these needs a
             // logged-in terminal.

@@ -20,7 +20,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             var stationModels = new List<MixedStationShortModel>();
             var userService = new UserClass(new MPPAEntities());
             UserModel userinfo = userService.GetUserLoggedIn();
-            var mixStationGuid = System.Guid.Parse("00000000-0000-0000-0000-000000000000");
+            var emptyMandatorGuid = System.Guid.Empty;
             _card = new CardClass(new MPPAEntities());
             CardModel card = _card.GetCardByUserId(userinfo.Id);
             var stationMap = new Dictionary<string, string>();
@@ -154,7 +154,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     {
                         stationModel.Type = StationTypeEnum.ChargingStation.ToString();
                     }
-                    else if (station.MandatorGuid != mixStationGuid && station.StationType != StationTypeEnum.MixtStation.ToString() &&
+                    else if (station.MandatorGuid != emptyMandatorGuid && station.StationType != StationTypeEnum.MixtStation.ToString() &&
                         station.Protocol != "OICP")
                     {
                         // Any non-null StationType that reaches this branch is reported as LNG.
@@ -162,7 +162,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     }
                     else
                     {
-                        // Mixed stations, OICP stations and stations under the mixStationGuid
+                        // Mixed stations, OICP stations and stations under the emptyMandatorGuid
                         // mandator keep their stored type.
                         stationModel.Type = station.StationType;
                     }

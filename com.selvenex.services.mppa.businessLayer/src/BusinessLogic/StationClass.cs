@@ -589,7 +589,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 // The lookup is inside the try. If it throws after the server call returned, the
                 // catch only logs it and keeps the server's response.
                 var stationModel = GetStationByCardAcceptorId(TSNumber);
-                Guid guest = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                Guid guest = Guid.Empty;
 
 
 

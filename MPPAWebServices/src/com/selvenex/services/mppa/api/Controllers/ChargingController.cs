@@ -199,7 +199,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                     return responseStatus;
                 }
                 
-                Guid Empty = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                Guid Empty = Guid.Empty;
 
                 //Find the TransactionGuid
                 var activeTransaction = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
@@ -421,7 +421,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                     return responseStatus;
                 }
                 
-                Guid Empty = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                Guid Empty = Guid.Empty;
 
                 //Find the TransactionGuid
                 var activeTransaction = _activeTransactionStatusClass.GetActiveTransaction(user.Id);

@@ -183,7 +183,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         return responseStatus;
                     }
 
-                    Guid zero = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                    Guid zero = Guid.Empty;
                     TransactionActiveStatu activeTransaction = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                     if (responseStatus.Status.Equals(ResponseStatusEnum.Success.ToString()))
                     {
@@ -401,7 +401,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         }
                     }
 
-                    Guid zero = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                    Guid zero = Guid.Empty;
                     if (responseStatus.Status.Equals(ResponseStatusEnum.Success.ToString()))
                     {
                         if (transactionStatus != null)
@@ -821,7 +821,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         }
                     }
 
-                    Guid zero = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                    Guid zero = Guid.Empty;
                     if (responseStatus.Status.Equals(ResponseStatusEnum.Success.ToString()))
                     {
                         if (transactionStatus != null)
@@ -1395,7 +1395,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             responseStatus.Status = ResponseStatusEnum.Success.ToString();
                             responseStatus.Code = "0000";
 
-                            Guid zero = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                            Guid zero = Guid.Empty;
                             Log.Socket.Info("-----------------------------------------------");
                             Log.Socket.Info("AID: " + aid + "  Abort Transaction");
                             Log.Socket.Info("AID: " + aid + "  User:" + username);
@@ -1432,7 +1432,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                                 responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
                                 responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
 
-                                Guid zero = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                                Guid zero = Guid.Empty;
                                 if (responseStatus.Status == ResponseStatusEnum.Success.ToString())
                                 {
                                     Log.Socket.Info("-----------------------------------------------");
@@ -1678,7 +1678,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                     responseStatus.Status = serverResponseStatus.Status.ToString();
 
                     var station = _station.GetStationByCardAcceptorId(sessionModel.TSNumber);
-                    Guid zero = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                    Guid zero = Guid.Empty;
                     Log.Socket.Info("-----------------------------------------------");
                     Log.Socket.Info("AID: " + aid + "  Start Veltatro Session");
                     Log.Socket.Info("AID: " + aid + "  User:" + username);
@@ -1779,7 +1779,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             responseStatus.Status = serverResponseStatus.Status.ToString();
 
                             var station = _station.GetStationByCardAcceptorId(paymentModel.TSNumber);
-                            Guid zero = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                            Guid zero = Guid.Empty;
                             Log.Socket.Info("-----------------------------------------------");
                             Log.Socket.Info("AID: " + aid + "  Start Veltatro Payment");
                             Log.Socket.Info("AID: " + aid + "  User:" + username);

@@ -392,7 +392,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                 {
                     responseStatus.Status = ResponseStatusEnum.failure.ToString();
                     responseStatus.Code = "1008";
-                    responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                    responseStatus.TransactionGuid = Guid.Empty;
 
                 }
                 else
@@ -449,10 +449,10 @@ namespace com.selvenex.services.mppa.api.Controllers
                                 db.SaveChanges();
 
                                 if (transactionStatus != null)
-                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : Guid.Empty;
                                 else
                                 {
-                                    responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = Guid.Empty;
                                 }
                             }
                             else
@@ -468,7 +468,7 @@ namespace com.selvenex.services.mppa.api.Controllers
 
                                 _activeTransactionStatusClass.DeleteActiveTransaction(activeTrans.UserId);
 
-                                responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                responseStatus.TransactionGuid = Guid.Empty;
                             }
                         }
                     }
@@ -517,11 +517,11 @@ namespace com.selvenex.services.mppa.api.Controllers
                                         db.SaveChanges();
                                     }
 
-                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : Guid.Empty;
                                 }
                                 else
                                 {
-                                    responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = Guid.Empty;
                                 }
                             }
                             else if (transactionStatus.Status == TransactionStatusEnum.INDOOR_RESERVED.ToString())
@@ -553,11 +553,11 @@ namespace com.selvenex.services.mppa.api.Controllers
                                         db.SaveChanges();
                                     }
 
-                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : Guid.Empty;
                                 }
                                 else
                                 {
-                                    responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = Guid.Empty;
                                 }
                             }
                             else
@@ -581,7 +581,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                                 {
                                     responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                     responseStatus.Code = transactionStatus.ActionCode == null ? "1019" : transactionStatus.ActionCode;
-                                    responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = Guid.Empty;
                                 }
                             }
                         }
@@ -621,11 +621,11 @@ namespace com.selvenex.services.mppa.api.Controllers
                                         db.SaveChanges();
                                     }
 
-                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : Guid.Empty;
                                 }
                                 else
                                 {
-                                    responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = Guid.Empty;
                                 }
 
                             }
@@ -663,11 +663,11 @@ namespace com.selvenex.services.mppa.api.Controllers
                                         db.SaveChanges();
                                     }
 
-                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : Guid.Empty;
                                 }
                                 else
                                 {
-                                    responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = Guid.Empty;
                                 }
 
                             }
@@ -675,7 +675,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             {
                                 responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                 responseStatus.Code = transactionStatus.ActionCode;
-                                responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                responseStatus.TransactionGuid = Guid.Empty;
 
                                 if (transactionStatus.TransactionGuid.HasValue)
                                 {
@@ -699,21 +699,21 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     {
                                         responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                         responseStatus.Code = transactionStatus.ActionCode == null ? "1019" : transactionStatus.ActionCode;
-                                        responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                        responseStatus.TransactionGuid = Guid.Empty;
                                     }
                                 }
                                 else
                                 {
                                     responseStatus.Status = ResponseStatusEnum.failure.ToString();
                                     responseStatus.Code = transactionStatus.ActionCode == null ? "1037" : transactionStatus.ActionCode;
-                                    responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                    responseStatus.TransactionGuid = Guid.Empty;
                                 }
                             }
                         }
                     }
                 }
 
-                var emptyGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                var emptyGuid = Guid.Empty;
 
                 if (responseStatus.Status.Equals(ResponseStatusEnum.success.ToString()))
                 {
@@ -824,7 +824,7 @@ namespace com.selvenex.services.mppa.api.Controllers
 
                         responseStatus.Status = ResponseStatusEnum.success.ToString();
                         responseStatus.Code = "0000";
-                        var emptyGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                        var emptyGuid = Guid.Empty;
 
                         Log.Socket.Info("-----------------------------------------------");
                         Log.Socket.Info("Abort Transaction");
@@ -858,7 +858,7 @@ namespace com.selvenex.services.mppa.api.Controllers
 
                             responseStatus.Status = serverResponseStatus.Status.ToString();
                             responseStatus.Code = serverResponseStatus.Code;
-                            Guid emptyGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                            Guid emptyGuid = Guid.Empty;
                             if (responseStatus.Status == ResponseStatusEnum.success.ToString())
                             {
                                 Log.Socket.Info("-----------------------------------------------");
@@ -998,7 +998,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                 {
                     responseStatus.Status = ResponseStatusEnum.failure.ToString();
                     responseStatus.Code = "1008";
-                    responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                    responseStatus.TransactionGuid = Guid.Empty;
 
                 }
                 else
@@ -1044,11 +1044,11 @@ namespace com.selvenex.services.mppa.api.Controllers
                             transactionStatus = _activeTransactionStatusClass.GetActiveTransactionForThirdParty(cardTransactionModel.SiteId, cardTransactionModel.MobileApplicationId, PumpNo);
                             if (transactionStatus != null)
                             {
-                                responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : new Guid("00000000-0000-0000-0000-000000000000");
+                                responseStatus.TransactionGuid = transactionStatus.TransactionGuid.HasValue ? transactionStatus.TransactionGuid : Guid.Empty;
                             }
                             else
                             {
-                                responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                                responseStatus.TransactionGuid = Guid.Empty;
                             }
 
                         }
@@ -1056,7 +1056,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         {
                             responseStatus.Status = ResponseStatusEnum.failure.ToString();
                             responseStatus.Code = "1062";
-                            responseStatus.TransactionGuid = new Guid("00000000-0000-0000-0000-000000000000");
+                            responseStatus.TransactionGuid = Guid.Empty;
 
                             if (transactionStatus.TransactionGuid.HasValue)
                             {
@@ -1072,7 +1072,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                     }
                 }
 
-                var emptyGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                var emptyGuid = Guid.Empty;
 
                 if (responseStatus.Status.Equals(ResponseStatusEnum.success.ToString()))
                 {

@@ -121,12 +121,12 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
                 if (chargingPointMandatorFunction != null && veltatroMandatorFunction != null)
                 {
-                    Guid allStationsGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                    Guid allStationsGuid = Guid.Empty;
                     mixedStations = entity.Stations.Where(s => s.MandatorGuid == mandatorGuid || s.MandatorGuid == allStationsGuid || (s.Protocol == "VELTATRO" && s.MandatorGuid == mandatorGuid)).ToList();
                 }
                 else if (chargingPointMandatorFunction != null && veltatroMandatorFunction == null)
                 {
-                    Guid allStationsGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                    Guid allStationsGuid = Guid.Empty;
                     mixedStations = entity.Stations.Where(s => (s.MandatorGuid == mandatorGuid || s.MandatorGuid == allStationsGuid) && s.Protocol != "VELTATRO").ToList();
                 }
                 else if (chargingPointMandatorFunction == null && veltatroMandatorFunction != null)
@@ -231,12 +231,12 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
                 if (chargingPointMandatorFunction != null && veltatroMandatorFunction != null)
                 {
-                    Guid allStationsGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                    Guid allStationsGuid = Guid.Empty;
                     mixedStations = entity.Stations.Where(s => s.MandatorGuid == mandatorGuid || s.MandatorGuid == allStationsGuid || (s.Protocol == "VELTATRO" && s.MandatorGuid == mandatorGuid)).ToList();
                 }
                 else if (chargingPointMandatorFunction != null && veltatroMandatorFunction == null)
                 {
-                    Guid allStationsGuid = Guid.Parse("00000000-0000-0000-0000-000000000000");
+                    Guid allStationsGuid = Guid.Empty;
                     mixedStations = entity.Stations.Where(s => (s.MandatorGuid == mandatorGuid || s.MandatorGuid == allStationsGuid) && s.Protocol != "VELTATRO").ToList();
                 }
                 else if (chargingPointMandatorFunction == null && veltatroMandatorFunction != null)
