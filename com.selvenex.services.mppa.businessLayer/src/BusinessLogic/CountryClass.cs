@@ -36,8 +36,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 _country.Name = country.Name;
                 _countriesList.Add(_country);
             }
-            List<CountryModel> _countriesListOrderd = _countriesList.OrderBy(c => c.Name).ToList();
-            return _countriesListOrderd;
+            return _countriesList.OrderBy(c => c.Name).ToList();
         }
     }
 }

@@ -363,8 +363,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                             {
                                 if (terminal.IsLoggedIn)
                                 {
-                                    var pumms = terminal.Pumps;
-                                    foreach (var p in pumms)
+                                    foreach (var p in terminal.Pumps)
                                     {
                                         if (p.ProductPumpLinks != null)
                                         {

@@ -459,8 +459,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
             // Favourites come first, since true sorts above false when descending. Then Town and
             // Street1 ascend, with null values first. The ordering is stable, so ties keep
             // processing order.
-            IQueryable<MixedStationShortModel> test1 = stationList.OrderByDescending(y => y.IsFavorite).ThenBy(z => z.Town).ThenBy(x => x.Street1).AsQueryable();
-            return test1;
+            return stationList.OrderByDescending(y => y.IsFavorite).ThenBy(z => z.Town).ThenBy(x => x.Street1).AsQueryable();
         }
         #endregion
     }
