@@ -199,8 +199,6 @@ namespace com.selvenex.services.mppa.api.Controllers
                     return responseStatus;
                 }
                 
-                Guid Empty = Guid.Empty;
-
                 //Find the TransactionGuid
                 var activeTransaction = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
 
@@ -216,7 +214,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         Log.Socket.Info("-----------------------------------------------");
                         Log.Socket.Info("AID: " + aid + "  Authorize Remote Start");
                         Log.Socket.Info("AID: " + aid + "  User:" + username);
-                        Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Empty ? "Guest" : user.MandatorName));
+                        Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                         
                         if (card != null)
                         {
@@ -254,7 +252,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         Log.Socket.Info("AID: " + aid + "  Response Status:" + responseStatus.Status);
                         Log.Socket.Info("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                         Log.Socket.Info("AID: " + aid + "  User:" + username);
-                        Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Empty ? "Guest" : user.MandatorName));
+                        Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                         if (card != null)
                         {
                             Log.Socket.Info("AID: " + aid + "  PAN:" + card.PAN);
@@ -282,7 +280,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         Log.Socket.Error("AID: " + aid + "  Response Status:" + responseStatus.Status);
                         Log.Socket.Error("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                         Log.Socket.Error("AID: " + aid + "  User:" + username);
-                        Log.Socket.Error("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Empty ? "Guest" : user.MandatorName));
+                        Log.Socket.Error("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                         responseStatus.TransactionGuid = Guid.Empty;
 
                         if (card != null)
@@ -421,8 +419,6 @@ namespace com.selvenex.services.mppa.api.Controllers
                     return responseStatus;
                 }
                 
-                Guid Empty = Guid.Empty;
-
                 //Find the TransactionGuid
                 var activeTransaction = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
 
@@ -437,7 +433,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         Log.Socket.Info("-----------------------------------------------");
                         Log.Socket.Info("AID: " + aid + "  Authorize Remote Stop");
                         Log.Socket.Info("AID: " + aid + "  User:" + username);
-                        Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Empty ? "Guest" : user.MandatorName));
+                        Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
 
                         if (card != null)
                         {
@@ -474,7 +470,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         Log.Socket.Info("AID: " + aid + "  Response Status:" + responseStatus.Status);
                         Log.Socket.Info("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                         Log.Socket.Info("AID: " + aid + "  User:" + username);
-                        Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Empty ? "Guest" : user.MandatorName));
+                        Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                         if (card != null)
                         {
                             Log.Socket.Info("AID: " + aid + "  PAN:" + card.PAN);
@@ -501,7 +497,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                         Log.Socket.Error("AID: " + aid + "  Response Status:" + responseStatus.Status);
                         Log.Socket.Error("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                         Log.Socket.Error("AID: " + aid + "  User:" + username);
-                        Log.Socket.Error("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Empty ? "Guest" : user.MandatorName));
+                        Log.Socket.Error("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
 
                         if (card != null)
                         {

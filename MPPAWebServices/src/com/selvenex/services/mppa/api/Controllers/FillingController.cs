@@ -183,7 +183,6 @@ namespace com.selvenex.services.mppa.api.Controllers
                         return responseStatus;
                     }
 
-                    Guid zero = Guid.Empty;
                     TransactionActiveStatu activeTransaction = _activeTransactionStatusClass.GetActiveTransaction(user.Id);
                     if (responseStatus.Status.Equals(ResponseStatusEnum.Success.ToString()))
                     {
@@ -193,7 +192,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             Log.Socket.Info("-----------------------------------------------");
                             Log.Socket.Info("AID: " + aid + "  Reserve Pump");
                             Log.Socket.Info("AID: " + aid + "  User:" + username);
-                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                             if (card != null)
                             {
                                 Log.Socket.Info("AID: " + aid + "  PAN:" + card.PAN);
@@ -225,7 +224,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             Log.Socket.Info("AID: " + aid + "  Response Status:" + responseStatus.Status);
                             Log.Socket.Info("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                             Log.Socket.Info("AID: " + aid + "  User:" + username);
-                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                             if (card != null)
                             {
                                 Log.Socket.Info("AID: " + aid + "  PAN:" + card.PAN);
@@ -246,7 +245,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             Log.Socket.Error("AID: " + aid + "  Response Status:" + responseStatus.Status);
                             Log.Socket.Error("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                             Log.Socket.Error("AID: " + aid + "  User:" + username);
-                            Log.Socket.Error("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                            Log.Socket.Error("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                             if (card != null)
                             {
                                 Log.Socket.Error("AID: " + aid + "  PAN:" + card.PAN);
@@ -401,7 +400,6 @@ namespace com.selvenex.services.mppa.api.Controllers
                         }
                     }
 
-                    Guid zero = Guid.Empty;
                     if (responseStatus.Status.Equals(ResponseStatusEnum.Success.ToString()))
                     {
                         if (transactionStatus != null)
@@ -410,7 +408,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             Log.WebAPI.Info("AID: " + aid + "  MobileAuth");
                             Log.Socket.Info("AID: " + aid + "  Authorize Mileage Card");
                             Log.Socket.Info("AID: " + aid + "  User:" + username);
-                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                             Log.Socket.Info("AID: " + aid + "  Response Status:" + responseStatus.Status);
                             Log.Socket.Info("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                             Log.Socket.Info("AID: " + aid + "  Transaction Guid:" + responseStatus.TransactionGuid);
@@ -821,7 +819,6 @@ namespace com.selvenex.services.mppa.api.Controllers
                         }
                     }
 
-                    Guid zero = Guid.Empty;
                     if (responseStatus.Status.Equals(ResponseStatusEnum.Success.ToString()))
                     {
                         if (transactionStatus != null)
@@ -830,7 +827,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                             Log.WebAPI.Info("AID: " + aid + "  MobileAuth");
                             Log.Socket.Info("AID: " + aid + "  Authorize Card");
                             Log.Socket.Info("AID: " + aid + "  User:" + username);
-                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                             if (pinModel != null)
                             {
                                 Log.Socket.Info("AID: " + aid + "  Mileage:" + pinModel.Mileage);
@@ -1395,11 +1392,10 @@ namespace com.selvenex.services.mppa.api.Controllers
                             responseStatus.Status = ResponseStatusEnum.Success.ToString();
                             responseStatus.Code = "0000";
 
-                            Guid zero = Guid.Empty;
                             Log.Socket.Info("-----------------------------------------------");
                             Log.Socket.Info("AID: " + aid + "  Abort Transaction");
                             Log.Socket.Info("AID: " + aid + "  User:" + username);
-                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                             Log.Socket.Info("AID: " + aid + "  Response Status:" + responseStatus.Status);
                             Log.Socket.Info("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                             Log.Socket.Info("AID: " + aid + "  Transaction Guid:" + transactionStatus.TransactionGuid);
@@ -1432,13 +1428,12 @@ namespace com.selvenex.services.mppa.api.Controllers
                                 responseStatus.Status = responseStatus.Code == "1046" ? responseStatus.Status : serverResponseStatus.Status.ToString();
                                 responseStatus.Code = responseStatus.Code == "1046" ? responseStatus.Code : serverResponseStatus.Code;
 
-                                Guid zero = Guid.Empty;
                                 if (responseStatus.Status == ResponseStatusEnum.Success.ToString())
                                 {
                                     Log.Socket.Info("-----------------------------------------------");
                                     Log.Socket.Info("AID: " + aid + "  Abort Transaction");
                                     Log.Socket.Info("AID: " + aid + "  User:" + username);
-                                    Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                                    Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                                     Log.Socket.Info("AID: " + aid + "  Response Status:" + responseStatus.Status);
                                     Log.Socket.Info("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                                     Log.Socket.Info("AID: " + aid + "  Transaction Guid:" + transactionStatus.TransactionGuid);
@@ -1449,7 +1444,7 @@ namespace com.selvenex.services.mppa.api.Controllers
                                     Log.Socket.Info("AID: " + aid + "  Abort Transaction");
                                     Log.Socket.Info("AID: " + aid + "  " + "Abort operation failed. The OPT refused Abort transaction request.");
                                     Log.Socket.Info("AID: " + aid + "  User:" + username);
-                                    Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                                    Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                                     Log.Socket.Info("AID: " + aid + "  Response Status:" + responseStatus.Status);
                                     Log.Socket.Info("AID: " + aid + "  Response Status Code:" + responseStatus.Code);
                                     Log.Socket.Info("AID: " + aid + "  Transaction Guid:" + transactionStatus.TransactionGuid);
@@ -1678,11 +1673,10 @@ namespace com.selvenex.services.mppa.api.Controllers
                     responseStatus.Status = serverResponseStatus.Status.ToString();
 
                     var station = _station.GetStationByCardAcceptorId(sessionModel.TSNumber);
-                    Guid zero = Guid.Empty;
                     Log.Socket.Info("-----------------------------------------------");
                     Log.Socket.Info("AID: " + aid + "  Start Veltatro Session");
                     Log.Socket.Info("AID: " + aid + "  User:" + username);
-                    Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                    Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                     if (card != null)
                     {
                         Log.Socket.Info("AID: " + aid + "  PAN:" + card.PAN);
@@ -1779,11 +1773,10 @@ namespace com.selvenex.services.mppa.api.Controllers
                             responseStatus.Status = serverResponseStatus.Status.ToString();
 
                             var station = _station.GetStationByCardAcceptorId(paymentModel.TSNumber);
-                            Guid zero = Guid.Empty;
                             Log.Socket.Info("-----------------------------------------------");
                             Log.Socket.Info("AID: " + aid + "  Start Veltatro Payment");
                             Log.Socket.Info("AID: " + aid + "  User:" + username);
-                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == zero ? "Guest" : user.MandatorName));
+                            Log.Socket.Info("AID: " + aid + "  User Mandator:" + (user.MandatorGuid == Guid.Empty ? "Guest" : user.MandatorName));
                             if (card != null)
                             {
                                 Log.Socket.Info("AID: " + aid + "  PAN:" + card.PAN);
