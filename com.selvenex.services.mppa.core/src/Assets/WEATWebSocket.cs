@@ -514,11 +514,11 @@ namespace com.selvenex.services.mppa.core.Assets
 
             if(_cardAcceptorID=="0900999734")
             {
-                loginPasswordModel.password = "secret734";
+                loginPasswordModel.password = GeneralSettings.WEATPassword734;
             }
             else
             {
-                loginPasswordModel.password = "secret731";
+                loginPasswordModel.password = GeneralSettings.WEATPassword731;
             }
             loginContent.Login = loginPasswordModel;
 
