@@ -152,6 +152,12 @@ namespace MPPA.Tests.Web
             var improved = i.Post("GetReceiptImproved", details);
             Assert.Equal("SUCCEEDED", (string)improved["Status"]);
             Assert.Contains("Zapfsäule 1", (string)improved["Receipt"]);
+
+            // another integrator, naming the first one's application or its own site → nothing
+            var other = NewIntegrator();
+            Assert.Null((decimal?)other.Post("TransactionDetails", details)["Amount"]);
+            Assert.Null((string)other.Post("GetReceiptImproved", details)["Status"]);
+            Assert.Null((string)other.Post("GetReceiptImproved", new { MobileApplicationId = other.App, SiteId = other.Site.CardAcceptorId, TransactionGuid = transaction.ToString() })["Status"]);
         }
 
         [Fact]

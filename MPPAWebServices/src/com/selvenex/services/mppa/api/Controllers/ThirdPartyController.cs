@@ -1171,6 +1171,11 @@ namespace com.selvenex.services.mppa.api.Controllers
                 throw new HttpResponseException(HttpStatusCode.BadRequest);
             }
 
+            if (!IsOwnTransaction(TransDetails))
+            {
+                return new TransactionDetailsResponseModel();
+            }
+
             TransactionDetailsResponseModel response = repository.GetTransactionData(TransDetails.TransactionGuid, TransDetails.SiteId, TransDetails.MobileApplicationId);
             return response;
         }
@@ -1193,6 +1198,10 @@ namespace com.selvenex.services.mppa.api.Controllers
 
             Guid tranGuid = Guid.Parse(TransDetails.TransactionGuid);
             List<ReceiptModel> lines = new List<ReceiptModel>();
+            if (!IsOwnTransaction(TransDetails))
+            {
+                return lines.AsQueryable();
+            }
             lines = _receipt.GetReceiptForThirdParty(TransDetails.MobileApplicationId, tranGuid).ToList();
 
             return lines.AsQueryable();
@@ -1219,7 +1228,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             var db = new MPPAEntities();
             Transaction tran = db.Transactions.Where(t => t.Guid == tranGuid).FirstOrDefault();
 
-            if (tran != null)
+            if (tran != null && IsOwnTransaction(TransDetails))
             {
                 recTrans.Guid = tran.Guid;
                 recTrans.StartDateTime = tran.StartDateTime;
@@ -1229,6 +1238,21 @@ namespace com.selvenex.services.mppa.api.Controllers
             }
 
             return recTrans;
+        }
+
+        /// <summary>
+        /// Whether the request's application id is the signed-in third party's and the transaction was
+        /// made at the request's site.
+        /// </summary>
+        private bool IsOwnTransaction(TransactionDetailsModel TransDetails)
+        {
+            Guid tranGuid = Guid.Parse(TransDetails.TransactionGuid);
+            string username = User.Identity.Name;
+            using (MPPAEntities db = new MPPAEntities())
+            {
+                return db.ThirdParties.Any(t => t.Username == username && t.MobileApplicationId == TransDetails.MobileApplicationId)
+                    && db.Transactions.Any(t => t.Guid == tranGuid && db.Terminals.Any(x => x.Guid == t.TerminalGuid && x.Station.CardAcceptorID == TransDetails.SiteId));
+            }
         }
     }
 }
