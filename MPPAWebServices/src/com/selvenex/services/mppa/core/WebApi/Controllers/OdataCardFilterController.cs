@@ -38,7 +38,12 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             }
             _cards = new CardClass(_entities);
 
-            IQueryable results = options.ApplyTo(_entities.Cards.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
+            IQueryable<datamodel.Card> cards = _entities.Cards.AsQueryable();
+            if (!_user.IsGlobalAdmin)
+            {
+                cards = cards.Where(c => c.MandatorGuid == _user.MandatorGuid);
+            }
+            IQueryable results = options.ApplyTo(cards, AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             IQueryable<datamodel.Card> query = results as IQueryable<datamodel.Card>;
 
             List<CardModel> _cardList = _cards.MapToCardModel(query);

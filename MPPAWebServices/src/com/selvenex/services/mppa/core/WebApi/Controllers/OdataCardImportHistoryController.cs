@@ -36,7 +36,12 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 throw new HttpResponseException(HttpStatusCode.Forbidden);
             }
             
-            IQueryable results = options.ApplyTo(_entities.CardImportHistories.AsQueryable(), AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
+            IQueryable<datamodel.CardImportHistory> histories = _entities.CardImportHistories.AsQueryable();
+            if (!_user.IsGlobalAdmin)
+            {
+                histories = histories.Where(h => h.MandatorGuid == _user.MandatorGuid);
+            }
+            IQueryable results = options.ApplyTo(histories, AllowedQueryOptions.Select | AllowedQueryOptions.Expand);
             IQueryable<datamodel.CardImportHistory> query = results as IQueryable<datamodel.CardImportHistory>;
 
             List<CardImportHistoryModel> _cardImportHistoryList = _cardImportHistory.GetCardImportHistories(query);
