@@ -33,6 +33,14 @@ namespace MPPA.Tests.Web
             Assert.Equal("EMAIL_IN_USE", Registered(UserArea.Post(null, "api/User/RegisterCustomerByEmail", new JObject { ["Email"] = withPassword, ["MobileApplicationId"] = UserArea.AppId })));
             Assert.Equal("EMAIL_IN_USE", Registered(UserArea.Post(null, "api/User/RegisterCustomerByEmail", new JObject { ["Email"] = withPassword.ToUpper(), ["MobileApplicationId"] = UserArea.AppId })));
 
+            // a deactivated account is not taken over by a registration with its email
+            var deactivated = UserArea.NewUserName("deactivated");
+            UserArea.NewUser(_staff, deactivated);
+            using (var db = new MPPAEntities()) { db.AspNetUsers.Single(u => u.UserName == deactivated).IsActive = false; db.SaveChanges(); }
+            form["Email"] = deactivated;
+            Assert.Equal("EMAIL_IN_USE", Registered(UserArea.Post(null, "api/User/RegisterCustomerWithPasswordByEmail", form)));
+            Assert.False((bool)UserArea.Get(_staff, "api/User/UserIsActive?username=" + deactivated));
+
             var customer = UserArea.NewUserName("customer");
             var register = new JObject { ["UserName"] = customer, ["Email"] = customer, ["Password"] = "Reg-Pass1", ["ConfirmPassword"] = "Reg-Pass1", ["MobileApplicationId"] = UserArea.AppId };
             Assert.Equal("REGISTRATION_SUCCESS", Registered(UserArea.Post(null, "api/User/RegisterCustomer", register)));
@@ -89,6 +97,7 @@ namespace MPPA.Tests.Web
             Assert.Equal("true", (string)UserArea.Post(_staff, "api/User/EditRegisterCustomerDetails", accept)["success"]);
             Assert.Null(Pending(accepted));
             Assert.True((bool)UserArea.Get(_staff, "api/User/UserIsActive?username=" + accepted));
+            Assert.Equal(System.Net.HttpStatusCode.Forbidden, UserArea.Send(_staff, "api/User/DeleteUserR", id).StatusCode);
 
             UserArea.Post(_staff, "api/User/DeleteUserR", (string)Pending(refused)["Id"]);
             Assert.False((bool)UserArea.Get(_staff, "api/User/UserExists?username=" + refused));

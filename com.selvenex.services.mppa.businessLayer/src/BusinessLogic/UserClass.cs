@@ -1405,7 +1405,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 AspNetUser existingUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
                 if (existingUser != null)
                 {
-                    if (existingUser.IsActive == true)
+                    if (existingUser.IsActive == true || !existingUser.PendingRegistration)
                     {
                         ResponseObject response = new ResponseObject { Success = false, Message = "PAN_IN_USE", Exception = "" };
                         return response;
@@ -1426,7 +1426,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     AspNetUser existingUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
                     if (existingUser != null)
                     {
-                        if (existingUser.IsActive == true)
+                        if (existingUser.IsActive == true || !existingUser.PendingRegistration)
                         {
                             ResponseObject response = new ResponseObject { Success = false, Message = "EMAIL_IN_USE", Exception = "" };
                             return response;
@@ -1445,7 +1445,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                     AspNetUser existingUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
                     if (existingUser != null)
                     {
-                        if (existingUser.IsActive == true)
+                        if (existingUser.IsActive == true || !existingUser.PendingRegistration)
 
                         {
                             ResponseObject response = new ResponseObject { Success = false, Message = "CARD_NUMBER_IN_USE", Exception = "" };
@@ -1466,7 +1466,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 AspNetUser existingUser = _unitOfWork.UserRepository.GetAll().Where(u => u.UserName == newUser.UserName).FirstOrDefault();
                 if (existingUser != null)
                 {
-                    if (existingUser.IsActive == true)
+                    if (existingUser.IsActive == true || !existingUser.PendingRegistration)
                     {
                         ResponseObject response = new ResponseObject { Success = false, Message = "EMAIL_IN_USE", Exception = "" };
                         return response;
