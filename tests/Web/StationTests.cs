@@ -186,12 +186,19 @@ namespace MPPA.Tests.Web
             var evse = "CH*S9*E" + s.Ca;
             using (var db = new MPPAEntities())
             {
-                db.ChargingPoints.Add(new ChargingPoint { Guid = Guid.NewGuid(), StationGuid = s.Station, EvseId = evse, PaymentOptions = "Direct;Contract" });
+                var allDay = db.OperatingTimes.Add(new OperatingTime { Guid = Guid.NewGuid(), twentyforseven = true });
+                db.ChargingPoints.Add(new ChargingPoint { Guid = Guid.NewGuid(), StationGuid = s.Station, EvseId = evse, PaymentOptions = "Direct;Contract", Status = "Available", OpeningTimesGuid = allDay.Guid });
+                var ochp = db.ChargingPoints.Add(new ChargingPoint { Guid = Guid.NewGuid(), StationGuid = s.Station, EvseId = evse + "2", Status = "Operative" });
+                db.RegularHours.Add(new RegularHour { Guid = Guid.NewGuid(), ChargingPointGuid = ochp.Guid, ProviderName = "OCHP", WeekDaysAvailability = "Tuesday", periodBegin = "08:00", periodEnd = "18:00" });
+                db.ChargingPoints.Add(new ChargingPoint { Guid = Guid.NewGuid(), StationGuid = s.Station, EvseId = evse + "3", Status = "Inoperative" });
                 db.SaveChanges();
             }
-            var point = Send(_host.Client(s.Mobile), "api/Station/GetChargingPoints", new { StationGuid = s.Station.ToString() }).Single();
-            Assert.Equal(evse, (string)point["EvseID"]);
+            var points = Send(_host.Client(s.Mobile), "api/Station/GetChargingPoints", new { StationGuid = s.Station.ToString() });
+            Assert.Equal(2, points.Count());
+            var point = points.Single(p => (string)p["EvseID"] == evse);
             Assert.Equal(new[] { "Direct", "Contract" }, point["PaymentOptions"].ToObject<string[]>());
+            Assert.True((bool)point["IsOpen24Hour"]);
+            Assert.Equal(new[] { "Tuesday;08:00-18:00" }, points.Single(p => (string)p["EvseID"] == evse + "2")["OpeningTimes"].ToObject<string[]>());
         }
 
         [Fact]
@@ -253,6 +260,18 @@ namespace MPPA.Tests.Web
                 Assert.Equal("Imported", station.Name);
                 Assert.Equal(new[] { "S1", "S4" }, station.ServiceStationMappings.Select(m => m.ServiceName).OrderBy(n => n).ToArray());
                 Assert.Equal("Shop", station.ArticleStationMappings.Single().ArticleName);
+            }
+
+            // a file failing in its second row imports none of its rows
+            var failing = new MultipartFormDataContent { { new StringContent(s.Mandator.ToString()), "MandatorGuid" },
+                { new ByteArrayContent(Encoding.UTF8.GetBytes("Id,X,Name,Street,PostCode,Town,Country,Lat,Lon,Shop,Wash,S1,S2,S3,S4\nN" + ca + ",,New,Weg 2,3000,Bern,CH,46.9,7.4,1,0,1,0,0,1\n" + ca + ",,Imported,Weg 3,3000,Bern,CH,46.9,7.4,x,0,1,0,0,1\n")), "file", "stations.csv" } };
+            Assert.Equal("stations.UploadStarted", (string)JToken.Parse(web.PostAsync("api/Station/UploadStations", failing).Result.Content.ReadAsStringAsync().Result)["Message"]);
+            for (int i = 0; i < 40 && (string)Send(web, "api/Station/CheckStationsImport", new { ModelGuid = s.Mandator })["Message"] == "True"; i++) Thread.Sleep(250);
+            Assert.Equal("", (string)Send(web, "api/Station/CheckStationsImport", new { ModelGuid = s.Mandator })["Message"]);
+            using (var db = new MPPAEntities())
+            {
+                Assert.False(db.Stations.Any(x => x.CardAcceptorID == "N" + ca));
+                Assert.Equal("Weg 1", db.Stations.Single(x => x.CardAcceptorID == ca).Street1);
             }
         }
 
@@ -369,12 +388,22 @@ namespace MPPA.Tests.Web
             Guid other;
             using (var db = new MPPAEntities())
                 other = db.Mandators.First(m => m.Guid != s.Mandator).Guid;
-            var foreign = Send(_host.Client(s.Web), "odata/StationsConfiguration", new { CardAcceptorID = "F" + s.Ca, Name = "Foreign", MandatorGuid = other, Protocol = "NONE" });
+            var foreign = Send(_host.Client(s.Web), "odata/StationsConfiguration", new { CardAcceptorID = "F" + s.Ca, Name = "Foreign", MandatorGuid = other, Protocol = "IFSF", TerminalID = "F" + s.Ca, Terminals = new[] { new { WorkstationID = "F" + s.Ca } } });
             Assert.True((bool)foreign["Success"]);
             var client = _host.Client(manager.Web);
             Assert.Equal(HttpStatusCode.Forbidden, Status(client, "api/Station/DeleteStation", "F" + s.Ca));
             Assert.Equal(HttpStatusCode.Forbidden, Status(client, "odata/StationsConfiguration", new { CardAcceptorID = "G" + s.Ca, Name = "Foreign", MandatorGuid = other, Protocol = "NONE" }));
             Assert.Equal(HttpStatusCode.Forbidden, Status(client, "api/Station/EditTerminal", new { Guid = s.Terminal, WorkstationID = "x", StationGuid = StationOf(other), CertificateThumbprint = "c" }));
+            Guid foreignStation, foreignTerminal;
+            using (var db = new MPPAEntities())
+            {
+                foreignStation = db.Stations.Single(x => x.CardAcceptorID == "F" + s.Ca).Guid;
+                foreignTerminal = db.Terminals.Single(t => t.StationGuid == foreignStation).Guid;
+            }
+            Assert.Equal(HttpStatusCode.Forbidden, Status(client, "api/Station/EditTerminal", new { Guid = foreignTerminal, WorkstationID = "x", StationGuid = s.Station, CertificateThumbprint = "c" }));
+            Assert.Equal(HttpStatusCode.Forbidden, Status(client, "api/Station/AddNewTerminal", new { WorkstationID = "N" + s.Ca, StationGuid = foreignStation, CertificateThumbprint = "c" }));
+            var upload = new MultipartFormDataContent { { new StringContent(other.ToString()), "MandatorGuid" }, { new ByteArrayContent(Encoding.UTF8.GetBytes("Id,X,Name\n")), "file", "stations.csv" } };
+            Assert.Equal(HttpStatusCode.Forbidden, client.PostAsync("api/Station/UploadStations", upload).Result.StatusCode);
             Assert.Equal(HttpStatusCode.OK, Status(client, "api/Station/DeleteStation", NewSite(_host, manager).Ca));
         }
 

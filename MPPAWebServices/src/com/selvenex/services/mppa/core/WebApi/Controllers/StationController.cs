@@ -169,6 +169,21 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             _users = new UserClass(db);
             var userinfo = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userinfo);
+            var station = new StationClass(db).GetStation(newTerminal.StationGuid);
+            if (!userinfo.IsGlobalAdmin)
+            {
+                if (userinfo.MandatorGuid != station.MandatorGuid)
+                {
+                    Log.WebAPI.Error(@"-----------------------------------------------");
+                    Log.WebAPI.Error(@"Station/AddNewTerminal");
+                    Log.WebAPI.Error(@"Invalid user with mandatorGuid " + userinfo.MandatorGuid +
+                                     @" (userName)" + userinfo.UserName + @" - (Id)" + userinfo.Id);
+                    Log.WebAPI.Error(@"Station belongs to (GUID)" + station.MandatorGuid +
+                                     @" - mandator");
+                    Log.WebAPI.Error(@"And this user is not a global administrator");
+                    throw new HttpResponseException(HttpStatusCode.Forbidden);
+                }
+            }
             var _permissions = _users.GetUserPermissions(userinfo.Id);
             if (!_permissions.Contains("Stations/Add"))
             {
@@ -200,19 +215,20 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             }
             _station = new StationClass(new MPPAEntities());
             var station = _station.GetStation(terminal.StationGuid);
+            var storedStation = _station.GetStation(new TerminalClass(new MPPAEntities()).GetTerminal(terminal.Guid).StationGuid);
             _terminals = new TerminalClass(new MPPAEntities());
             var _User = new UserClass(new MPPAEntities());
             var userinfo = _User.GetUserLoggedIn();
             Utils.CheckSessionValidity(_User, userinfo);
             if (!userinfo.IsGlobalAdmin)
             {
-                if (userinfo.MandatorGuid != station.MandatorGuid)
+                if (userinfo.MandatorGuid != station.MandatorGuid || userinfo.MandatorGuid != storedStation.MandatorGuid)
                 {
                     Log.WebAPI.Error(@"-----------------------------------------------");
                     Log.WebAPI.Error(@"Station/EditTerminal");
                     Log.WebAPI.Error(@"Invalid user with mandatorGuid " + userinfo.MandatorGuid +
                                      @" (userName)" + userinfo.UserName + @" - (Id)" + userinfo.Id);
-                    Log.WebAPI.Error(@"Terminal belongs to (GUID)" + station.MandatorGuid +
+                    Log.WebAPI.Error(@"Terminal belongs to (GUID)" + storedStation.MandatorGuid +
                                      @" - mandator");
                     Log.WebAPI.Error(@"And this user is not a global administrator");
                     throw new HttpResponseException(HttpStatusCode.Forbidden);
@@ -534,7 +550,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                 {
                     foreach (var chPoint in station.ChargingPoints)
                     {
-                        if (!(chPoint.Status == "Available" || chPoint.Status == "Reserved"
+                        if ((chPoint.Status == "Available" || chPoint.Status == "Reserved"
                             || chPoint.Status == "Occupied" || chPoint.Status == "OutOfService") || (chPoint.Status == "Operative"))
                         {
                             var modelGetCharginPointShort = new ChargingPointShortModel();
@@ -612,7 +628,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                                 {
                                     if (value.periodBegin != null && value.periodEnd != null)
                                     {
-                                        weekValues.Add(DayOfWeek.Monday + ";" + value.periodBegin + "-" + value.periodEnd);
+                                        weekValues.Add(value.WeekDaysAvailability + ";" + value.periodBegin + "-" + value.periodEnd);
                                     }
                                 }
                                 modelGetCharginPointShort.IsOpen24Hour = false;
@@ -622,7 +638,6 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                             {
                                 var openingtimeOCHPValues = new List<string>();
 
-                                modelGetCharginPointShort.IsOpen24Hour = false;
                                 modelGetCharginPointShort.OpeningTimes = openingtimeOCHPValues;
                             }
 
@@ -1092,7 +1107,7 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             Utils.CheckSessionValidity(_users, userinfo);
 
             var userPermissions = _users.GetUserPermissions(userinfo.Id);
-            if (!userPermissions.Contains("Stations/View"))
+            if (!userPermissions.Contains("Stations/Add"))
             {
                 Log.WebAPI.Error(@"-----------------------------------------------");
                 Log.WebAPI.Error(@"Stations/UploadStations");
@@ -1107,15 +1122,16 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             {
                 await RequestContent.ReadAsMultipartAsync(provider);
                 var mandatorGuid = new Guid(provider.FormData.GetValues("MandatorGuid").FirstOrDefault());
+                if (!userinfo.IsGlobalAdmin && userinfo.MandatorGuid != mandatorGuid)
+                {
+                    Log.WebAPI.Error(@"-----------------------------------------------");
+                    Log.WebAPI.Error(@"Stations/UploadStations");
+                    Log.WebAPI.Error(@"Invalid mandatorGuid " + mandatorGuid + @" for user: (userName)" + userinfo.UserName + @" - (Id)" + userinfo.Id);
+                    return StatusCode(HttpStatusCode.Forbidden);
+                }
                 foreach (var file in provider.FileData)
                 {
-                    Task.Run(async () =>
-                        {
-
-                            new StationClass(new MPPAEntities()).UploadCsvStations(file.LocalFileName, mandatorGuid);
-                            
-                        }
-                        );
+                    // The flag is set before the import starts, which resets it when done.
                     var mandator = _unitOfWork.MandatorRepository.Find(mandatorGuid);
 
                     if (mandator != null)
@@ -1123,6 +1139,13 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                         mandator.IsStationsImport = true;
                         _unitOfWork.Save();
                     }
+                    Task.Run(async () =>
+                        {
+
+                            new StationClass(new MPPAEntities()).UploadCsvStations(file.LocalFileName, mandatorGuid);
+                            
+                        }
+                        );
                     response.Success = true;
                     response.Message = "stations.UploadStarted";
                     return Ok(response);
