@@ -246,6 +246,7 @@ namespace MPPA.Tests.Web
             var grid = Post(_staff, "api/User/GetRolePermissionsByRoleId", id)["PermissionsModelList"];
             Guid Pair(string module, string permission) => (Guid)grid.First(m => (string)m["ModuleName"] == module)["PermissionGrouped"].First(p => (string)p["PermissionName"] == permission)["ModulePermissionGuid"];
 
+            Assert.Equal("false", (string)Post(_staff, "api/User/EditRole", new JObject { ["RoleGuid"] = id, ["RolePermissions"] = new JArray(new JObject { ["ModulePermissionGuid"] = Guid.NewGuid() }) })["success"]);
             Post(_staff, "api/User/EditRole", new JObject { ["RoleGuid"] = id, ["RolePermissions"] = new JArray(new JObject { ["ModulePermissionGuid"] = Pair("Users", "View") }) });
             Post(_staff, "api/User/AddRolePermission", new JObject { ["RoleGuid"] = id, ["ModulePermissionGuid"] = Pair("Cards", "View") });
             var user = UserArea.NewUser(_staff, UserArea.NewUserName("role"), role);
@@ -313,6 +314,9 @@ namespace MPPA.Tests.Web
             Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "api/User/GetRolePermissionsByRoleId", id).StatusCode);
             Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "odata/CustomersWithoutCard").StatusCode);
             Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "api/User/AddRolePermission", new JObject { ["RoleGuid"] = id, ["ModulePermissionGuid"] = usersView }).StatusCode);
+            var viewerId = (string)Post(_staff, "api/User/GetUserInfoByUsername", name)["Id"];
+            Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "api/User/ManageMobileAccess", new JArray(new JObject { ["ModelId"] = viewerId, ["HasMobileAccess"] = false })).StatusCode);
+            Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "api/User/AssignCardsToUser", new JObject { ["UserGuid"] = viewerId, ["SelectedCards"] = new JArray() }).StatusCode);
             // another mandator's users → 403, its own → 200
             var admin = (string)Get(_staff, "api/User/GetMandators").First(m => (string)m["Name"] == "Admin")["Guid"];
             Assert.Equal(HttpStatusCode.Forbidden, UserArea.Send(viewer, "api/User/GetUsersByMandatorGuid", new JObject { ["MandatorGuid"] = admin }).StatusCode);

@@ -301,8 +301,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         }
 
         /// <summary>
-        /// Returns the entity whether or not the save succeeded. The caller cannot tell a stored
-        /// permission from one that failed.
+        /// Returns the stored entity. A failed save is logged and thrown on to the caller.
         /// </summary>
         public RolePermission AddRolePermission(string roleId, Guid modulePermissionGuid)
         {
@@ -322,6 +321,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 Log.WebAPI.Error("An error occured at adding a role permission.");
                 Log.WebAPI.Error("Message:" + exception.Message);
                 Log.WebAPI.Error("Inner Exception:" + exception.InnerException?.ToString());
+                throw;
             }
             return roleModulePermission;
         }
@@ -428,8 +428,8 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 aspNetRole.isAssigned = rolePermissionsModel.IsAssigned;
                 _unitOfWork.Save();
 
-                // AddRolePermission(string, Guid) logs save errors and swallows them. A failed
-                // entry here does not change the success response.
+                // A failed entry makes AddRolePermission(string, Guid) throw, and the edit is
+                // answered as failed.
                 foreach (RolePermissionFrontModelItem rolePermission in rolePermissionsModel.RolePermissions)
                 {
                     AddRolePermission(rolePermissionsModel.RoleGuid, rolePermission.ModulePermissionGuid);

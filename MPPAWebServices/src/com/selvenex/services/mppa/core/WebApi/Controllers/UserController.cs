@@ -552,6 +552,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
                     throw new HttpResponseException(HttpStatusCode.Forbidden);
                 }
 
+                // The task list holds pending registrations; other users are deleted through DeleteUser.
+                if (!new MPPAEntities().AspNetUsers.Any(u => u.Id == userId && u.PendingRegistration))
+                {
+                    Log.WebAPI.Error("-----------------------------------------------");
+                    Log.WebAPI.Error("User/DeleteUserR");
+                    Log.WebAPI.Error("User " + userId + " is not a pending registration");
+                    throw new HttpResponseException(HttpStatusCode.Forbidden);
+                }
+
                 return _users.DeleteUser(userId);
             }
             else
@@ -1300,6 +1309,17 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             UserModel userLoggedIn = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userLoggedIn);
 
+            List<string> permissions = _users.GetUserPermissions(userLoggedIn.Id);
+            MPPAEntities db = new MPPAEntities();
+            if (!permissions.Contains("Users/Update") || (!userLoggedIn.IsGlobalAdmin && ManageUserModels != null
+                && ManageUserModels.Any(m => !db.AspNetUsers.Any(u => u.Id == m.ModelId && u.MandatorGuid == userLoggedIn.MandatorGuid))))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("User/ManageMobileAccess");
+                Log.WebAPI.Error("Invalid permissions or mandator for user: " + userLoggedIn.UserName + " - " + userLoggedIn.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
             ResponseObject ret = _users.ManageMobileAccess(ManageUserModels);
 
             return Ok(ret);
@@ -1313,6 +1333,18 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
 
             UserModel userLoggedIn = _users.GetUserLoggedIn();
             Utils.CheckSessionValidity(_users, userLoggedIn);
+
+            List<string> permissions = _users.GetUserPermissions(userLoggedIn.Id);
+            MPPAEntities db = new MPPAEntities();
+            if (!permissions.Contains("Users/Update") || (!userLoggedIn.IsGlobalAdmin
+                && (!db.AspNetUsers.Any(u => u.Id == assignCardModel.UserGuid && u.MandatorGuid == userLoggedIn.MandatorGuid)
+                    || assignCardModel.SelectedCards.Any(g => !db.Cards.Any(c => c.Guid == g && c.MandatorGuid == userLoggedIn.MandatorGuid)))))
+            {
+                Log.WebAPI.Error("-----------------------------------------------");
+                Log.WebAPI.Error("User/AssignCardsToUser");
+                Log.WebAPI.Error("Invalid permissions or mandator for user: " + userLoggedIn.UserName + " - " + userLoggedIn.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
 
             ResponseObject ret = _users.AssignCardsToUser(assignCardModel);
 
