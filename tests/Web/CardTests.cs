@@ -103,10 +103,12 @@ namespace MPPA.Tests.Web
             Assert.Equal("cardLayouts.descriptionExist", (string)Call(_admin, "POST", "api/CardLayout/AddCardLayout", new { CardTypeGuid = read["CardTypeGuid"], CardLayoutDescription = description, CardSettingsList = new object[0] })["message"]);
 
             read["CardLayoutDescription"] = description + " v2";
+            read["Number"] = 2;
             read["CardSettingsList"] = new JArray(new JObject { ["Guid"] = Guid.NewGuid(), ["CardLayoutsGuid"] = layout, ["Description"] = "CardIssuer", ["Position"] = 1, ["Length"] = 6 });
             Assert.Equal("true", (string)Call(_admin, "POST", "api/CardLayout/EditCardLayout", read)["success"]);
             var edited = Call(_admin, "POST", "api/CardLayout/GetCardLayout", layout);
             Assert.Equal(description + " v2", (string)edited["CardLayoutDescription"]);
+            Assert.Equal(2, (int)edited["Number"]);
             Assert.Equal(6, (int)edited["CardSettingsList"].Single()["Length"]);
 
             Assert.Equal("true", (string)Call(_admin, "POST", "api/CardLayout/DeleteCardLayout", layout)["success"]);
@@ -135,6 +137,8 @@ namespace MPPA.Tests.Web
             Assert.Contains(Call(_admin, "POST", "api/CardLayout/GetCardLayout", _layout)["CardSettingsList"], s => (string)s["Description"] == description && (int)s["Length"] == 5);
             Assert.Equal("true", (string)Call(_admin, "DELETE", "api/CardLayout/DeleteCardLayoutSettings", setting["Guid"])["success"]);
             Assert.DoesNotContain(Call(_admin, "GET", "api/CardLayout/GetCardLayoutSettings"), s => (string)s["Description"] == description);
+            Assert.Equal("false", (string)Call(_admin, "POST", "api/CardLayout/EditCardLayoutSettings", setting)["success"]);
+            Assert.Equal("false", (string)Call(_admin, "DELETE", "api/CardLayout/DeleteCardLayoutSettings", setting["Guid"])["success"]);
         }
 
         [Fact]
@@ -253,6 +257,7 @@ namespace MPPA.Tests.Web
             Call(noPermissions, "GET", "odata/CardsFilter", null, HttpStatusCode.Forbidden);
             Call(noPermissions, "POST", "api/Card/DeleteCards", new object[0], HttpStatusCode.Forbidden);
             Call(noPermissions, "POST", "api/CardLayout/GetCardLayout", _layout, HttpStatusCode.Forbidden);
+            Call(noPermissions, "POST", "api/CardLayout/AddCardLayoutSettings", new { CardLayoutsGuid = _layout, Description = "x", Position = 1, Length = 1 }, HttpStatusCode.Forbidden);
 
             // A role with Cards/View and Cards/Add, for a user of another mandator.
             var role = "Cards " + Guid.NewGuid();
@@ -263,7 +268,11 @@ namespace MPPA.Tests.Web
             var other = _host.LogIn(NewUser(role, Db(db => db.Mandators.Single(m => m.Name == "Admin").Guid)), "Card-Pass-1");
             var card = NewCard();
             Call(other, "GET", "odata/CardsFilter?$top=1");
+            Assert.Empty(Call(other, "GET", "odata/CardsFilter?$filter=Guid eq " + card));
             Call(other, "GET", "odata/Cards(" + card + ")", null, HttpStatusCode.Forbidden);
+            ImportHistory();
+            var viewer = AdminApi.MandatorUser(_host, _host.Client(_admin), Db(db => db.Mandators.Single(m => m.Name == "Admin").Guid).ToString(), "View");
+            Assert.Empty(AdminApi.Get(viewer, "odata/CardImportHistories?$filter=MandatorGuid eq " + _mandator));
             Call(other, "POST", "odata/Cards", CardBody("70772" + Guid.NewGuid().ToString("N").Substring(0, 12)), HttpStatusCode.Forbidden);
         }
     }

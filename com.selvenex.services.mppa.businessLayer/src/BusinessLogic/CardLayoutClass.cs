@@ -429,6 +429,7 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 cl.Description.Equals(newCardModel.CardLayoutDescription))
             {
                 cl.CardTypesGuid = newCardModel.CardTypeGuid;
+                cl.Number = newCardModel.Number;
                 cl.Description = newCardModel.CardLayoutDescription;
                 cl.GroupCode = newCardModel.GroupCode;
                 cl.CardIssuer = newCardModel.CardIssuer;

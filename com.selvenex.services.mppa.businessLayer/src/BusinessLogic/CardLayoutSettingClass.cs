@@ -120,18 +120,18 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
 
         /// <summary>
         /// Looks the row up by the model's Guid and overwrites layout, description, position and
-        /// length. The Guid itself never changes.
+        /// length. The Guid itself never changes. An unknown Guid is answered as a failed edit.
         /// </summary>
         public JObject EditCardLayoutSettings(CardLayoutSettingsModel cardLayoutSettingModel)
         {
-            CardLayoutSetting cardLayoutSetting = _unitOfWork.CardLayoutSettingRepository.Find(cardLayoutSettingModel.Guid);
-            cardLayoutSetting.CardLayoutsGuid = cardLayoutSettingModel.CardLayoutsGuid;
-            cardLayoutSetting.Description = cardLayoutSettingModel.Description;
-            cardLayoutSetting.Position = cardLayoutSettingModel.Position;
-            cardLayoutSetting.Length = cardLayoutSettingModel.Length;
             JObject json = new JObject();
             try
             {
+                CardLayoutSetting cardLayoutSetting = _unitOfWork.CardLayoutSettingRepository.Find(cardLayoutSettingModel.Guid);
+                cardLayoutSetting.CardLayoutsGuid = cardLayoutSettingModel.CardLayoutsGuid;
+                cardLayoutSetting.Description = cardLayoutSettingModel.Description;
+                cardLayoutSetting.Position = cardLayoutSettingModel.Position;
+                cardLayoutSetting.Length = cardLayoutSettingModel.Length;
                 _unitOfWork.Save();
                 json.Add(new JProperty("success", "true"));
                 json.Add(new JProperty("message", "The card layout setting has been successfully edited"));
@@ -153,16 +153,16 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
         }
 
         /// <summary>
-        /// The entity is marked for deletion before the try, so only the save is covered by the
-        /// error handling.
+        /// The lookup, the deletion and the save are covered by the error handling, so an unknown
+        /// Guid is answered as a failed deletion.
         /// </summary>
         public JObject DeleteCardLayoutSettings(Guid cardLayoutSettingGuid)
         {
-            CardLayoutSetting cardLayoutSetting = _unitOfWork.CardLayoutSettingRepository.Find(cardLayoutSettingGuid);
-            _unitOfWork.CardLayoutSettingRepository.Delete(cardLayoutSetting);
             JObject json = new JObject();
             try
             {
+                CardLayoutSetting cardLayoutSetting = _unitOfWork.CardLayoutSettingRepository.Find(cardLayoutSettingGuid);
+                _unitOfWork.CardLayoutSettingRepository.Delete(cardLayoutSetting);
                 _unitOfWork.Save();
                 json.Add(new JProperty("success", "true"));
                 json.Add(new JProperty("message", "The card layout setting has been successfully deleted"));

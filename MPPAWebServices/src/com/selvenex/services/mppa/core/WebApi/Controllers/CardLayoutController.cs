@@ -222,6 +222,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             businessLayer.Models.UserModel user = userClass.GetUserLoggedIn();
             api.Assets.Utils.CheckSessionValidity(userClass, user);
 
+            var userPermissions = userClass.GetUserPermissions(user.Id);
+            if (!userPermissions.Contains("Card layouts/Add"))
+            {
+                logger.Log.WebAPI.Error("-----------------------------------------------");
+                logger.Log.WebAPI.Error("CardLayout/AddCardLayoutSettings");
+                logger.Log.WebAPI.Error("Invalid permissions for user: " + user.UserName + " - " + user.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+
             JObject result = _cardLayoutSettings.AddCardLayoutSettings(cardLayoutSettingModel);
             return result;
         }
@@ -247,6 +256,15 @@ namespace com.selvenex.services.mppa.core.WebApi.Controllers
             var userClass = new UserClass(new datamodel.MPPAEntities());
             businessLayer.Models.UserModel user = userClass.GetUserLoggedIn();
             api.Assets.Utils.CheckSessionValidity(userClass, user);
+
+            var userPermissions = userClass.GetUserPermissions(user.Id);
+            if (!userPermissions.Contains("Card layouts/Update"))
+            {
+                logger.Log.WebAPI.Error("-----------------------------------------------");
+                logger.Log.WebAPI.Error("CardLayout/EditCardLayoutSettings");
+                logger.Log.WebAPI.Error("Invalid permissions for user: " + user.UserName + " - " + user.Id);
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
 
             JObject result = _cardLayoutSettings.EditCardLayoutSettings(cardLayoutSettingModel);
             return result;
