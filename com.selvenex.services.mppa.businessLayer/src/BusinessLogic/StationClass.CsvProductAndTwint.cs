@@ -185,11 +185,13 @@ namespace com.selvenex.services.mppa.businessLayer.Models.BusinessLogic
                 System.IO.File.Delete(filePath);
                 Log.FileImport.Error("Error when uploading the csv file for mandator " + mandatorGuid);
                 Log.FileImport.Error(ex);
-                var mandator = _unitOfWork.MandatorRepository.Find(mandatorGuid);
+                // A unit of work of its own, so the rows staged before the failure are not saved with the flag.
+                var unitOfWork = new UnitOfWork(new MPPAEntities());
+                var mandator = unitOfWork.MandatorRepository.Find(mandatorGuid);
                 if (mandator != null)
                 {
                     mandator.IsStationsImport = null;
-                    _unitOfWork.Save();
+                    unitOfWork.Save();
                 }
             }
         }
