@@ -35,7 +35,7 @@ namespace MPPA.Tests.Web
         {
             var client = _host.Client();
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password)));
-            return client.PostAsync("api/v2/twint/terminals/" + site.CardAcceptorId + "/checkin", FuelSite.Json(new { pairingUuid = pairing, code = "QRP1" + site.Id })).Result;
+            return client.PostAsync("api/v2/twint/terminals/" + site.CardAcceptorId + "/checkin", FuelSite.Json(new { pairingUuid = pairing, code = "QRP1" + site.Id, loyalty = new object[0] })).Result;
         }
 
         /// <summary>A customer checks in at the pump's QR code: TWINT notifies, the web shop opens with its session.</summary>

@@ -173,7 +173,7 @@ namespace com.selvenex.services.mppa.api.Controllers
             Log.WebAPI.Debug("MerchantAliasId: " + checkin.merchantAliasId);
             Log.WebAPI.Debug("PairingUuid: " + checkin.pairingUuid);
             Log.WebAPI.Debug("TerminalExternalId: " + terminalExternalId);
-            if (checkin.loyalty != null)
+            if (checkin.loyalty != null && checkin.loyalty.Any())
             {
                 Log.WebAPI.Debug("Loyalty Program: " + checkin.loyalty.FirstOrDefault().program);
                 Log.WebAPI.Debug("Loyalty Reference: " + checkin.loyalty.FirstOrDefault().reference);
