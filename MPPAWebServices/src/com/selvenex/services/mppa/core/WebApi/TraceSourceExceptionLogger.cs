@@ -22,13 +22,8 @@ namespace com.selvenex.services.mppa.core.WebApi
 
     public override void Log(ExceptionLoggerContext context)
     {
+      // A logger only logs: the response to the failed request is left to the exception handler.
       WriteWebApiLogs(context);
-
-      // The 500 body carries only the exception message as plain text, with "Exception" as the
-      // reason phrase.
-      var resp = new HttpResponseMessage(HttpStatusCode.InternalServerError) { Content = new StringContent(context.Exception.Message), ReasonPhrase = "Exception" };
-
-      throw new HttpResponseException(resp);
     }
 
     private void WriteWebApiLogs(ExceptionLoggerContext context)
