@@ -66,7 +66,16 @@ namespace com.selvenex.services.mppa.core.SocketServer
 
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                TcpClient client = await _listener.AcceptTcpClientAsync();
+                TcpClient client;
+                try
+                {
+                    client = await _listener.AcceptTcpClientAsync();
+                }
+                catch (Exception ex)
+                {
+                    Log.Socket.Error(String.Format("There was an error when accepting a socket client: {0}", ex.Message));
+                    continue;
+                }
 
                 NetworkStream netStream = client.GetStream();
 
@@ -77,40 +86,44 @@ namespace com.selvenex.services.mppa.core.SocketServer
 
                 client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
 
-                try
+                // The handshake runs apart from this loop, so a slow client doesn't hold up the next accept.
+                Task.Run(async () =>
                 {
-                    client.ReceiveTimeout = GeneralSettings.ReceiveTimeout;
-
-                    // Try to authenticate the socket as server with the certificate
                     try
                     {
-                        ssl.AuthenticateAsServer(cert, true, SslProtocols.Tls12, true);
+                        client.ReceiveTimeout = GeneralSettings.ReceiveTimeout;
+
+                        // Try to authenticate the socket as server with the certificate
+                        try
+                        {
+                            await ssl.AuthenticateAsServerAsync(cert, true, SslProtocols.Tls12, true);
+                        }
+                        catch (AuthenticationException ex)
+                        {
+                            Log.Socket.Error(String.Format("There was an error when trying to authenticate the socket as server: {0} for socket {1}", ex.Message, client.Client.RemoteEndPoint));
+                            ssl.Close();
+                            client.Close();
+                            return;
+                        }
+
+                        // If the socket is connected successfully then we start to start listening
+                        if (client.Client.Connected)
+                            ListeningForMessagesSSL(client, ssl);
+                        else
+                        {
+                            ssl.Close();
+                            client.Close();
+
+                            throw new Exception("Socket client accepted but not connected.");
+                        };
                     }
-                    catch (AuthenticationException ex)
+                    catch (Exception ex)
                     {
-                        Log.Socket.Error(String.Format("There was an error when trying to authenticate the socket as server: {0} for socket {1}", ex.Message, client.Client.RemoteEndPoint));
+                        Log.Socket.Error(String.Format("Socket client ({0}) doesn't use a secure connection. {1}", client.Client?.RemoteEndPoint, ex.Message));
                         ssl.Close();
                         client.Close();
-                        continue;
                     }
-
-                    // If the socket is connected successfully then we start to start listening
-                    if (client.Client.Connected)
-                        ListeningForMessagesSSL(client, ssl);
-                    else
-                    {
-                        ssl.Close();
-                        client.Close();
-
-                        throw new Exception("Socket client accepted but not connected.");
-                    };
-                }
-                catch (Exception ex)
-                {
-                    Log.Socket.Error(String.Format("Socket client ({0}) doesn't use a secure connection. {1}", client.Client?.RemoteEndPoint, ex.Message));
-                    ssl.Close();
-                    client.Close();
-                }
+                });
             }
         }
 
